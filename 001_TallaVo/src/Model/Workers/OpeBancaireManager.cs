@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using TallaVo.Model.Datas;
+using System.Collections.ObjectModel;
+using ITallaVo.Model;
+
+namespace TallaVo.Model.Workers
+{
+    public class OpeBancaireManager
+    {
+
+        /// <summary>
+        /// Counts the operations from position 0 to index inclusive whose category is not a car
+        /// category. index must be below the collection count or ElementAt throws. A negative index
+        /// gives 0.
+        /// </summary>
+        public static int CountOpesBancairesClassiques(int index, ObservableCollection<OperationBancaireAffichee> listeComptesAffiches)
+        {
+            int count = 0;
+            for(int i = 0; i<=index; i++)
+            {
+                if (!IsSelectedCarCategory(listeComptesAffiches.ElementAt(i).Categorie))
+                    count++;
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// Fuel is matched by substring, the other car lists by exact membership. A new
+        /// DicoCategories is built on every call, and a null category throws.
+        /// </summary>
+        private static bool IsSelectedCarCategory(string category)
+        {
+            string categorieSearch = category;
+
+            DicoCategories _tabCategories = new DicoCategories();
+
+            //Traitement categorie carburant
+            if (categorieSearch.Contains(DicoCategories.CARBURANT_AUTO) || _tabCategories.AutresCategoriesAuto.Contains(categorieSearch) || _tabCategories.EntretienCategoriesAuto.Contains(categorieSearch))
+            {
+                return true;
+            }
+            else
+                return false;
+        }
+    }
+}
