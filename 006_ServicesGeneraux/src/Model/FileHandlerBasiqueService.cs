@@ -42,7 +42,7 @@ namespace ServicesGeneraux.Model
                 DirectoryInfo dossier = Directory.CreateDirectory(path);
                 
                 // Dossier éxécutant donc création d'un sous-dossier pour les paramètres du logiciel
-                dossier = Directory.CreateDirectory(path + @"\Paramètres");
+                dossier = Directory.CreateDirectory(Path.Combine(path, "Paramètres"));
             }
         }
 
