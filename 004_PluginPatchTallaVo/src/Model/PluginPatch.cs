@@ -1,7 +1,6 @@
 using System;
 using ITallaVo.Model;
 using PluginPatchTallaVo.View;
-using ITallaVo.ViewModel;
 using System.Windows;
 using ITallaVo.Services;
 using ITallaVo.Services.Interfaces;

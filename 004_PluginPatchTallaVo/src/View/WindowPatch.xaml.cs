@@ -1,7 +1,6 @@
 using PluginPatchTallaVo.Model;
 using ITallaVo.Model;
 using ITallaVo.Services.Interfaces;
-using ITallaVo.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Threading;

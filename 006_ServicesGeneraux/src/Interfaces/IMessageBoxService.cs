@@ -30,7 +30,8 @@ namespace ServicesGeneraux.Interfaces
         Question,
         Exclamation,
         Stop,
-        Warning
+        Warning,
+        Error
     }
 
     public enum CustomDialogButtons

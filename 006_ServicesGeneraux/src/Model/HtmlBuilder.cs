@@ -64,7 +64,7 @@ namespace ServicesGeneraux.Model
         /// 0 and string.Empty mean the attribute is left out. A null face or color is not equal to
         /// string.Empty and would add an empty attribute.
         /// </summary>
-        public static string AddBaliseFont(string content, int size, string face, string color)
+        public static string AddBaliseFont(string content, int size, string face = "", string color = "")
         {
             string str = "<font ";
 
@@ -90,7 +90,7 @@ namespace ServicesGeneraux.Model
             return str;
         }
 
-        public static string StartTable(string content)
+        public static string StartTable(string content = "")
         {
             string str = content + "<table>";
             return str;

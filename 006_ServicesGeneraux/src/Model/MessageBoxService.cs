@@ -83,6 +83,9 @@ namespace ServicesGeneraux.Model
                     // Warning and Exclamation show the same icon.
                     img = MessageBoxImage.Exclamation;
                     break;
+                case CustomDialogIcons.Error:
+                    img = MessageBoxImage.Error;
+                    break;
             }
             // None, or any value not handled, shows no icon.
             return img;

@@ -1,5 +1,4 @@
 using TallaVo.ViewModel;
-using ITallaVo.Model.Evenements;
 using System.Windows.Controls;
 
 namespace TallaVo.View.Outils

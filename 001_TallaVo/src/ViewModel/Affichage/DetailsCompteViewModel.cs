@@ -8,7 +8,6 @@ using ITallaVo.Interfaces;
 using ITallaVo.Model;
 using ITallaVo.Model.Errors;
 using ITallaVo.Model.Managers;
-using ITallaVo.Model.Workers;
 using ITallaVo.Services;
 using ITallaVo.Services.Interfaces;
 using ServicesGeneraux.Model;

@@ -245,7 +245,7 @@ namespace TallaVo.ViewModel.Affichage
                                         CustomDialogIcons.Question
                 );
 
-            if (CustomDialogResults.OK == resultMessageBox)
+            if (CustomDialogResults.Ok == resultMessageBox)
             {
                 for (int i = 0; i < ListeDepenses.Count; i++)
                 {
