@@ -11,7 +11,7 @@ using ITallaVo.Services.Interfaces;
 
 namespace TallaVo.Services
 {
-    public class FileHandlerCompta: FileHandlerService, IFileHandlerCompta
+    public class FileHandlerCompta: FileHandlerService, IFileHandlerCompta, IFileXMLHandlerCompta
     {
         #region attributs
 

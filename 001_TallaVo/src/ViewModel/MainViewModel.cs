@@ -1180,6 +1180,7 @@ namespace TallaVo.ViewModel
                 ItemStatistiques.Name = lang.Statistics;
                 ItemUserParametres.Name = lang.UserParams;
                 ItemCalculateurMonnaie.Name = lang.CurrencyCalculator;
+                ItemCalculateurSalaire.Name = "Calculateur de salaire net";
                 ItemEncodageLevee.Name = lang.WasteEncoding;
                 ItemGestionCategorie.Name = lang.MyCategories;
                 ItemGestionVoiture.Name = lang.MyVehicles;
@@ -1214,6 +1215,7 @@ namespace TallaVo.ViewModel
                 ItemStatistiques.NameMenu = InfosMenuTallaVo.AFFICHAGE;
                 ItemUserParametres.NameMenu = InfosMenuTallaVo.PROFIL;
                 ItemCalculateurMonnaie.NameMenu = InfosMenuTallaVo.OUTILS;
+                ItemCalculateurSalaire.NameMenu = InfosMenuTallaVo.OUTILS;
                 ItemEncodageLevee.NameMenu = InfosMenuTallaVo.ENCODAGE;
                 ItemGestionCategorie.NameMenu = InfosMenuTallaVo.PROFIL;
                 ItemGestionVoiture.NameMenu = InfosMenuTallaVo.PROFIL;
@@ -1306,6 +1308,10 @@ namespace TallaVo.ViewModel
             ItemCalculateurMonnaie = new PluginTallaVo();
             ItemCalculateurMonnaie.CurrentVersionPlugin = HostProvider.VERSION;
             ItemCalculateurMonnaie.ViewModelPlugin = SimpleIoc.Default.GetInstance<CalculateurMonnaieViewModel>();
+
+            ItemCalculateurSalaire = new PluginTallaVo();
+            ItemCalculateurSalaire.CurrentVersionPlugin = HostProvider.VERSION;
+            ItemCalculateurSalaire.ViewModelPlugin = SimpleIoc.Default.GetInstance<CalculateurSalaireNetViewModel>();
 
             ItemEncodageLevee = new PluginTallaVo();
             ItemEncodageLevee.CurrentVersionPlugin = HostProvider.VERSION;
@@ -1416,6 +1422,7 @@ namespace TallaVo.ViewModel
             // language change keeps the current mode.
             MenuItemOutils.Add(new MenuItemPerso(ItemNewSimulation.Name, ItemNewSimulation, lang.TipCreateSimulation, !isSimulation));
             MenuItemOutils.Add(new MenuItemPerso(ItemCalculateurMonnaie.Name, ItemCalculateurMonnaie, lang.TipMoneyCalculator));
+            MenuItemOutils.Add(new MenuItemPerso(ItemCalculateurSalaire.Name, ItemCalculateurSalaire, "Calculer le salaire net à partir du salaire brut"));
             MenuItemProfil.Add(new MenuItemPerso(ItemGestionCompte.Name, ItemGestionCompte, lang.TipMyAccounts));
             MenuItemProfil.Add(new MenuItemPerso(ItemGestionTemplateBancaire.Name, ItemGestionTemplateBancaire, lang.TipMyTemplates));
             MenuItemProfil.Add(new MenuItemPerso(ItemGestionVoiture.Name, ItemGestionVoiture, lang.TipMyVehicles));

@@ -98,9 +98,12 @@ namespace TallaVo.ViewModel
             SimpleIoc.Default.Register<IFileHandlerBasiqueService, FileHandlerBasiqueService>();
             SimpleIoc.Default.Register<IFileHandlerService, FileHandlerService>();
             SimpleIoc.Default.Register<IFileXmlHandlerService, FileXmlHandlerService>();
-            SimpleIoc.Default.Register<IFileXMLHandlerCompta, FileXMLHandlerCompta>();
+            // FileHandlerCompta is already registered for IFileHandlerCompta, and SimpleIoc refuses a
+            // second Register<,> of the same class, hence the factory.
+            SimpleIoc.Default.Register<IFileXMLHandlerCompta>(() => new FileHandlerCompta());
             SimpleIoc.Default.Register<ILoadHandlerService, LoadHandlerService>();
-            SimpleIoc.Default.Register<IHostProvider, HostProvider>();
+            // Built at once, so it follows the login and logout messages from the start.
+            SimpleIoc.Default.Register<IHostProvider, HostProvider>(true);
             #endregion Services
         }
 

@@ -28,7 +28,7 @@ namespace TallaVo.Model.Workers
         /// </summary>
         public static bool SendBackgroundMail(string subject, string body, List<string> contacts)
         {
-            SmtpClient smtpClient = new SmtpClient("smtp.live.com", 587);
+            SmtpClient smtpClient = new SmtpClient(Properties.Settings.Default.ServeurSmtp, Properties.Settings.Default.PortSmtp);
 
             smtpClient.Credentials = new System.Net.NetworkCredential(ADR_MAIL_TALLAVO, "<SMTP_PASSWORD>");
             smtpClient.EnableSsl = true;
@@ -83,7 +83,7 @@ namespace TallaVo.Model.Workers
         /// </summary>
         public static bool SendMail(string subject, string body, List<string> contacts)
         {
-            SmtpClient smtpClient = new SmtpClient("smtp.live.com", 587);
+            SmtpClient smtpClient = new SmtpClient(Properties.Settings.Default.ServeurSmtp, Properties.Settings.Default.PortSmtp);
 
             smtpClient.Credentials = new System.Net.NetworkCredential(ADR_MAIL_TALLAVO, "<SMTP_PASSWORD>");
             smtpClient.EnableSsl = true;

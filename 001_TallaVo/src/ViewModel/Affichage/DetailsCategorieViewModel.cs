@@ -46,8 +46,8 @@ namespace TallaVo.ViewModel.Affichage
             this.Search = new GalaSoft.MvvmLight.Command.RelayCommand(this.StartSearch);
             // MoreInfos is enabled only for rows whose category is a car category, plain or with
             // the holiday prefix.
-            this.MoreInfos = new GalaSoft.MvvmLight.Command.RelayCommand(this.GetMoreInfos, this.CanExecuteDetailsOperation);
-            this.SeePDF = new GalaSoft.MvvmLight.Command.RelayCommand(this.OpenPDF, this.CanSeePDF);
+            this.MoreInfos = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(this.GetMoreInfos, this.CanExecuteDetailsOperation);
+            this.SeePDF = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(this.OpenPDF, this.CanSeePDF);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using TallaVo.Model.Datas;
 using TallaVo.Model.Workers;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using ITallaVo.Interfaces;
@@ -31,7 +31,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 selectedOpeIndex = value;
-                this.RaisePropertyChanged(() => this.selectedOpeIndex);
+                this.RaisePropertyChanged(() => this.SelectedOpeIndex);
             }
         }
 
@@ -46,7 +46,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 isVacances = value;
-                this.RaisePropertyChanged(() => this.isVacances);
+                this.RaisePropertyChanged(() => this.IsVacances);
             }
         }
 
@@ -61,7 +61,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 isOtherPeriods = value;
-                this.RaisePropertyChanged(() => this.isOtherPeriods);
+                this.RaisePropertyChanged(() => this.IsOtherPeriods);
             }
         }
 
@@ -88,7 +88,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 userList = value;
-                this.RaisePropertyChanged(() => this.userList);
+                this.RaisePropertyChanged(() => this.UserList);
             }
         }
 
@@ -122,7 +122,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 montantGlobal = value;
-                this.RaisePropertyChanged(() => this.montantGlobal);
+                this.RaisePropertyChanged(() => this.MontantGlobal);
             }
         }
 
@@ -143,7 +143,7 @@ namespace TallaVo.ViewModel.Affichage
                     this.UserList.TryGetValue(UserSelectedKey, out userSelected);
                 }
 
-                this.RaisePropertyChanged(() => this.userSelectedKey);
+                this.RaisePropertyChanged(() => this.UserSelectedKey);
             }
         }
 
@@ -160,7 +160,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 msgNumCompte = value;
-                this.RaisePropertyChanged(() => this.msgNumCompte);
+                this.RaisePropertyChanged(() => this.MsgNumCompte);
             }
         }
 
@@ -185,7 +185,7 @@ namespace TallaVo.ViewModel.Affichage
                 {
                     MsgNumCompte = string.Empty;
                 }
-                this.RaisePropertyChanged(() => this.selectedAccountKey);
+                this.RaisePropertyChanged(() => this.SelectedAccountKey);
             }
         }
 
@@ -199,7 +199,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeComptes = value;
-                this.RaisePropertyChanged(() => this.listeComptes);
+                this.RaisePropertyChanged(() => this.ListeComptes);
             }
         }
 
@@ -214,7 +214,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateFin = value;
-                this.RaisePropertyChanged(() => this.dateFin);
+                this.RaisePropertyChanged(() => this.DateFin);
             }
         }
 
@@ -226,7 +226,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateDeb = value;
-                this.RaisePropertyChanged(() => this.dateDeb);
+                this.RaisePropertyChanged(() => this.DateDeb);
             }
         }
 

@@ -8,7 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using TallaVo.Model.Datas;
 using System.Collections.ObjectModel;
 using GalaSoft.MvvmLight.Messaging;

@@ -1,6 +1,6 @@
 using System;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using ITallaVo.Interfaces;
 using GalaSoft.MvvmLight.Messaging;
 using System.Collections.Generic;

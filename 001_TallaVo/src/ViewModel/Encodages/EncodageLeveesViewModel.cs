@@ -221,19 +221,20 @@ namespace TallaVo.ViewModel.Encodages
         /// </summary>
         private void ReecrireFileLevees()
         {
+            //vide le fichier de l'annee, chaque levee y est reecrite une seule fois
+            ViewModelLocator.ServiceFileXMLHandler.DeleteUserFileWithDate(ITallaVo.Services.FilesManager.FILELEVEEPOUBELLE, DateTime.Now.Year);
+
             //ecrit la taxe communale si >0
             if (parametresLevee.TaxeCommunale > 0)
             {
-                // The tax is written only when positive, so a zero tax never overwrites a value
-                // already stored for the current year.
+                // The tax is written only when positive.
                 ViewModelLocator.ServiceFileXMLHandler.WriteTaxeCommunaleInFileLeveesPoubelles(parametresLevee.TaxeCommunale, DateTime.Now.Year);
             }
 
             //ecrit le fichier avec tous les levees a jour
             foreach (var item in ListePesees)
             {
-                // Every item is written again, which relies on the file handler replacing existing
-                // entries rather than appending duplicates.
+                // Every item is written again into the file emptied above.
                 ViewModelLocator.ServiceFileXMLHandler.WriteInFileLeveesPoubelles(item);
             }
         }

@@ -3,7 +3,7 @@ namespace TallaVo.ViewModel.Historique
     using TallaVo.Languages;
     using TallaVo.Model.Datas;
     using GalaSoft.MvvmLight;
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
     using GalaSoft.MvvmLight.Ioc;
     using GalaSoft.MvvmLight.Messaging;
     using ITallaVo.Interfaces;

@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ITallaVo.Model;
+using ITallaVo.Model.Managers;
+using ITallaVo.Services.Interfaces;
+using TallaVo.Languages;
+using TallaVo.Tests.Outils;
+using TallaVo.ViewModel;
+using TallaVo.ViewModel.Encodages;
+using TallaVo.ViewModel.Outils;
+using Xunit;
+
+namespace TallaVo.Tests.Ecrans
+{
+    /// <summary>
+    /// Écrans d'encodage (J09, J10, J12), calculateurs (J26, J27), PDF de la monnaie (J07) et
+    /// refus du mail au support (J36).
+    /// </summary>
+    public class EncodageOutilsTests
+    {
+        /// <summary>
+        /// Une première connexion fait connaître l'utilisateur à l'hôte, pour écrire ses comptes,
+        /// catégories et véhicule ; les écrans de gestion, construits ensuite comme au démarrage,
+        /// les diffusent à la connexion qui suit (les dépenses prévues passent par le récapitulatif).
+        /// </summary>
+        private static IFileXmlHandlerService Preparer(ProgrammeTest p)
+        {
+            p.Connecter();
+            IFileXmlHandlerService xml = ViewModelLocator.ServiceFileXMLHandler;
+            xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 500) });
+            xml.WriteFileCategories(new List<string> { "Courses" });
+            xml.WriteFileVoitures(new List<Voiture> { new Voiture { Modele = "Clio", KmParcourus = 10000 } });
+            object[] ecrans = { p.Locator.ComptesHandler, p.Locator.CatHandler, p.Locator.CarsHandler, p.Locator.GestionPretsVM,
+                p.Locator.DepensesPrevueManagerVM, p.Locator.RecapDepensesFutures };
+            return xml;
+        }
+
+        [Fact]
+        public void MvtBancaire_DebitEcritOperationSoldeEtTemplate_LeTemplateRefaitLOperation_FormulaireVideRefuse()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                IFileXmlHandlerService xml = Preparer(p);
+                EncodageMvtBancaireViewModel vm = p.Locator.EncodageMvtBancaire;
+                p.Connecter();
+
+                vm.Valider.Execute(null);
+                Assert.Equal(lang.CheckValuesErrorTitle + "\n- " + lang.TheAccount + "\n- " + lang.InvalidAmount + "\n- " + lang.TheCategory + "\n",
+                    p.MessageBox.Messages.Single());
+                Assert.Empty(xml.ReadOperationsBancaires(DateTime.Today, DateTime.Today));
+
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = "Courant";
+                vm.Montant = "-20*2";
+                vm.SelectedCategory = "Courses";
+                vm.IsNewTemplateOperation = true;
+                p.MessageBox.ReponseTexte = "Courses";
+                vm.Valider.Execute(null);
+                // Le template remplit le formulaire sans sens : la question répond « débit »
+                vm.IndexTemplateOperation = 1;
+                vm.IndexCompte = 1;
+                vm.Valider.Execute(null);
+
+                Assert.Equal(new[] { "Courant False 40 460 Courses", "Courant False 40 420 Courses" },
+                    xml.ReadOperationsBancaires(DateTime.Today, DateTime.Today)
+                        .Select(o => o.NomCompteBancaire + " " + o.IsCredite + " " + o.Montant + " " + o.SoldeCompteBancaire + " " + o.Categorie));
+                Assert.Equal(420, AccountsManager.ReadAllAccounts()["Courant"].SoldeActu);
+                Assert.Equal(40, xml.ReadTemplatesOperationsBancaires()["Courses"].Montant);
+                Assert.Equal(lang.TemplateName, p.MessageBox.Messages[1]);
+                Assert.StartsWith(lang.ErrorTransactionNotDebitOrCredit, p.MessageBox.Messages[2]);
+                Assert.Equal(lang.MsgConfirmTransactionMade + " Courant", vm.MsgConfirm);
+            }
+        }
+
+        [Fact]
+        public void OperationAuto_PleinEcritOperationSoldeEtKm_CreateTemplate_FormulaireVideRefuse()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                IFileXmlHandlerService xml = Preparer(p);
+                OperationAutoViewModel vm = p.Locator.OperationAutoVM;
+                p.Connecter();
+
+                vm.Valider.Execute(null);
+                Assert.Equal(lang.CheckValuesErrorTitle + "\n- " + lang.OtherType + "\n- " + lang.TheAccount + "\n- " + lang.TheVehicle + "\n- " + lang.InvalidAmount + "\n",
+                    p.MessageBox.Messages.Single());
+
+                vm.IndexVoiture = 1;
+                vm.SelectedCarKey = "Clio";
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = "Courant";
+                vm.IsCarburant = true;
+                vm.IsAutre = false;
+                vm.Montant = "-60";
+                vm.LitresAchetes = "40";
+                vm.KMParcourus = "10500";
+                string conso = lang.Consumption + " 8 l/100 km";
+                Assert.Equal(conso, vm.MsgConso);
+                p.MessageBox.ReponseTexte = "Plein";
+                vm.CreateTemplate.Execute(null);
+                vm.Valider.Execute(null);
+
+                OperationBancaireAuto ope = xml.ReadOperationsBancairesAuto(DateTime.Today, DateTime.Today).Single();
+                Assert.Equal("Carburant Clio 60 40 10500 440 " + conso,
+                    string.Join(" ", ope.Categorie, ope.ModeleVoiture, ope.Montant, ope.LitresAchetes, ope.KmCompteur, ope.SoldeCompteBancaire, ope.Commentaire));
+                Assert.Equal(440, AccountsManager.ReadAllAccounts()["Courant"].SoldeActu);
+                Assert.Equal(10500, CarsManager.ReadAllCars()["Clio"].KmParcourus);
+                TemplateOperationBancaireAuto template = xml.ReadTemplatesOperationsBancairesAuto()["Plein"];
+                Assert.Equal("Carburant Clio Courant 60 40", string.Join(" ", template.Categorie, template.ModeleVoiture, template.NomCompteBancaire, template.Montant, template.LitresAchetes));
+                Assert.Equal("10500", vm.KMParcourus);
+            }
+        }
+
+        [Fact]
+        public void Levees_AjoutsCalculentPoidsEtCout_PoidsVideRefuse()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                p.Connecter();
+                // 100 kg et 1 passage compris, 2 € le kg et 3 € le passage en plus, taxe de 50 €
+                ViewModelLocator.ServiceFileXMLHandler.WriteFileParametresLeveePoubelle(new LeveePoubelle(1, 100, 2, 3) { TaxeCommunale = 50 });
+                // L'écran des paramètres reçoit la connexion d'abord et les envoie aux levées
+                object dechets = p.Locator.DechetsHandler;
+                EncodageLeveesViewModel vm = p.Locator.EncodageLeveeVM;
+                p.Connecter();
+
+                vm.Ajouter.Execute(null);
+                Assert.Equal(lang.ErrorEmptyTrash, p.MessageBox.Messages.Single());
+                Assert.Empty(ViewModelLocator.ServiceFileXMLHandler.ReadLeveesPoubelles(DateTime.Now.Year));
+
+                vm.DatePesee = new DateTime(DateTime.Now.Year, 1, 20);
+                vm.Pesee = "40";
+                vm.Ajouter.Execute(null);
+                vm.DatePesee = new DateTime(DateTime.Now.Year, 1, 10);
+                vm.Pesee = "80";
+                vm.Ajouter.Execute(null);
+
+                Assert.Equal(new[] { "80 80 0", "40 120 43" }, vm.ListePesees.Select(l => l.NbKg + " " + l.KgTotal + " " + l.CoutLevee));
+                Assert.Equal(lang.SupplAndMunicipalTax + " 43 + 50 = 93 €", vm.CoutGlobal);
+                // Le fichier de l'année est réécrit, sans doublons des levées déjà enregistrées
+                Assert.Equal(new[] { "80 0", "40 43" }, ViewModelLocator.ServiceFileXMLHandler.ReadLeveesPoubelles(DateTime.Now.Year).Select(l => l.NbKg + " " + l.CoutLevee));
+            }
+        }
+
+        [Fact]
+        public void Monnaie_TotalDesComptes_ValeurNegativeRemiseAZero()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                CalculateurMonnaieViewModel vm = p.Locator.CalculateurMonnaieVM;
+                vm.Billet20 = 2;
+                vm.Piece050 = 3;
+                Assert.Equal(41.5 + " €", vm.MsgSolde);
+
+                vm.Billet500 = -1;
+                Assert.Equal("Valeur incorrecte!", p.MessageBox.Messages.Single());
+                Assert.Equal(0, vm.Billet500);
+                Assert.Equal(41.5 + " €", vm.MsgSolde);
+            }
+        }
+
+        [Fact]
+        public void MonnaieCreatePDF_EcritLePdfDansLeDossierDeSortie_SansNomRienNEstEcrit()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                CalculateurMonnaieViewModel vm = p.Locator.CalculateurMonnaieVM;
+                p.Connecter();
+                vm.Billet10 = 1;
+
+                vm.CreatePDF();
+                Assert.Equal(new[] { lang.AskFileName + " ", lang.ErrorNoFileName }, p.MessageBox.Messages);
+                Assert.Empty(Directory.GetFiles(p.Utilisateur.FolderOutput));
+
+                p.MessageBox.ReponseTexte = "Monnaie_1/2 10:30";
+                vm.CreatePDF();
+                Assert.Equal(lang.PdfFileAvailableThere + "\n" + p.Utilisateur.FolderOutput, p.MessageBox.Messages.Last());
+                string pdf = Directory.GetFiles(p.Utilisateur.FolderOutput).Single();
+                Assert.Equal("Monnaie_1-2 10_30.pdf", Path.GetFileName(pdf));
+                Assert.StartsWith("%PDF", File.ReadAllText(pdf));
+            }
+        }
+
+        [Fact]
+        public void SalaireNet_PriveIsoleEtPublicMarie_SansParametresRefuse()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                CalculateurSalaireNetViewModel vm = p.Locator.CalculateurSalaireVM;
+                vm.SalaireBrut = "3000";
+                vm.CalculSalaireNet.Execute(null);
+                Assert.Equal("Veuillez remplir un salaire > 0,00 € et cocher les paramètres qui vous correspondent.", p.MessageBox.Messages.Single());
+                Assert.Equal(string.Empty, vm.SalaireNet);
+
+                vm.IsPrive = true;
+                vm.IsIsole = true;
+                vm.CalculSalaireNet.Execute(null);
+                Assert.Equal(new[] { 392.1, 2607.9, 650.52, 27.51, 1929.88 }.Select(m => m + " €"),
+                    new[] { vm.CotisationSociales, vm.RevenuBrutImposable, vm.PrecomptePro, vm.CotisationSpeSecuSociales, vm.SalaireNet });
+
+                // Marié au public : la cotisation spéciale de la tranche basse a son minimum de 9,30
+                vm.IsPrive = false;
+                vm.IsPublique = true;
+                vm.IsIsole = false;
+                vm.IsMarie = true;
+                vm.SalaireBrut = "2000";
+                vm.CalculSalaireNet.Execute(null);
+                Assert.Equal(new[] { 221, 1779, 483.87, 9.3, 1285.83 }.Select(m => m + " €"),
+                    new[] { vm.CotisationSociales, vm.RevenuBrutImposable, vm.PrecomptePro, vm.CotisationSpeSecuSociales, vm.SalaireNet });
+            }
+        }
+
+        [Fact]
+        public void Support_MailSansContenuRefuse_AnnulerVideLeFormulaire()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                var vm = p.Locator.ContactSupportVM;
+                p.Connecter();
+                vm.FromMail = "jean@exemple.be";
+                vm.SubjectMail = "Question";
+
+                vm.SendToSupport.Execute(null);
+                Assert.Equal("Veuillez ajouter un contenu au mail!", p.MessageBox.Messages.Single());
+                Assert.Equal("Question", vm.SubjectMail);
+
+                vm.Cancel.Execute(null);
+                Assert.Equal("Le mail a bien été annulé!", vm.MsgConfirm);
+                Assert.Equal(new[] { "", "", "" }, new[] { vm.FromMail, vm.SubjectMail, vm.ContentMail });
+            }
+        }
+    }
+}
