@@ -1,3 +1,4 @@
+using ITallaVo.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,15 +28,13 @@ namespace TallaVo.Tests.Plugins
         }
 
         /// <summary>
-        /// Le PDF demandé par l'hôte est écrit dans le dossier de sortie de l'utilisateur. Les classes
-        /// IPlugin (GetPluginView : FrameworkElement) ne se chargent pas sous Mono : le test envoie le
-        /// jeton que leur PrintPdf envoie.
+        /// Le PDF que l'hôte demande au plug-in est écrit dans le dossier de sortie de l'utilisateur.
         /// </summary>
-        private void PdfEcrit(string jeton, string nom)
+        private void PdfEcrit(IPlugin plugin, string nom)
         {
             this.env.Hote.Utilisateur.FolderOutput = FilesManager.GetPathUser();
             this.env.MessageBox.ReponseTexte = nom;
-            Messenger.Default.Send<int>(1, jeton);
+            plugin.PrintPdf();
             Assert.True(File.Exists(FilesManager.GetPathUser() + nom + ".pdf"));
         }
 
@@ -58,7 +57,7 @@ namespace TallaVo.Tests.Plugins
             Assert.Equal("lait", note.Contenu);
 
             vm.IndexToDelete = 0;
-            this.PdfEcrit("Pdf note", "Note");
+            this.PdfEcrit(new global::PluginNotes.Model.PluginNotes(), "Note");
             vm.Supprimer.Execute(null);
             Assert.Empty(new FileHandler().ReadFileXMLNotes());
         }
@@ -118,7 +117,7 @@ namespace TallaVo.Tests.Plugins
             this.Comptes(1000, 0);
             this.env.Xml.WriteInFilePlacements(new PlacementBancaire("Livret", DateTime.Today, DateTime.Today.AddYears(1), 200, 250, "Epargne"));
             GestionPlacementsViewModel vm = new GestionPlacementsViewModel();
-            this.PdfEcrit("Pdf placements", "Placements");
+            this.PdfEcrit(new global::PluginPlacement.Model.PluginPlacement(), "Placements");
 
             vm.IndexToDelete = 0;
             vm.SelectedOtherAccountKey = "Courant";

@@ -10,7 +10,7 @@ namespace TallaVo.Tests.TallaVo
 {
     public class PluginsTests
     {
-        [FactWpf]
+        [Fact]
         public void PluginsLoaderTrouveLesPluginsEtLePatchDuDossierPlugins()
         {
             PluginsLoader loader = new PluginsLoader();
@@ -20,7 +20,7 @@ namespace TallaVo.Tests.TallaVo
             Assert.Equal("Patch", loader.ChargerPluginMaintenance().Name);
         }
 
-        [FactWpf]
+        [Fact]
         public void UnClicEnvoieLoadMenuPourUnItemDuProgrammeEtLoadPluginPourUnPlugin()
         {
             Messenger.Reset();

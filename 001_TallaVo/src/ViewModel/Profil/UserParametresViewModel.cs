@@ -144,7 +144,7 @@ namespace TallaVo.ViewModel.Profil
                 {
                     throw new Exception(lang.ErrorNoValidMail);
                 }
-                // Seul un changement de l'inscription envoie un mail; une désinscription est
+                // Seule une nouvelle inscription envoie un mail; une désinscription est
                 // d'abord confirmée, sinon l'utilisateur reste inscrit.
                 if (IsRegistered && !this.currentUser.IsRegisteredByMail)
                 {
@@ -152,11 +152,7 @@ namespace TallaVo.ViewModel.Profil
                 }
                 else if (!IsRegistered && this.currentUser.IsRegisteredByMail)
                 {
-                    if (CustomDialogResults.Yes == ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.ConfirmUnregisterMail, lang.UserParams, CustomDialogIcons.Question))
-                    {
-                        this.SendUnregisterMail();
-                    }
-                    else
+                    if (CustomDialogResults.Yes != ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.ConfirmUnregisterMail, lang.UserParams, CustomDialogIcons.Question))
                     {
                         this.IsRegistered = true;
                     }
@@ -195,19 +191,6 @@ namespace TallaVo.ViewModel.Profil
             {
                 ViewModelLocator.ServiceMessageBox.ShowError(lang.ErrorMailNotSent + "\n" + lang.ErrorInternet + "\nsupport@mail.example");
                 this.IsRegistered = false;
-            }
-        }
-
-        private void SendUnregisterMail()
-        {
-            String subject = "TallaVo - Désinscription des mises à jour";
-            String msg = "L'utilisateur avec l'adresse mail [ " + this.AdrMail + " ] ne souhaite plus être informé de l'existence des futures mises à jour.";
-            List<String> listAdrMail = new List<String>();
-            listAdrMail.Add(MailManager.ADR_MAIL_TALLAVO);
-            if (!MailManager.SendMail(subject, msg, listAdrMail))
-            {
-                ViewModelLocator.ServiceMessageBox.ShowError(lang.ErrorMailNotSent + "\n" + lang.ErrorInternet + "\nsupport@mail.example");
-                this.IsRegistered = true;
             }
         }
 

@@ -1,0 +1,350 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using GalaSoft.MvvmLight.Messaging;
+using ITallaVo.Model;
+using ITallaVo.Model.Managers;
+using ITallaVo.Services.Interfaces;
+using ServicesGeneraux.Interfaces;
+using TallaVo.Languages;
+using TallaVo.Tests.Outils;
+using TallaVo.ViewModel;
+using TallaVo.ViewModel.Affichage;
+using TallaVo.ViewModel.Historique;
+using Xunit;
+
+namespace TallaVo.Tests.Ecrans
+{
+    /// <summary>
+    /// Menus Affichage et Historique : ce que chaque écran calcule, après le login et après sa
+    /// recherche, à partir des fichiers que le test écrit d'abord (opérations de l'an passé).
+    /// </summary>
+    public class AffichageTests
+    {
+        private static readonly int An = DateTime.Now.Year - 1;
+
+        private static IFileXmlHandlerService Xml { get { return ViewModelLocator.ServiceFileXMLHandler; } }
+
+        /// <summary>
+        /// Jean et Marie dans le fichier des utilisateurs (les écrans de détails les lisent à leur
+        /// création) ; un premier login pour que l'hôte donne le dossier où écrire les fichiers.
+        /// </summary>
+        private static ProgrammeTest Demarrer()
+        {
+            ProgrammeTest prog = new ProgrammeTest();
+            Xml.WriteInFileUsers(prog.Utilisateur);
+            Xml.WriteInFileUsers(new User("Marie", "Marie"));
+            prog.Connecter();
+            return prog;
+        }
+
+        private static DateTime D(int mois, int jour) { return new DateTime(An, mois, jour); }
+
+        // Un montant négatif est un débit
+        private static OperationBancaire Ope(string compte, string categorie, DateTime date, double montant)
+        {
+            return new OperationBancaire { NomCompteBancaire = compte, Categorie = categorie, DateOperation = date, Montant = Math.Abs(montant), IsCredite = montant > 0, Lieu = "", Commentaire = "" };
+        }
+
+        private static OperationBancaireAuto Auto(string compte, string modele, DateTime date, double debit)
+        {
+            return new OperationBancaireAuto(DicoCategories.CARBURANT_AUTO, "", date, "", debit, compte, modele, 0, 0, 0);
+        }
+
+        private static OpeBancaireAutoVacances AutoVac(string compte, string modele, string user, DateTime date, double debit)
+        {
+            return new OpeBancaireAutoVacances("Vacances - " + DicoCategories.CARBURANT_AUTO, "", date, "", debit, compte, modele, 0, 0, 0, user);
+        }
+
+        private static OpeBancaireVacances Vac(string compte, string user, DateTime date, double debit)
+        {
+            return new OpeBancaireVacances(compte, false, debit, "Vacances - Courses", "", "", date, 0, user);
+        }
+
+        [Fact]
+        public void SituationFinances_TotauxMensuelsDeLAnneeChoisie()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 800), new CompteBancaire("Visa", -50) { IsCredit = true } });
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(3, 20), -200));
+                Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(5, 2), 50));
+                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(5, 10), 30));
+                Assert.NotNull(prog.Locator.ComptesHandler);
+                SituationFinancesViewModel vm = prog.Locator.SituationFin;
+                prog.Connecter();
+
+                vm.ChoosenDate = D(6, 1);
+
+                Assert.Equal(new double[] { 0, 0, 800, 0, -80, 0, 0, 0, 0, 0, 0, 0 }, vm.ValuesGraphique.Select(v => v.Value));
+                Assert.Equal(new[] { "Janvier", "Mars 800 €", "Mai -80 €" }, new[] { vm.ValuesGraphique[0].Key, vm.ValuesGraphiqueAffichees[2].Name + " " + vm.ValuesGraphiqueAffichees[2].SoldeAffiche, vm.ValuesGraphiqueAffichees[4].Name + " " + vm.ValuesGraphiqueAffichees[4].SoldeAffiche });
+                Assert.Equal(new[] { "720 €", "Année " + An }, new[] { vm.MsgSolde, vm.AnneeEnCours });
+                // Le choix "Choisir un compte..." n'est pas montré, une ligne vide précède le total ;
+                // un compte de crédit a sa table
+                Assert.Equal(new[] { "Courant", "", "Total " }, vm.ListeComptes.Select(c => c.Name));
+                Assert.Equal(new[] { "Visa" }, vm.ListeComptesCredit.Select(c => c.Name));
+                Assert.Equal("800 €", vm.Total.SoldeAffiche);
+                Assert.Empty(prog.MessageBox.Messages);
+            }
+        }
+
+        [Fact]
+        public void Statistiques_TotauxParCategorieEtDetailsDeLaLigneChoisie()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteFileCategories(new List<string> { "Courses", "Salaire" });
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(3, 20), -80));
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(2, 1), -20));
+                Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(4, 1), 60));
+                Assert.NotNull(prog.Locator.CatHandler);
+                StatistiquesViewModel vm = prog.Locator.StatsVM;
+                DetailsCategorieViewModel details = prog.Locator.DetailsCatVM;
+                prog.Connecter();
+                vm.DateDeb = D(1, 1);
+                vm.DateFin = D(12, 31);
+
+                vm.Search.Execute(null);
+
+                // Le carburant n'est dans aucune liste de catégories : il a sa ligne à la fin
+                Assert.Equal(new[] { "Courses -100 €", "Salaire 1000 €", "Carburant -60 €" },
+                    vm.ListeCategoriesAffichees.Where(c => c.TotalGlobal != "0 €").Select(c => c.NomCategorie + " " + c.TotalGlobal));
+                Assert.Equal(new[] { "1000 €", "-160 €", "840 €" }, new[] { vm.TotalCredit, vm.TotalDepenses, vm.TotalGlobal });
+
+                vm.SelectedIndexCategory = 0;
+                vm.SearchDetails.Execute(null);
+
+                Assert.Equal(new[] { -20d, -80d }, details.ListeComptesAffiches.Select(o => o.Montant));
+                Assert.Equal("Total: -100 €", details.MontantGlobal);
+                Assert.Empty(prog.MessageBox.Messages);
+            }
+        }
+
+        [Fact]
+        public void DetailsCategorie_OperationsDesVacancesAvecUnUtilisateurLie()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(3, 1), -80));
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
+                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(7, 1), 30));
+                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Marie", D(1, 2), 20));
+                DetailsCategorieViewModel vm = prog.Locator.DetailsCatVM;
+                prog.Connecter();
+                vm.SelectedCategory = "Courses";
+                vm.DateDeb = D(1, 1);
+                vm.DateFin = D(12, 31);
+                vm.IsVacances = true;
+                vm.UserSelectedKey = "Marie";
+
+                vm.Search.Execute(null);
+
+                Assert.Equal(new[] { -20d, -80d, -30d }, vm.ListeComptesAffiches.Select(o => o.Montant));
+                Assert.Equal("Total: -130 €", vm.MontantGlobal);
+                Assert.Empty(prog.MessageBox.Messages);
+            }
+        }
+
+        [Fact]
+        public void DepensesPrevues_EpargneDuMoisPuisMiseAJour()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                DateTime mois = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+                Xml.WriteInFileDepensesPrevues(new DepensePrevue("Loyer", mois, 50, 0, 12, "Courant"));
+                Assert.NotNull(prog.Locator.DepensesPrevueManagerVM);
+                RecapDepensesFuturesViewModel vm = prog.Locator.RecapDepensesFutures;
+                SituationFinancesViewModel situation = prog.Locator.SituationFin;
+                prog.Connecter();
+
+                DepensePrevueAffichee loyer = vm.ListeDepenses.Single();
+                Assert.Equal(new[] { "50 €", "0 €" }, new[] { loyer.SpendingMonthly, loyer.CurrentAmountAffiche });
+                Assert.Equal(mois.AddMonths(1), loyer.DateFirstTime);
+                Assert.Equal("Total de l'épargne sur la période: 50 €", vm.MsgDepensesMonth);
+                Assert.Equal("Montant à économiser ce mois-ci: 50 €", situation.MsgAmountToSpend);
+
+                // Refusé : rien n'est épargné
+                loyer.MustBeUpdated = true;
+                prog.MessageBox.Reponse = CustomDialogResults.Cancel;
+                vm.UpdateSelection.Execute(null);
+                Assert.Equal(0, Xml.ReadDepensesPrevues().Single().CurrentAmount);
+
+                prog.MessageBox.Reponse = CustomDialogResults.Ok;
+                vm.UpdateSelection.Execute(null);
+
+                Assert.Equal(50, Xml.ReadDepensesPrevues().Single().CurrentAmount);
+                // Le mois de la dernière épargne n'en demande plus
+                Assert.Equal(new[] { "0 €", "50 €" }, new[] { vm.ListeDepenses.Single().SpendingMonthly, vm.ListeDepenses.Single().CurrentAmountAffiche });
+                Assert.Equal(2, prog.MessageBox.Messages.Count);
+            }
+        }
+
+        [Fact]
+        public void Prets_EnCoursAuRecapitulatifEtFinisALHistorique()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteFilePrets(new List<PretFinancier>
+                {
+                    new PretFinancier("Voiture", 10000, 200, 60, true, 2000, 10, D(1, 1)),
+                    new PretFinancier("Travaux", 5000, 100, 50, true, 0, 0, D(2, 1)),
+                    new PretFinancier("Maison", 1000, 50, 20, false, 1000, 20, new DateTime(2012, 3, 5))
+                });
+                Assert.NotNull(prog.Locator.GestionPretsVM);
+                RecapPretsViewModel recap = prog.Locator.RecapPrets;
+                HistoriquePretsViewModel histo = prog.Locator.HistoriquePretsVM;
+                prog.Connecter();
+
+                Assert.Equal(new[] { "Voiture 12000 €", "Travaux 5000 €" }, recap.ListePretsAffichees.Select(p => p.NomPret + " " + p.MontantGlobalAffiche));
+                Assert.Equal(new[] { "Mensualité globale: 300 €", "Prêt global: 15000 €" }, new[] { recap.MsgMensualiteGlobale, recap.MsgPretGlobal });
+                histo.SelectedPretKey = "Maison";
+                Assert.Equal("Nom du prêt: Maison\nMontant emprunté: 1000 €\nMontant remboursé: 1000 €\nMensualité: 50 €\nContracté le: 5/3/2012"
+                    + "\nNombre de mensualités payés: 20/20 mensualités prévues", histo.DetailsPret);
+
+                // La dernière mensualité de Travaux l'arrête : il quitte le récapitulatif pour l'historique
+                Messenger.Default.Send(new PretFinancier("Travaux", 5000, 100, 50, false, 5000, 50, D(2, 1)), MessengerManager.PRET_UPDATED);
+
+                Assert.Equal(new[] { "Voiture" }, recap.ListePretsAffichees.Select(p => p.NomPret));
+                Assert.Equal("Mensualité globale: 200 €", recap.MsgMensualiteGlobale);
+                Assert.Equal(new[] { "Maison", "Travaux" }, histo.ListePretsAffichees.Skip(1));
+            }
+        }
+
+        [Fact]
+        public void DetailsCompteEtHistoriqueDuCompteSupprime()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 0), new CompteBancaire("Epargne", 0) { IsPlacement = true } });
+                Xml.WriteInFileCompteBancairesDeleted(new CompteBancaireSupprime("Ancien", "BE99"));
+                Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
+                Xml.WriteInFileOpeBancaire(Ope("Ancien", "Courses", D(2, 1), -20));
+                Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(1, 3), 60));
+                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(4, 1), 30));
+                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Marie", D(2, 2), 10));
+                Xml.WriteInFileOpeBancaireAutoVacances(AutoVac("Ancien", "Clio", "Marie", D(6, 1), 40));
+                Assert.NotNull(prog.Locator.ComptesHandler);
+                DetailsCompteViewModel details = prog.Locator.DetailsCpteVM;
+                HistoriqueCompteViewModel histo = prog.Locator.HistoriqueCpteVM;
+                prog.Connecter();
+                Messenger.Default.Send(1, MessengerManager.READ_OLDACCOUNTS);
+
+                // Un compte de placement n'a pas de détails
+                Assert.Equal(new[] { AccountsManager.CHOOSE_ACCOUNT, "Courant" }, details.ListeComptes.Keys);
+                details.SelectedAccountKey = "Courant";
+                details.DateDeb = D(1, 1);
+                details.DateFin = D(12, 31);
+                details.IsVacances = true;
+                details.UserSelectedKey = "Marie";
+                details.Search.Execute(null);
+
+                Assert.Equal(new[] { -60d, -10d, 1000d, -30d }, details.ListeComptesAffiches.Select(o => o.Montant));
+                Assert.Equal("Total: 900 €", details.MontantGlobal);
+
+                Assert.Equal(new[] { AccountsManager.CHOOSE_ACCOUNT, "Ancien" }, histo.ListeComptes.Keys);
+                histo.SelectedAccountKey = "Ancien";
+                histo.DateDeb = D(1, 1);
+                histo.DateFin = D(12, 31);
+                histo.IsVacances = true;
+                histo.UserSelectedKey = "Marie";
+                histo.Search.Execute(null);
+
+                Assert.Equal(new[] { -20d, -40d }, histo.ListeComptesAffiches.Select(o => o.Montant));
+                Assert.Equal(new[] { "BE99", lang.Total + ": -60 €" }, new[] { histo.MsgNumCompte, histo.MontantGlobal });
+                Assert.Empty(prog.MessageBox.Messages);
+            }
+        }
+
+        [Fact]
+        public void DetailsVoitureEtHistoriqueDuVehiculeSupprime()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteFileVoitures(new List<Voiture> { new Voiture { Modele = "Clio", PlaqueImmatriculation = "1-ABC-123" } });
+                Xml.WriteInFileVoituresDeleted(new VoitureSupprimee("Twingo", 90000, "2-XYZ-789"));
+                Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(3, 1), 60));
+                Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Twingo", D(1, 1), 25));
+                Xml.WriteInFileOpeBancaireAutoVacances(AutoVac("Courant", "Clio", "Jean", D(2, 1), 40));
+                Assert.NotNull(prog.Locator.CarsHandler);
+                DetailsVoitureViewModel details = prog.Locator.DetailsCarVM;
+                HistoriqueVoitureViewModel histo = prog.Locator.HistoriqueCarVM;
+                prog.Connecter();
+                Messenger.Default.Send(1, MessengerManager.READ_OLDCARS);
+
+                details.SelectedCarKey = "Clio";
+                details.DateDeb = D(1, 1);
+                details.DateFin = D(12, 31);
+                details.IsVacances = true;
+                details.Search.Execute(null);
+
+                Assert.Equal(new[] { -40d, -60d }, details.ListeComptesAffiches.Select(o => o.Montant));
+                Assert.Equal(new[] { "1-ABC-123", "Total: -100 €" }, new[] { details.MsgImmCar, details.MontantGlobal });
+
+                histo.SelectedCarKey = "Twingo";
+                histo.DateDeb = D(1, 1);
+                histo.DateFin = D(12, 31);
+                histo.Search.Execute(null);
+
+                Assert.Equal(new[] { -25d }, histo.ListeComptesAffiches.Select(o => o.Montant));
+                Assert.Equal(new[] { "2-XYZ-789", lang.Total + ": -25 €" }, new[] { histo.MsgImmCar, histo.MontantGlobal });
+                Assert.Empty(prog.MessageBox.Messages);
+            }
+        }
+
+        [Fact]
+        public void DetailsLevees_RangEtKilosCumulesEtCoutDeLAnnee()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteTaxeCommunaleInFileLeveesPoubelles(80, An);
+                Xml.WriteInFileLeveesPoubelles(new LeveePoubelle(10, D(3, 1)) { CoutLevee = 2 });
+                Xml.WriteInFileLeveesPoubelles(new LeveePoubelle(15, D(2, 1)) { CoutLevee = 3 });
+                DetailsLeveePoubelleViewModel vm = prog.Locator.DetailsPoubelleVM;
+                prog.Connecter();
+                // Ce que le menu envoie avant d'afficher l'écran
+                Messenger.Default.Send(1, MessengerManager.DETAILS_LEVEE_INIT);
+
+                vm.Rechercher.Execute(null);
+
+                Assert.Equal(new[] { An }, vm.ListeAnnees);
+                Assert.Equal(new[] { "1 15 15", "2 10 25" }, vm.ListePesees.Select(l => l.NbPassages + " " + l.NbKg + " " + l.KgTotal));
+                Assert.Equal("Suppléments + taxe communale: 5 + 80 = 85 €", vm.CoutGlobal);
+            }
+        }
+
+        [Fact]
+        public void RecherchesSansChoixMontrentLeurMessage()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                StatistiquesViewModel stats = prog.Locator.StatsVM;
+                ICommand[] recherches =
+                {
+                    stats.Search, prog.Locator.DetailsCatVM.Search, prog.Locator.DetailsCpteVM.Search,
+                    prog.Locator.DetailsCarVM.Search, prog.Locator.HistoriqueCpteVM.Search, prog.Locator.HistoriqueCarVM.Search
+                };
+                prog.Connecter();
+                stats.IsOtherPeriods = false;
+
+                foreach (ICommand recherche in recherches)
+                {
+                    recherche.Execute(null);
+                }
+
+                Assert.Equal(new[]
+                {
+                    "Certains champs obligatoires n'ont pas été remplis:\n\n- Vous devez sélectionner au moins un type de périodes:\n-- Vacances et/ou autres périodes.",
+                    "Aucune catégorie n'a été sélectionnée.",
+                    "Aucun compte n'a été sélectionné.",
+                    // Le texte de l'écran des véhicules parle aussi d'un compte
+                    "Aucun compte n'a été sélectionné.",
+                    lang.ErrorNoAccountSelected,
+                    lang.ErrorNoVehicleSelected
+                }, prog.MessageBox.Messages);
+            }
+        }
+    }
+}
