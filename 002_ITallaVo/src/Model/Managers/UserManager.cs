@@ -17,7 +17,8 @@ namespace ITallaVo.Model.Managers
         // Couleurs ARGB "#AARRGGBB" (le bandeau lit les caractères 3 à 8), image de profil et dossier des PDF
         private static string COULEUR_DEFAUT = "#FFFFFFFF";
         private static string COULEUR_TEXTE_DEFAUT = "#FF000000";
-        private static string IMG_PROFIL_DEFAUT = "pack://application:,,,/TallaVo;component/src/Images/profil.png";
+        // Même image que celle que LoadHandlerService rend quand aucune n'est choisie
+        private static string IMG_PROFIL_DEFAUT = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Images", "profil.png");
         private static string FOLDER_OUTPUT_DEFAUT = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + Path.DirectorySeparatorChar;
 
         #endregion
