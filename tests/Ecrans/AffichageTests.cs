@@ -91,6 +91,31 @@ namespace TallaVo.Tests.Ecrans
         }
 
         [Fact]
+        public void ParamsPdf_SituationOuvreLeDialogueQuiEcritLeTableau()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 800) });
+                Assert.NotNull(prog.Locator.ComptesHandler);
+                SituationFinancesViewModel situation = prog.Locator.SituationFin;
+                WindowParamsPDFViewModel dialogue = prog.Locator.WindowParamsPdfVM;
+                prog.Connecter();
+                bool ouvert = false;
+                Messenger.Default.Register<int>(this, "Param PDF opened", x => ouvert = true);
+                situation.CreatePDF();
+                Assert.True(ouvert);
+
+                dialogue.IsCheckedTable = true;
+                Assert.False(dialogue.Valider.CanExecute(null));
+                dialogue.NomFichier = "Situation 01/02";
+                dialogue.Valider.Execute(null);
+
+                Assert.True(System.IO.File.Exists(prog.Utilisateur.FolderOutput + "Situation 01-02.pdf"));
+                Assert.Equal(string.Empty, dialogue.NomFichier);
+            }
+        }
+
+        [Fact]
         public void Statistiques_TotauxParCategorieEtDetailsDeLaLigneChoisie()
         {
             using (ProgrammeTest prog = Demarrer())

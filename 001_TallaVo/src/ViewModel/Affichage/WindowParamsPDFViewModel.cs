@@ -99,9 +99,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.nomFichier = value;
-                // Raises the change under "isCheckedTable", not the file name, so nothing bound to
-                // NomFichier is notified when it is reset.
-                RaisePropertyChanged("isCheckedTable");
+                RaisePropertyChanged("NomFichier");
             }
         }
 
