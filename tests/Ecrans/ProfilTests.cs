@@ -66,8 +66,10 @@ namespace TallaVo.Tests.Ecrans
                 prog.Connecter();
                 Xml.WriteInFileTemplateOpeBancaire(new TemplateOperationBancaire { NomTemplate = "Loyer", Montant = 700, NomCompteBancaire = "Courant" });
                 Xml.WriteInFileTemplateOpeBancaire(new TemplateOperationBancaire { NomTemplate = "Gaz", Montant = 60, NomCompteBancaire = "Courant" });
+                Xml.WriteInFileTemplateOpeBancaireAuto(new TemplateOperationBancaireAuto { NomTemplate = "Gaz", Montant = 50, NomCompteBancaire = "Courant", ModeleVoiture = "Clio" });
                 GestionTemplateBancaireViewModel vm = prog.Locator.TemplateBancaireManagerVM;
                 EncodageMvtBancaireViewModel mvt = prog.Locator.EncodageMvtBancaire;
+                OperationAutoViewModel auto = prog.Locator.OperationAutoVM;
                 prog.Connecter();
 
                 vm.DeleteTemplOpeBanc.Execute(null);
@@ -79,6 +81,12 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(new[] { "Gaz" }, Xml.ReadTemplatesOperationsBancaires().Keys);
                 Assert.Equal(new[] { "Choisir un template...", "Gaz" }, mvt.TemplatesOperations);
                 Assert.Equal(lang.TemplateDeleted + ": Loyer", vm.MsgConfirm);
+
+                // Le template véhicule du même nom ne quitte que l'encodage véhicule
+                vm.IndexTemplateOperationAuto = 1;
+                vm.DeleteTemplOpeBancAuto.Execute(null);
+                Assert.Equal(new[] { "Choisir un template...", "Gaz" }, mvt.TemplatesOperations);
+                Assert.Equal(1, auto.TemplatesOperations.Count);
             }
         }
 

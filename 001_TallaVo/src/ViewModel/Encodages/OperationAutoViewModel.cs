@@ -1190,7 +1190,7 @@ namespace TallaVo.ViewModel.Encodages
                 MessengerManager.LOGOUT, logout => this.Logout(logout));
 
             Messenger.Default.Register<string>(this,
-                MessengerManager.DEL_TEMPLATE_OPE, oldTemplate => this.DeleteTemplate(oldTemplate));
+                MessengerManager.DEL_TEMPLATE_OPEAUTO, oldTemplate => this.DeleteTemplate(oldTemplate));
 
             Messenger.Default.Register<ObservableCollection<DepensePrevueAffichee>>(this,
                 MessengerManager.SEND_SPENDING_DATAS, depenses => this.MaJSpendingDatas(depenses));
