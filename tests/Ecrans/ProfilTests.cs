@@ -86,7 +86,7 @@ namespace TallaVo.Tests.Ecrans
                 vm.IndexTemplateOperationAuto = 1;
                 vm.DeleteTemplOpeBancAuto.Execute(null);
                 Assert.Equal(new[] { "Choisir un template...", "Gaz" }, mvt.TemplatesOperations);
-                Assert.Equal(1, auto.TemplatesOperations.Count);
+                Assert.Single(auto.TemplatesOperations);
             }
         }
 
