@@ -18,9 +18,8 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         [Fact]
         public void VirementDeplaceLeMontantEcritDeuxOperationsEtLeTemplate_MemeCompteRefuse()
         {
-            using (EnvironnementTest env = new EnvironnementTest())
+            using (ProgrammeTest env = new ProgrammeTest())
             {
-                LocatorTest.Enregistrer(env);
                 // L'hôte suit USER_CONNECTED avant les écrans, comme au démarrage du programme
                 Assert.NotNull(ViewModelLocator.ServiceHostProvider);
                 EncodageOperationInterneViewModel vm = SimpleIoc.Default.GetInstance<EncodageOperationInterneViewModel>();

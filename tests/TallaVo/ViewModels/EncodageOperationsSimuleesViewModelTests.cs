@@ -18,9 +18,8 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         [Fact]
         public void DeuxOperationsChangentLeSoldeFinalDuGrapheEtSontSauvegardees()
         {
-            using (EnvironnementTest env = new EnvironnementTest())
+            using (ProgrammeTest env = new ProgrammeTest())
             {
-                LocatorTest.Enregistrer(env);
                 Assert.NotNull(ViewModelLocator.ServiceHostProvider); // suit USER_CONNECTED avant les écrans
                 // Le graphe est construit avant l'encodage, comme dans MainViewModel.InitAllViewModel
                 GrapheSimuCoutsViewModel graphe = SimpleIoc.Default.GetInstance<GrapheSimuCoutsViewModel>();

@@ -17,9 +17,8 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         [Fact]
         public void SimulationCreeeRelueEtLanceePuisSupprimee()
         {
-            using (EnvironnementTest env = new EnvironnementTest())
+            using (ProgrammeTest env = new ProgrammeTest())
             {
-                LocatorTest.Enregistrer(env);
                 Assert.NotNull(ViewModelLocator.ServiceHostProvider); // suit USER_CONNECTED avant les écrans
                 SimuCoutsPrevisionViewModel vm = SimpleIoc.Default.GetInstance<SimuCoutsPrevisionViewModel>();
                 Messenger.Default.Send(new User("Jean", "Jean"), MessengerManager.USER_CONNECTED);

@@ -16,9 +16,8 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         [Fact]
         public void ValiderEnvoieOtherUserAvecLeNouveauDossierDeSortie()
         {
-            using (EnvironnementTest env = new EnvironnementTest())
+            using (ProgrammeTest env = new ProgrammeTest())
             {
-                LocatorTest.Enregistrer(env);
                 User jean = new User("Jean", "Jean") { FolderOutput = @"C:\Sorties\" };
                 ViewModelLocator.ServiceFileXMLHandler.WriteInFileUsers(jean);
                 // L'écran de connexion reçoit OTHER_USER et réécrit le fichier des utilisateurs
