@@ -273,7 +273,7 @@ namespace TallaVo.ViewModel.Fichier
                 monUser.FolderOutput = this.PathOutput;
                 monUser.AdrMail = this.AdrMail;
                 if(IsRegistered){
-                    this.SendRegisterMail();
+                    this.IsRegistered = SendRegisterMail(this.AdrMail);
                 }
                 // Must be read after SendRegisterMail, because a failed send resets IsRegistered
                 // to false. The saved profile then records that sign-up did not happen.
@@ -298,12 +298,13 @@ namespace TallaVo.ViewModel.Fichier
 
         /// <summary>
         /// Sends the notice to MailManager.ADR_MAIL_TALLAVO, not to the user's address. The
-        /// user's address only appears in the message body.
+        /// user's address only appears in the message body. Returns whether the mail was sent; the
+        /// user parameters screen sends the same notice.
         /// </summary>
-        private void SendRegisterMail()
+        internal static Boolean SendRegisterMail(String adrMail)
         {
             String subject = "TallaVo - Inscription aux mises à jour";
-            String msg = "L'utilisateur avec l'adresse mail [ "+this.AdrMail  +" ] souhaite être informé de l'existence des futures mises à jour.";
+            String msg = "L'utilisateur avec l'adresse mail [ "+adrMail  +" ] souhaite être informé de l'existence des futures mises à jour.";
             List<String> listAdrMail = new List<String>();
             listAdrMail.Add(MailManager.ADR_MAIL_TALLAVO);
             Boolean isOk = MailManager.SendMail(subject, msg, listAdrMail);
@@ -314,8 +315,8 @@ namespace TallaVo.ViewModel.Fichier
             else
             {
                 ViewModelLocator.ServiceMessageBox.ShowError(lang.ErrorMailNotSent + "\n" + lang.ErrorInternet + "\nsupport@mail.example");
-                this.IsRegistered = false;
             }
+            return isOk;
         }
 
         public override void CreatePDF()

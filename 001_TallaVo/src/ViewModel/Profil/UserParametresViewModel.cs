@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using TallaVo.Model.Workers;
 using TallaVo.Languages;
+using TallaVo.ViewModel.Fichier;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using ServicesGeneraux.Interfaces;
@@ -148,7 +147,7 @@ namespace TallaVo.ViewModel.Profil
                 // d'abord confirmée, sinon l'utilisateur reste inscrit.
                 if (IsRegistered && !this.currentUser.IsRegisteredByMail)
                 {
-                    this.SendRegisterMail();
+                    this.IsRegistered = CreateUserViewModel.SendRegisterMail(this.AdrMail);
                 }
                 else if (!IsRegistered && this.currentUser.IsRegisteredByMail)
                 {
@@ -173,24 +172,6 @@ namespace TallaVo.ViewModel.Profil
             catch (Exception e)
             {
                 ViewModelLocator.ServiceMessageBox.ShowError(e.Message);
-            }
-        }
-
-        private void SendRegisterMail()
-        {
-            String subject = "TallaVo - Inscription aux mises à jour";
-            String msg = "L'utilisateur avec l'adresse mail [ " + this.AdrMail + " ] souhaite être informé de l'existence des futures mises à jour.";
-            List<String> listAdrMail = new List<String>();
-            listAdrMail.Add(MailManager.ADR_MAIL_TALLAVO);
-            Boolean isOk = MailManager.SendMail(subject, msg, listAdrMail);
-            if (isOk)
-            {
-                ViewModelLocator.ServiceMessageBox.ShowInformation(lang.ConfirmRegisterMail);
-            }
-            else
-            {
-                ViewModelLocator.ServiceMessageBox.ShowError(lang.ErrorMailNotSent + "\n" + lang.ErrorInternet + "\nsupport@mail.example");
-                this.IsRegistered = false;
             }
         }
 
