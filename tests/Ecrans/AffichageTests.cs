@@ -27,14 +27,13 @@ namespace TallaVo.Tests.Ecrans
         private static IFileXmlHandlerService Xml { get { return ViewModelLocator.ServiceFileXMLHandler; } }
 
         /// <summary>
-        /// Jean et Marie dans le fichier des utilisateurs (les écrans de détails les lisent à leur
-        /// création) ; un premier login pour que l'hôte donne le dossier où écrire les fichiers.
+        /// Jean et Marie créés par l'écran de création ; un premier login pour que l'hôte donne le
+        /// dossier où écrire les fichiers.
         /// </summary>
         private static ProgrammeTest Demarrer()
         {
             ProgrammeTest prog = new ProgrammeTest();
-            Xml.WriteInFileUsers(prog.Utilisateur);
-            Xml.WriteInFileUsers(new User("Marie", "Marie"));
+            prog.CreerUtilisateur("Marie");
             prog.Connecter();
             return prog;
         }
@@ -72,7 +71,6 @@ namespace TallaVo.Tests.Ecrans
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(3, 20), -200));
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(5, 2), 50));
                 Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(5, 10), 30));
-                Assert.NotNull(prog.Locator.ComptesHandler);
                 SituationFinancesViewModel vm = prog.Locator.SituationFin;
                 prog.Connecter();
 
@@ -96,7 +94,6 @@ namespace TallaVo.Tests.Ecrans
             using (ProgrammeTest prog = Demarrer())
             {
                 Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 800) });
-                Assert.NotNull(prog.Locator.ComptesHandler);
                 SituationFinancesViewModel situation = prog.Locator.SituationFin;
                 WindowParamsPDFViewModel dialogue = prog.Locator.WindowParamsPdfVM;
                 prog.Connecter();
@@ -125,7 +122,6 @@ namespace TallaVo.Tests.Ecrans
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(2, 1), -20));
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(4, 1), 60));
-                Assert.NotNull(prog.Locator.CatHandler);
                 StatistiquesViewModel vm = prog.Locator.StatsVM;
                 DetailsCategorieViewModel details = prog.Locator.DetailsCatVM;
                 prog.Connecter();
@@ -180,7 +176,6 @@ namespace TallaVo.Tests.Ecrans
             {
                 DateTime mois = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                 Xml.WriteInFileDepensesPrevues(new DepensePrevue("Loyer", mois, 50, 0, 12, "Courant"));
-                Assert.NotNull(prog.Locator.DepensesPrevueManagerVM);
                 RecapDepensesFuturesViewModel vm = prog.Locator.RecapDepensesFutures;
                 SituationFinancesViewModel situation = prog.Locator.SituationFin;
                 prog.Connecter();
@@ -218,7 +213,6 @@ namespace TallaVo.Tests.Ecrans
                     new PretFinancier("Travaux", 5000, 100, 50, true, 0, 0, D(2, 1)),
                     new PretFinancier("Maison", 1000, 50, 20, false, 1000, 20, new DateTime(2012, 3, 5))
                 });
-                Assert.NotNull(prog.Locator.GestionPretsVM);
                 RecapPretsViewModel recap = prog.Locator.RecapPrets;
                 HistoriquePretsViewModel histo = prog.Locator.HistoriquePretsVM;
                 prog.Connecter();
@@ -251,7 +245,6 @@ namespace TallaVo.Tests.Ecrans
                 Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(4, 1), 30));
                 Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Marie", D(2, 2), 10));
                 Xml.WriteInFileOpeBancaireAutoVacances(AutoVac("Ancien", "Clio", "Marie", D(6, 1), 40));
-                Assert.NotNull(prog.Locator.ComptesHandler);
                 DetailsCompteViewModel details = prog.Locator.DetailsCpteVM;
                 HistoriqueCompteViewModel histo = prog.Locator.HistoriqueCpteVM;
                 prog.Connecter();
@@ -293,7 +286,6 @@ namespace TallaVo.Tests.Ecrans
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(3, 1), 60));
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Twingo", D(1, 1), 25));
                 Xml.WriteInFileOpeBancaireAutoVacances(AutoVac("Courant", "Clio", "Jean", D(2, 1), 40));
-                Assert.NotNull(prog.Locator.CarsHandler);
                 DetailsVoitureViewModel details = prog.Locator.DetailsCarVM;
                 HistoriqueVoitureViewModel histo = prog.Locator.HistoriqueCarVM;
                 prog.Connecter();

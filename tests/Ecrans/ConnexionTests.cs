@@ -12,7 +12,7 @@ using Xunit;
 namespace TallaVo.Tests.Ecrans
 {
     /// <summary>
-    /// Menu Fichier : l'écran de connexion (J04) et la création d'un utilisateur (J05).
+    /// Menu Fichier : l'écran de connexion et la création d'un utilisateur.
     /// </summary>
     public class ConnexionTests
     {
@@ -21,9 +21,7 @@ namespace TallaVo.Tests.Ecrans
         {
             using (ProgrammeTest prog = new ProgrammeTest())
             {
-                prog.Utilisateur.IsBandeauUsed = true;
                 prog.Utilisateur.CodeCouleur = "#FF112233";
-                ViewModelLocator.ServiceFileXMLHandler.WriteInFileUsers(prog.Utilisateur);
                 EcranConnexionViewModel vm = prog.Locator.StartScreen;
                 int creations = 0;
                 User connecte = null;
@@ -31,14 +29,16 @@ namespace TallaVo.Tests.Ecrans
                 Messenger.Default.Register<User>(this, MessengerManager.OTHER_USER, u => connecte = u);
 
                 Assert.Equal(new[] { UserManager.CREATE_USER, "Jean" }, vm.UserList.Keys);
+                vm.UserSelectedKey = UserManager.CREATE_USER;
                 Assert.Equal(lang.Next, vm.LabelButtonConnexion);
                 vm.Connect.Execute(null);
                 Assert.Equal(1, creations);
                 Assert.Null(connecte);
+                Assert.IsType<CreateUserViewModel>(prog.Main.CurrentVMenu);
 
-                vm.UserSelectedKey = "Jean";
-                vm.Connect.Execute(null);
-                Assert.Equal("Jean", connecte.NameFolder);
+                prog.Connecter();
+                Assert.Same(prog.Utilisateur, connecte);
+                Assert.Same(prog.Utilisateur, prog.Main.CurrentUser);
                 Assert.Equal(new[] { lang.Connexion, "#DA112233" }, new[] { vm.LabelButtonConnexion, vm.CodeCouleurBandeau });
                 // Le fichier des utilisateurs, réécrit à la connexion, ne reçoit pas l'entrée de création
                 Assert.Equal(new[] { "Jean" }, ViewModelLocator.ServiceFileXMLHandler.ReadUsers().Keys);
@@ -58,14 +58,15 @@ namespace TallaVo.Tests.Ecrans
                 vm.Valider.Execute(null);
                 Assert.Equal(new[] { lang.ErrorNameTooShort }, prog.MessageBox.Messages);
                 Assert.False(Directory.Exists(FilesManager.GetPathFichiers() + "J"));
-                Assert.Empty(ViewModelLocator.ServiceFileXMLHandler.ReadUsers());
+                Assert.Equal(new[] { "Jean" }, ViewModelLocator.ServiceFileXMLHandler.ReadUsers().Keys);
 
-                // Le dossier Jean existe déjà : le nouvel utilisateur prend Jean_1
-                vm.NameUser = "Jean";
+                // Le dossier Anne existe déjà : le nouvel utilisateur prend Anne_1
+                Directory.CreateDirectory(FilesManager.GetPathFichiers() + "Anne");
+                vm.NameUser = "Anne";
                 vm.Valider.Execute(null);
-                Assert.True(Directory.Exists(Path.Combine(FilesManager.GetPathFichiers() + "Jean_1", "Paramètres")));
-                Assert.Equal("Jean_1", ViewModelLocator.ServiceFileXMLHandler.ReadUsers()["Jean"].NameFolder);
-                Assert.Equal("Jean_1", ecran.UserList["Jean"].NameFolder);
+                Assert.True(Directory.Exists(Path.Combine(FilesManager.GetPathFichiers() + "Anne_1", "Paramètres")));
+                Assert.Equal("Anne_1", ViewModelLocator.ServiceFileXMLHandler.ReadUsers()["Anne"].NameFolder);
+                Assert.Equal("Anne_1", ecran.UserList["Anne"].NameFolder);
                 Assert.Equal(new[] { lang.MsgConfirmUserAdded, "" }, new[] { vm.MsgConfirm, vm.NameUser });
             }
         }

@@ -15,8 +15,7 @@ using Xunit;
 namespace TallaVo.Tests.Ecrans
 {
     /// <summary>
-    /// Écrans d'encodage (J09, J10, J12), calculateurs (J26, J27), PDF de la monnaie (J07) et
-    /// refus du mail au support (J36).
+    /// Écrans d'encodage, calculateurs, PDF de la monnaie et refus du mail au support.
     /// </summary>
     public class EncodageOutilsTests
     {

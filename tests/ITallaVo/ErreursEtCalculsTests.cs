@@ -5,6 +5,7 @@ using ITallaVo.Model.Errors;
 using ITallaVo.Model.Managers;
 using ITallaVo.Services;
 using TallaVo.Tests.Outils;
+using TallaVo.ViewModel;
 using Xunit;
 
 namespace TallaVo.Tests.Bibliotheque
@@ -14,13 +15,14 @@ namespace TallaVo.Tests.Bibliotheque
         [Fact]
         public void FichierIllisible_ErreurEcriteMontreeEtEnvoyeeAuSupport()
         {
-            using (EnvironnementTest env = new EnvironnementTest())
+            using (ProgrammeTest env = new ProgrammeTest())
             {
+                env.Connecter();
                 TallaVoException envoyee = null;
                 Messenger.Default.Register<TallaVoException>(this, MessengerManager.SEND_ERROR_MAIL, ex => envoyee = ex);
                 File.WriteAllText(FilesManager.GetPathUserParametres() + FilesManager.FILECPTESBANCAIRES + FilesManager.XML_CODE, "<Comptes><Compte>");
 
-                Assert.Empty(env.Xml.ReadComptesBancaires());
+                Assert.Empty(ViewModelLocator.ServiceFileXMLHandler.ReadComptesBancaires());
 
                 Assert.Equal("Une erreur est survenue lors de la récupération des comptes bancaires.", Assert.Single(env.MessageBox.Messages));
                 Assert.Equal("ICG-014", envoyee.CustomMessage);

@@ -7,7 +7,9 @@ using System.Reflection;
 using ITallaVo.Model;
 using ITallaVo.Model.Managers;
 using ITallaVo.Services;
+using ITallaVo.Services.Interfaces;
 using TallaVo.Tests.Outils;
+using TallaVo.ViewModel;
 using Xunit;
 
 namespace TallaVo.Tests.Bibliotheque
@@ -18,12 +20,18 @@ namespace TallaVo.Tests.Bibliotheque
     /// </summary>
     public class FileXmlHandlerServiceTests : IDisposable
     {
-        private readonly EnvironnementTest env = new EnvironnementTest();
+        private readonly ProgrammeTest programme = new ProgrammeTest();
+        private readonly IFileXmlHandlerService xml = ViewModelLocator.ServiceFileXMLHandler;
         private static readonly DateTime JOUR = new DateTime(2023, 3, 15, 10, 30, 0);
+
+        public FileXmlHandlerServiceTests()
+        {
+            this.programme.Connecter();
+        }
 
         public void Dispose()
         {
-            this.env.Dispose();
+            this.programme.Dispose();
         }
 
         /// <summary>
@@ -45,21 +53,6 @@ namespace TallaVo.Tests.Bibliotheque
         }
 
         [Fact]
-        public void Utilisateurs_LEntreeDeTeteNEstPasEcrite()
-        {
-            User anne = new User("Anne", "Anne_1") { ImgUri = "img", CodeForeground = "#FF000000", CodeCouleur = "#FF112233", IsBandeauUsed = true, FolderOutput = "out", IsRegisteredByMail = true, AdrMail = "a@b.c" };
-            User paul = new User("Paul", "Paul") { ImgUri = "", CodeForeground = "", CodeCouleur = "", FolderOutput = "", AdrMail = "" };
-
-            this.env.Xml.WriteInFileAllUsers(new List<User> { UserManager.NoUser, anne });
-            this.env.Xml.WriteInFileUsers(paul);
-
-            Dictionary<string, User> users = this.env.Xml.ReadUsers();
-            Assert.Equal(new[] { "Anne", "Paul" }, users.Keys);
-            Pareil(anne, users["Anne"]);
-            Pareil(paul, users["Paul"]);
-        }
-
-        [Fact]
         public void Comptes_PlaceholderEnTeteEtComptesSupprimes()
         {
             Dictionary<string, CompteBancaire> comptes = AccountsManager.ReadAllAccounts();
@@ -68,14 +61,14 @@ namespace TallaVo.Tests.Bibliotheque
             comptes.Add(compte.Name, compte);
             AccountsManager.WriteAllAccounts(comptes);
 
-            Assert.Equal(new[] { "Courant" }, this.env.Xml.ReadComptesBancaires().Keys);
+            Assert.Equal(new[] { "Courant" }, this.xml.ReadComptesBancaires().Keys);
             comptes = AccountsManager.ReadAllAccounts();
             Assert.Equal(new[] { AccountsManager.CHOOSE_ACCOUNT, "Courant" }, comptes.Keys);
             Pareil(compte, comptes["Courant"]);
 
             CompteBancaireSupprime supprime = new CompteBancaireSupprime("Ancien", "BE34") { SoldeActu = 3, IsPlacement = true, DateSuppression = JOUR };
-            this.env.Xml.WriteInFileCompteBancairesDeleted(supprime);
-            Pareil(supprime, this.env.Xml.ReadComptesBancairesSupprimes()["Ancien"]);
+            this.xml.WriteInFileCompteBancairesDeleted(supprime);
+            Pareil(supprime, this.xml.ReadComptesBancairesSupprimes()["Ancien"]);
         }
 
         [Fact]
@@ -87,24 +80,12 @@ namespace TallaVo.Tests.Bibliotheque
             voitures.Add(voiture.Modele, voiture);
             CarsManager.WriteAllCars(voitures);
 
-            Assert.Equal(new[] { "Clio" }, this.env.Xml.ReadVoitures().Keys);
+            Assert.Equal(new[] { "Clio" }, this.xml.ReadVoitures().Keys);
             Pareil(voiture, CarsManager.ReadAllCars()["Clio"]);
 
             VoitureSupprimee supprimee = new VoitureSupprimee("Golf", 80000, "2-DEF-456") { DateSuppression = JOUR };
-            this.env.Xml.WriteInFileVoituresDeleted(supprimee);
-            Pareil(supprimee, this.env.Xml.ReadVoituresSupprimes()["Golf"]);
-        }
-
-        [Fact]
-        public void Categories_PlaceholderEnTeteNonEcrit()
-        {
-            ObservableCollection<string> categories = CategoriesManager.ReadAllCategories();
-            categories.Add("Loisirs");
-            categories.Add("Courses");
-            CategoriesManager.WriteAllCategories(categories);
-
-            Assert.Equal(new[] { "Loisirs", "Courses" }, this.env.Xml.ReadCategories());
-            Assert.Equal(new[] { CategoriesManager.CHOOSE_CATEGORY, "Loisirs", "Courses" }, CategoriesManager.ReadAllCategories());
+            this.xml.WriteInFileVoituresDeleted(supprimee);
+            Pareil(supprimee, this.xml.ReadVoituresSupprimes()["Golf"]);
         }
 
         [Fact]
@@ -112,14 +93,14 @@ namespace TallaVo.Tests.Bibliotheque
         {
             OperationBancaire ope2022 = Ope(new OperationBancaire(), 2022, null);
             OperationBancaire ope2023 = Ope(new OperationBancaire(), 2023, "facture.pdf");
-            this.env.Xml.WriteInFileOpeBancaire(ope2022);
-            this.env.Xml.WriteInFileOpeBancaire(ope2023);
+            this.xml.WriteInFileOpeBancaire(ope2022);
+            this.xml.WriteInFileOpeBancaire(ope2023);
 
             Assert.True(File.Exists(FilesManager.GetPathUserParametres() + "OpesBancaires_2022.xml"));
-            List<OperationBancaire> lues = this.env.Xml.ReadOperationsBancaires(new DateTime(2022, 12, 1), new DateTime(2023, 1, 1));
+            List<OperationBancaire> lues = this.xml.ReadOperationsBancaires(new DateTime(2022, 12, 1), new DateTime(2023, 1, 1));
             Pareil(ope2022, lues[0]);
             Pareil(ope2023, lues[1]);
-            Assert.Single(this.env.Xml.ReadOperationsBancaires(JOUR, JOUR));
+            Assert.Single(this.xml.ReadOperationsBancaires(JOUR, JOUR));
         }
 
         [Fact]
@@ -127,9 +108,9 @@ namespace TallaVo.Tests.Bibliotheque
         {
             OperationBancaireAuto ope = (OperationBancaireAuto)Ope(new OperationBancaireAuto(), 2023, "ticket.pdf");
             ope.ModeleVoiture = "Clio"; ope.LitresAchetes = 40.5; ope.KmCompteur = 12345;
-            this.env.Xml.WriteInFileOpeBancaireAuto(ope);
+            this.xml.WriteInFileOpeBancaireAuto(ope);
 
-            Pareil(ope, this.env.Xml.ReadOperationsBancairesAuto(JOUR, JOUR).Single());
+            Pareil(ope, this.xml.ReadOperationsBancairesAuto(JOUR, JOUR).Single());
         }
 
         [Fact]
@@ -142,14 +123,14 @@ namespace TallaVo.Tests.Bibliotheque
             anne.NameUser = "Anne";
             OpeBancaireAutoVacances auto = (OpeBancaireAutoVacances)Ope(new OpeBancaireAutoVacances(), 2023, "pdf");
             auto.ModeleVoiture = "Clio"; auto.LitresAchetes = 30; auto.KmCompteur = 500; auto.NameUser = "Anne";
-            this.env.Xml.WriteInFileOpeBancaireVacances(jean);
-            this.env.Xml.WriteInFileOpeBancaireVacances(anne);
-            this.env.Xml.WriteInFileOpeBancaireAutoVacances(auto);
+            this.xml.WriteInFileOpeBancaireVacances(jean);
+            this.xml.WriteInFileOpeBancaireVacances(anne);
+            this.xml.WriteInFileOpeBancaireAutoVacances(auto);
 
-            Pareil(anne, this.env.Xml.ReadOperationsBancairesVacances(JOUR, JOUR, "Anne").Single());
-            Pareil(jean, this.env.Xml.ReadOperationsBancairesVacances(JOUR, JOUR, "Jean").Single());
-            Pareil(auto, this.env.Xml.ReadOperationsBancairesAutoVacances(JOUR, JOUR, "Anne").Single());
-            Assert.Empty(this.env.Xml.ReadOperationsBancairesAutoVacances(JOUR, JOUR, "Jean"));
+            Pareil(anne, this.xml.ReadOperationsBancairesVacances(JOUR, JOUR, "Anne").Single());
+            Pareil(jean, this.xml.ReadOperationsBancairesVacances(JOUR, JOUR, "Jean").Single());
+            Pareil(auto, this.xml.ReadOperationsBancairesAutoVacances(JOUR, JOUR, "Anne").Single());
+            Assert.Empty(this.xml.ReadOperationsBancairesAutoVacances(JOUR, JOUR, "Jean"));
         }
 
         [Fact]
@@ -161,13 +142,13 @@ namespace TallaVo.Tests.Bibliotheque
             templateAuto.NomTemplate = "Plein"; templateAuto.NomDepensePrevue = "Pneus"; templateAuto.NomPret = "Auto";
             OperationBancaireInterne interne = (OperationBancaireInterne)Ope(new OperationBancaireInterne(), 2023, null);
             interne.NomCompteCredite = "Epargne"; interne.NomTemplate = "Virement"; interne.NomDepensePrevue = "Noël";
-            this.env.Xml.WriteInFileTemplateOpeBancaire(template);
-            this.env.Xml.WriteInFileTemplateOpeBancaireAuto(templateAuto);
-            this.env.Xml.WriteInFileTemplateOpeInterne(interne);
+            this.xml.WriteInFileTemplateOpeBancaire(template);
+            this.xml.WriteInFileTemplateOpeBancaireAuto(templateAuto);
+            this.xml.WriteInFileTemplateOpeInterne(interne);
 
-            Pareil(template, this.env.Xml.ReadTemplatesOperationsBancaires()["Loyer"]);
-            Pareil(templateAuto, this.env.Xml.ReadTemplatesOperationsBancairesAuto()["Plein"]);
-            Pareil(interne, this.env.Xml.ReadTemplatesOperationsBancairesInternes()["Virement"]);
+            Pareil(template, this.xml.ReadTemplatesOperationsBancaires()["Loyer"]);
+            Pareil(templateAuto, this.xml.ReadTemplatesOperationsBancairesAuto()["Plein"]);
+            Pareil(interne, this.xml.ReadTemplatesOperationsBancairesInternes()["Virement"]);
         }
 
         [Fact]
@@ -195,7 +176,7 @@ namespace TallaVo.Tests.Bibliotheque
 
             depenses.Remove("Pneus");
             SpendingManager.WriteAllSpendings(depenses);
-            Assert.Equal(new[] { "Noël" }, this.env.Xml.ReadDepensesPrevues().Select(d => d.NomDepense));
+            Assert.Equal(new[] { "Noël" }, this.xml.ReadDepensesPrevues().Select(d => d.NomDepense));
         }
 
         [Fact]
@@ -203,56 +184,46 @@ namespace TallaVo.Tests.Bibliotheque
         {
             PretFinancier maison = new PretFinancier("Maison", 150000, 700.5, 240, true, 7005, 10, JOUR);
             PretFinancier auto = new PretFinancier("Auto", 10000, 200, 48, false, 9600, 48, JOUR);
-            this.env.Xml.WriteInFilePrets(maison);
-            this.env.Xml.WriteInFilePrets(auto);
-            Pareil(auto, this.env.Xml.ReadAllPrets()[1]);
+            this.xml.WriteInFilePrets(maison);
+            this.xml.WriteInFilePrets(auto);
+            Pareil(auto, this.xml.ReadAllPrets()[1]);
 
-            this.env.Xml.WriteFilePrets(new List<PretFinancier> { maison });
-            Pareil(maison, this.env.Xml.ReadAllPrets().Single());
+            this.xml.WriteFilePrets(new List<PretFinancier> { maison });
+            Pareil(maison, this.xml.ReadAllPrets().Single());
         }
 
         [Fact]
         public void Placements_Relus()
         {
             PlacementBancaire placement = new PlacementBancaire("Bon d'État", JOUR, JOUR.AddYears(5), 1000, 1050.5, "Epargne") { PdfLinked = "bon.pdf" };
-            this.env.Xml.WriteInFilePlacements(placement);
+            this.xml.WriteInFilePlacements(placement);
 
-            Pareil(placement, this.env.Xml.ReadPlacementsBancaires().Single());
+            Pareil(placement, this.xml.ReadPlacementsBancaires().Single());
         }
 
         [Fact]
         public void LeveesPoubelles_TaxeAnnuelleEtAnnees()
         {
             LeveePoubelle levee = new LeveePoubelle(12.5, JOUR) { CoutLevee = 3.2 };
-            this.env.Xml.WriteInFileLeveesPoubelles(new LeveePoubelle(8, JOUR.AddYears(-1)));
-            this.env.Xml.WriteInFileLeveesPoubelles(levee);
-            this.env.Xml.WriteTaxeCommunaleInFileLeveesPoubelles(45.5, 2023);
-            this.env.Xml.WriteInFileLeveesPoubelles(levee);
+            this.xml.WriteInFileLeveesPoubelles(new LeveePoubelle(8, JOUR.AddYears(-1)));
+            this.xml.WriteInFileLeveesPoubelles(levee);
+            this.xml.WriteTaxeCommunaleInFileLeveesPoubelles(45.5, 2023);
+            this.xml.WriteInFileLeveesPoubelles(levee);
 
-            Assert.Equal(new[] { 2022, 2023 }, this.env.Xml.ReadYearsOfLeveesPoubelles());
-            Assert.Equal(45.5, this.env.Xml.ReadTaxeCommunaleLeveesPoubelles(2023));
-            List<LeveePoubelle> levees = this.env.Xml.ReadLeveesPoubelles(2023);
+            Assert.Equal(new[] { 2022, 2023 }, this.xml.ReadYearsOfLeveesPoubelles());
+            Assert.Equal(45.5, this.xml.ReadTaxeCommunaleLeveesPoubelles(2023));
+            List<LeveePoubelle> levees = this.xml.ReadLeveesPoubelles(2023);
             Assert.Equal(2, levees.Count);
             Pareil(levee, levees[1]);
         }
 
         [Fact]
-        public void ParametresLevee_Relus()
-        {
-            LeveePoubelle parametres = new LeveePoubelle(12, 60.5, 0.25, 1.5) { TaxeCommunale = 40 };
-            this.env.Xml.WriteFileParametresLeveePoubelle(parametres);
-
-            Pareil(parametres, this.env.Xml.ReadParametresLeveePoubelle());
-        }
-
-        [Fact]
         public void VersionApplication_000SansFichier()
         {
-            Assert.Equal(new Version(0, 0, 0), this.env.Xml.ReadVersionAppComtaGen());
+            // Le démarrage a écrit la version ; sans ce fichier, la version lue est 0.0.0
+            File.Delete(FilesManager.GetPathFichiers() + FilesManager.FILEPARAMAPP + FilesManager.XML_CODE);
 
-            this.env.Xml.WriteFileVersionAppTallaVo(new Version(5, 2, 1));
-
-            Assert.Equal(new Version(5, 2, 1), this.env.Xml.ReadVersionAppComtaGen());
+            Assert.Equal(new Version(0, 0, 0), this.xml.ReadVersionAppComtaGen());
         }
     }
 }

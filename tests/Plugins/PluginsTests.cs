@@ -10,6 +10,7 @@ using PluginNotes.DataAccess;
 using PluginNotes.ViewModel;
 using PluginPatchTallaVo.Model;
 using PluginPlacement.ViewModel;
+using ITallaVo.Services.Interfaces;
 using TallaVo.Tests.Outils;
 using Xunit;
 
@@ -20,11 +21,17 @@ namespace TallaVo.Tests.Plugins
     /// </summary>
     public class PluginsTests : IDisposable
     {
-        private readonly EnvironnementTest env = new EnvironnementTest();
+        private readonly ProgrammeTest programme = new ProgrammeTest();
+        private readonly IFileXmlHandlerService xml = ServiceProvider.GetService<IFileXmlHandlerService>();
+
+        public PluginsTests()
+        {
+            this.programme.Connecter();
+        }
 
         public void Dispose()
         {
-            this.env.Dispose();
+            this.programme.Dispose();
         }
 
         /// <summary>
@@ -32,10 +39,9 @@ namespace TallaVo.Tests.Plugins
         /// </summary>
         private void PdfEcrit(IPlugin plugin, string nom)
         {
-            this.env.Hote.Utilisateur.FolderOutput = FilesManager.GetPathUser();
-            this.env.MessageBox.ReponseTexte = nom;
+            this.programme.MessageBox.ReponseTexte = nom;
             plugin.PrintPdf();
-            Assert.True(File.Exists(FilesManager.GetPathUser() + nom + ".pdf"));
+            Assert.True(File.Exists(this.programme.Utilisateur.FolderOutput + nom + ".pdf"));
         }
 
         [Fact]
@@ -44,7 +50,7 @@ namespace TallaVo.Tests.Plugins
             NotesManagerViewModel vm = new NotesManagerViewModel();
             vm.Contenu = "pain";
             vm.Ajouter.Execute(null);
-            Assert.Contains("- le titre de la note est vide", this.env.MessageBox.Messages.Single());
+            Assert.Contains("- le titre de la note est vide", this.programme.MessageBox.Messages.Single());
             Assert.False(File.Exists(FilesManager.GetPathUserParametres() + FileHandler.FILENOTES + FilesManager.XML_CODE));
 
             vm.TitreNotes = "Courses";
@@ -65,24 +71,26 @@ namespace TallaVo.Tests.Plugins
         [Fact]
         public void Patch_DesinscritChaqueUtilisateurOuInformeSeulement()
         {
+            string fichierUsers = FilesManager.GetPathFichiers() + FilesManager.FILEUSERS + FilesManager.XML_CODE;
+            this.xml.WriteInFileAllUsers(new List<User> { new User("Anne", "Anne") { IsRegisteredByMail = true }, new User("Paul", "Paul") { IsRegisteredByMail = true } });
             PatchManager.HandleUsersProperties();
-            Assert.Equal("Pas d'utilisateur détecté.\nL'application est prête!", this.env.MessageBox.Messages.Single());
-            Assert.False(File.Exists(FilesManager.GetPathFichiers() + FilesManager.FILEUSERS + FilesManager.XML_CODE));
+            Assert.Equal(new[] { false, false }, this.xml.ReadUsers().Values.Select(u => u.IsRegisteredByMail));
 
-            this.env.Xml.WriteInFileAllUsers(new List<User> { new User("Anne", "Anne") { IsRegisteredByMail = true }, new User("Paul", "Paul") { IsRegisteredByMail = true } });
+            File.Delete(fichierUsers);
             PatchManager.HandleUsersProperties();
-            Assert.Equal(new[] { false, false }, this.env.Xml.ReadUsers().Values.Select(u => u.IsRegisteredByMail));
+            Assert.Equal(new[] { "Mise à jour terminée du fichier des utilisateurs.\nL'application est prête!", "Pas d'utilisateur détecté.\nL'application est prête!" }, this.programme.MessageBox.Messages);
+            Assert.False(File.Exists(fichierUsers));
         }
 
         private void Comptes(double courant, double epargne)
         {
-            this.env.Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", courant), new CompteBancaire("Epargne", epargne) { IsPlacement = true } });
-            this.env.Xml.WriteFileCategories(new List<string> { "Placement" });
+            this.xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", courant), new CompteBancaire("Epargne", epargne) { IsPlacement = true } });
+            this.xml.WriteFileCategories(new List<string> { "Placement" });
         }
 
         private void Soldes(double courant, double epargne)
         {
-            Dictionary<string, CompteBancaire> comptes = this.env.Xml.ReadComptesBancaires();
+            Dictionary<string, CompteBancaire> comptes = this.xml.ReadComptesBancaires();
             Assert.Equal(courant, comptes["Courant"].SoldeActu);
             Assert.Equal(epargne, comptes["Epargne"].SoldeActu);
         }
@@ -94,8 +102,8 @@ namespace TallaVo.Tests.Plugins
             EncodagePlacementViewModel vm = new EncodagePlacementViewModel();
             vm.Montant = "200";
             vm.Valider.Execute(null);
-            Assert.StartsWith("Certains champs obligatoires n'ont pas été remplis correctement:\n- le compte bancaire à créditer\n- le compte bancaire à débiter\n", this.env.MessageBox.Messages.Single());
-            Assert.Empty(this.env.Xml.ReadPlacementsBancaires());
+            Assert.StartsWith("Certains champs obligatoires n'ont pas été remplis correctement:\n- le compte bancaire à créditer\n- le compte bancaire à débiter\n", this.programme.MessageBox.Messages.Single());
+            Assert.Empty(this.xml.ReadPlacementsBancaires());
 
             vm.Nom = "Livret";
             vm.DateFin = vm.DateDeb.AddYears(1);
@@ -104,9 +112,9 @@ namespace TallaVo.Tests.Plugins
             vm.SelectedCategory = "Placement";
             vm.Valider.Execute(null);
 
-            PlacementBancaire placement = this.env.Xml.ReadPlacementsBancaires().Single();
+            PlacementBancaire placement = this.xml.ReadPlacementsBancaires().Single();
             Assert.Equal(new object[] { "Livret", 200.0, 200.0, "Epargne" }, new object[] { placement.NomPlacement, placement.Montant, placement.ValeurActu, placement.NomCompte });
-            OperationBancaire ope = this.env.Xml.ReadOperationsBancaires(DateTime.Now, DateTime.Now).Single();
+            OperationBancaire ope = this.xml.ReadOperationsBancaires(DateTime.Now, DateTime.Now).Single();
             Assert.Equal(new object[] { "Courant", false, 200.0, "Placement", 800.0 }, new object[] { ope.NomCompteBancaire, ope.IsCredite, ope.Montant, ope.Categorie, ope.SoldeCompteBancaire });
             this.Soldes(800, 200);
         }
@@ -115,7 +123,7 @@ namespace TallaVo.Tests.Plugins
         public void GestionPlacements_PdfPuisClotureVersLeCompteChoisi()
         {
             this.Comptes(1000, 0);
-            this.env.Xml.WriteInFilePlacements(new PlacementBancaire("Livret", DateTime.Today, DateTime.Today.AddYears(1), 200, 250, "Epargne"));
+            this.xml.WriteInFilePlacements(new PlacementBancaire("Livret", DateTime.Today, DateTime.Today.AddYears(1), 200, 250, "Epargne"));
             GestionPlacementsViewModel vm = new GestionPlacementsViewModel();
             this.PdfEcrit(new global::PluginPlacement.Model.PluginPlacement(), "Placements");
 
@@ -124,8 +132,8 @@ namespace TallaVo.Tests.Plugins
             vm.SelectedCategory = "Placement";
             vm.Supprimer.Execute(null);
 
-            Assert.Empty(this.env.Xml.ReadPlacementsBancaires());
-            OperationBancaire ope = this.env.Xml.ReadOperationsBancaires(DateTime.Now, DateTime.Now).Single();
+            Assert.Empty(this.xml.ReadPlacementsBancaires());
+            OperationBancaire ope = this.xml.ReadOperationsBancaires(DateTime.Now, DateTime.Now).Single();
             Assert.Equal(new object[] { "Courant", true, 250.0, "Placement", 1250.0 }, new object[] { ope.NomCompteBancaire, ope.IsCredite, ope.Montant, ope.Categorie, ope.SoldeCompteBancaire });
             this.Soldes(1250, 0);
         }

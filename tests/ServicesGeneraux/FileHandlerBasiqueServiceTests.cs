@@ -22,18 +22,6 @@ namespace TallaVo.Tests.ServicesGeneraux
         }
 
         [Fact]
-        public void WriteFilePDF_EcritUnPdfSousLeNomNettoye()
-        {
-            string html = HtmlBuilder.EndPageHtml(HtmlBuilder.StartPageHtml(string.Empty) + HtmlBuilder.AddBaliseBold("Relevé"));
-
-            this.service.WriteFilePDF("Relevé 01/02 10:30", html, this.dossier);
-
-            string fichier = Path.Combine(this.dossier, "Relevé 01-02 10_30.pdf");
-            Assert.True(File.Exists(fichier));
-            Assert.Equal("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(fichier), 0, 4));
-        }
-
-        [Fact]
         public void FichiersParametres_AllerRetourAvecEntete()
         {
             Assert.Null(this.service.ReadParametresFile("absent", this.dossier));

@@ -1544,12 +1544,12 @@ namespace TallaVo.ViewModel
 
             //Initilisation des plugins
             List<IPlugin> lstPlugins = null;
+            // Créée avant le chargement : une erreur de chargement laisse un menu sans plugins
+            this.AvailablePlugins = new ObservableCollection<MenuItemPerso>();
             try
             {
                 this.pluginLoader = new PluginsLoader();
                 lstPlugins = this.pluginLoader.ChargerPlugins();
-
-                this.AvailablePlugins = new ObservableCollection<MenuItemPerso>();
 
                 // A null list from the loader leaves AvailablePlugins as an empty collection.
                 if (lstPlugins != null)

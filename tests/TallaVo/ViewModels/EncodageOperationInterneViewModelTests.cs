@@ -20,10 +20,8 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         {
             using (ProgrammeTest env = new ProgrammeTest())
             {
-                // L'hôte suit USER_CONNECTED avant les écrans, comme au démarrage du programme
-                Assert.NotNull(ViewModelLocator.ServiceHostProvider);
                 EncodageOperationInterneViewModel vm = SimpleIoc.Default.GetInstance<EncodageOperationInterneViewModel>();
-                Messenger.Default.Send(new User("Jean", "Jean"), MessengerManager.USER_CONNECTED);
+                env.Connecter();
                 AccountsManager.WriteAllAccounts(new Dictionary<string, CompteBancaire>
                 {
                     { "Courant", new CompteBancaire("Courant", 500) },

@@ -20,12 +20,10 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         {
             using (ProgrammeTest env = new ProgrammeTest())
             {
-                Assert.NotNull(ViewModelLocator.ServiceHostProvider); // suit USER_CONNECTED avant les écrans
-                // Le graphe est construit avant l'encodage, comme dans MainViewModel.InitAllViewModel
                 GrapheSimuCoutsViewModel graphe = SimpleIoc.Default.GetInstance<GrapheSimuCoutsViewModel>();
                 SimuCoutsPrevisionViewModel simu = SimpleIoc.Default.GetInstance<SimuCoutsPrevisionViewModel>();
                 EncodageOperationsSimuleesViewModel vm = SimpleIoc.Default.GetInstance<EncodageOperationsSimuleesViewModel>();
-                Messenger.Default.Send(new User("Jean", "Jean"), MessengerManager.USER_CONNECTED);
+                env.Connecter();
                 Messenger.Default.Send(new Dictionary<string, CompteBancaire>
                 {
                     { AccountsManager.CHOOSE_ACCOUNT, new CompteBancaire(AccountsManager.CHOOSE_ACCOUNT, 0) },

@@ -19,9 +19,8 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         {
             using (ProgrammeTest env = new ProgrammeTest())
             {
-                Assert.NotNull(ViewModelLocator.ServiceHostProvider); // suit USER_CONNECTED avant les écrans
                 SimuCoutsPrevisionViewModel vm = SimpleIoc.Default.GetInstance<SimuCoutsPrevisionViewModel>();
-                Messenger.Default.Send(new User("Jean", "Jean"), MessengerManager.USER_CONNECTED);
+                env.Connecter();
                 Messenger.Default.Send(new Dictionary<string, CompteBancaire>
                 {
                     { AccountsManager.CHOOSE_ACCOUNT, new CompteBancaire(AccountsManager.CHOOSE_ACCOUNT, 0) },

@@ -18,12 +18,9 @@ namespace TallaVo.Tests.TallaVo.ViewModels
         {
             using (ProgrammeTest env = new ProgrammeTest())
             {
-                User jean = new User("Jean", "Jean") { FolderOutput = @"C:\Sorties\" };
-                ViewModelLocator.ServiceFileXMLHandler.WriteInFileUsers(jean);
                 // L'écran de connexion reçoit OTHER_USER et réécrit le fichier des utilisateurs
-                Assert.NotNull(SimpleIoc.Default.GetInstance<EcranConnexionViewModel>());
                 UserParametresViewModel vm = SimpleIoc.Default.GetInstance<UserParametresViewModel>();
-                Messenger.Default.Send(jean, MessengerManager.USER_CONNECTED);
+                env.Connecter();
                 User envoye = null;
                 Messenger.Default.Register<User>(this, MessengerManager.OTHER_USER, u => envoye = u);
 

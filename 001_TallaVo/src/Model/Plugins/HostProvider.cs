@@ -20,7 +20,8 @@ namespace TallaVo.Model.Plugins
         // Une version enregistrée plus ancienne (majeure ou mineure) demande le plugin de maintenance
         public static Version VERSION_UPDATE = new Version(5, 2, 1);
 
-        User currentUser;
+        // Déconnecté jusqu'au premier login : le même utilisateur "profil" qu'à la déconnexion
+        User currentUser = new User(InfosMenuTallaVo.PROFIL, string.Empty);
 
         #endregion
 
