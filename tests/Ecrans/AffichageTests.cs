@@ -11,6 +11,7 @@ using TallaVo.Languages;
 using TallaVo.Tests.Outils;
 using TallaVo.ViewModel;
 using TallaVo.ViewModel.Affichage;
+using TallaVo.ViewModel.Encodages;
 using TallaVo.ViewModel.Historique;
 using Xunit;
 
@@ -51,14 +52,47 @@ namespace TallaVo.Tests.Ecrans
             return new OperationBancaireAuto(DicoCategories.CARBURANT_AUTO, "", date, "", debit, compte, modele, 0, 0, 0);
         }
 
-        private static OpeBancaireAutoVacances AutoVac(string compte, string modele, string user, DateTime date, double debit)
+        /// <summary>
+        /// Une dépense des vacances encodée sous l'utilisateur nommé, qui reçoit d'abord ce compte, la
+        /// catégorie et le véhicule : par l'écran classique en "Courses", ou par celui des véhicules
+        /// en carburant quand un modèle est donné. Jean est reconnecté ensuite ; le test écrit ses
+        /// fichiers après ces encodages.
+        /// </summary>
+        private static void Vacances(ProgrammeTest prog, string nom, string compte, DateTime date, double debit, string modele = null)
         {
-            return new OpeBancaireAutoVacances("Vacances - " + DicoCategories.CARBURANT_AUTO, "", date, "", debit, compte, modele, 0, 0, 0, user);
-        }
-
-        private static OpeBancaireVacances Vac(string compte, string user, DateTime date, double debit)
-        {
-            return new OpeBancaireVacances(compte, false, debit, "Vacances - Courses", "", "", date, 0, user);
+            prog.Connecter(nom);
+            Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire(compte, 0) });
+            Xml.WriteFileCategories(new List<string> { "Courses" });
+            Xml.WriteFileVoitures(new List<Voiture> { new Voiture { Modele = modele ?? "Clio" } });
+            prog.Connecter(nom);
+            if (modele == null)
+            {
+                EncodageMvtBancaireViewModel vm = prog.Locator.EncodageMvtBancaire;
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = compte;
+                vm.SelectedCategory = "Courses";
+                vm.Montant = "-" + debit;
+                vm.DateOperation = date;
+                vm.IsVacances = true;
+                vm.Valider.Execute(null);
+            }
+            else
+            {
+                OperationAutoViewModel vm = prog.Locator.OperationAutoVM;
+                vm.IndexVoiture = 1;
+                vm.SelectedCarKey = modele;
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = compte;
+                vm.IsCarburant = true;
+                vm.IsAutre = false;
+                vm.Montant = "-" + debit;
+                vm.LitresAchetes = "20";
+                vm.KMParcourus = "500";
+                vm.DateOperation = date;
+                vm.IsVacances = true;
+                vm.Valider.Execute(null);
+            }
+            prog.Connecter();
         }
 
         [Fact]
@@ -66,11 +100,11 @@ namespace TallaVo.Tests.Ecrans
         {
             using (ProgrammeTest prog = Demarrer())
             {
+                Vacances(prog, "Jean", "Courant", D(5, 10), 30);
                 Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 800), new CompteBancaire("Visa", -50) { IsCredit = true } });
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(3, 20), -200));
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(5, 2), 50));
-                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(5, 10), 30));
                 SituationFinancesViewModel vm = prog.Locator.SituationFin;
                 prog.Connecter();
 
@@ -117,6 +151,7 @@ namespace TallaVo.Tests.Ecrans
         {
             using (ProgrammeTest prog = Demarrer())
             {
+                Vacances(prog, "Jean", "Courant", D(6, 1), 30);
                 Xml.WriteFileCategories(new List<string> { "Courses", "Salaire" });
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(3, 20), -80));
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
@@ -127,19 +162,23 @@ namespace TallaVo.Tests.Ecrans
                 prog.Connecter();
                 vm.DateDeb = D(1, 1);
                 vm.DateFin = D(12, 31);
+                vm.IsVacances = true;
 
                 vm.Search.Execute(null);
 
-                // Le carburant n'est dans aucune liste de catégories : il a sa ligne à la fin
-                Assert.Equal(new[] { "Courses -100 €", "Salaire 1000 €", "Carburant -60 €" },
+                // Le carburant n'est dans aucune liste de catégories : il a sa ligne à la fin ; la
+                // dépense des vacances a la sienne, une seule
+                Assert.Equal(new[] { "Courses -100 €", "Salaire 1000 €", "Carburant -60 €", lang.Holidays + " - Courses -30 €" },
                     vm.ListeCategoriesAffichees.Where(c => c.TotalGlobal != "0 €").Select(c => c.NomCategorie + " " + c.TotalGlobal));
-                Assert.Equal(new[] { "1000 €", "-160 €", "840 €" }, new[] { vm.TotalCredit, vm.TotalDepenses, vm.TotalGlobal });
+                Assert.Single(vm.ListeCategoriesAffichees, c => c.NomCategorie.EndsWith(" - Courses"));
+                Assert.Equal(new[] { "1000 €", "-190 €", "810 €" }, new[] { vm.TotalCredit, vm.TotalDepenses, vm.TotalGlobal });
 
                 vm.SelectedIndexCategory = 0;
                 vm.SearchDetails.Execute(null);
 
-                Assert.Equal(new[] { -20d, -80d }, details.ListeComptesAffiches.Select(o => o.Montant));
-                Assert.Equal("Total: -100 €", details.MontantGlobal);
+                // Les détails reprennent les périodes choisies, vacances comprises
+                Assert.Equal(new[] { -20d, -80d, -30d }, details.ListeComptesAffiches.Select(o => o.Montant));
+                Assert.Equal("Total: -130 €", details.MontantGlobal);
                 Assert.Empty(prog.MessageBox.Messages);
             }
         }
@@ -149,10 +188,10 @@ namespace TallaVo.Tests.Ecrans
         {
             using (ProgrammeTest prog = Demarrer())
             {
+                Vacances(prog, "Jean", "Courant", D(7, 1), 30);
+                Vacances(prog, "Marie", "Courant", D(1, 2), 20);
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Courses", D(3, 1), -80));
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
-                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(7, 1), 30));
-                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Marie", D(1, 2), 20));
                 DetailsCategorieViewModel vm = prog.Locator.DetailsCatVM;
                 prog.Connecter();
                 vm.SelectedCategory = "Courses";
@@ -203,6 +242,20 @@ namespace TallaVo.Tests.Ecrans
         }
 
         [Fact]
+        public void DepensesPrevues_ProchaineEcheanceApresLeMoisMontre()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                // Trimestrielle, due pour la première fois il y a onze mois
+                DateTime premiere = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 15).AddMonths(-11);
+                Xml.WriteInFileDepensesPrevues(new DepensePrevue("Assurance", premiere, 90, 0, 4, "Courant"));
+                prog.Connecter();
+
+                Assert.Equal(premiere.AddMonths(12), prog.Locator.RecapDepensesFutures.ListeDepenses.Single().DateFirstTime);
+            }
+        }
+
+        [Fact]
         public void Prets_EnCoursAuRecapitulatifEtFinisALHistorique()
         {
             using (ProgrammeTest prog = Demarrer())
@@ -237,14 +290,14 @@ namespace TallaVo.Tests.Ecrans
         {
             using (ProgrammeTest prog = Demarrer())
             {
+                Vacances(prog, "Jean", "Courant", D(4, 1), 30);
+                Vacances(prog, "Marie", "Courant", D(2, 2), 10);
+                Vacances(prog, "Marie", "Ancien", D(6, 1), 40, "Clio");
                 Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 0), new CompteBancaire("Epargne", 0) { IsPlacement = true } });
                 Xml.WriteInFileCompteBancairesDeleted(new CompteBancaireSupprime("Ancien", "BE99"));
                 Xml.WriteInFileOpeBancaire(Ope("Courant", "Salaire", D(3, 5), 1000));
                 Xml.WriteInFileOpeBancaire(Ope("Ancien", "Courses", D(2, 1), -20));
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(1, 3), 60));
-                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Jean", D(4, 1), 30));
-                Xml.WriteInFileOpeBancaireVacances(Vac("Courant", "Marie", D(2, 2), 10));
-                Xml.WriteInFileOpeBancaireAutoVacances(AutoVac("Ancien", "Clio", "Marie", D(6, 1), 40));
                 DetailsCompteViewModel details = prog.Locator.DetailsCpteVM;
                 HistoriqueCompteViewModel histo = prog.Locator.HistoriqueCpteVM;
                 prog.Connecter();
@@ -273,6 +326,11 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(new[] { -20d, -40d }, histo.ListeComptesAffiches.Select(o => o.Montant));
                 Assert.Equal(new[] { "BE99", lang.Total + ": -60 €" }, new[] { histo.MsgNumCompte, histo.MontantGlobal });
                 Assert.Empty(prog.MessageBox.Messages);
+
+                // Le carburant des vacances de Marie a son détail
+                histo.SelectedOpeIndex = 1;
+                histo.MoreInfos.Execute(null);
+                Assert.StartsWith("Date: " + D(6, 1).ToShortDateString() + "\nCatégorie: " + lang.Holidays + " - Carburant\nMontant: -40 €\nCompte: Ancien", prog.MessageBox.Messages.Single());
             }
         }
 
@@ -281,11 +339,11 @@ namespace TallaVo.Tests.Ecrans
         {
             using (ProgrammeTest prog = Demarrer())
             {
+                Vacances(prog, "Jean", "Courant", D(2, 1), 40, "Clio");
                 Xml.WriteFileVoitures(new List<Voiture> { new Voiture { Modele = "Clio", PlaqueImmatriculation = "1-ABC-123" } });
                 Xml.WriteInFileVoituresDeleted(new VoitureSupprimee("Twingo", 90000, "2-XYZ-789"));
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(3, 1), 60));
                 Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Twingo", D(1, 1), 25));
-                Xml.WriteInFileOpeBancaireAutoVacances(AutoVac("Courant", "Clio", "Jean", D(2, 1), 40));
                 DetailsVoitureViewModel details = prog.Locator.DetailsCarVM;
                 HistoriqueVoitureViewModel histo = prog.Locator.HistoriqueCarVM;
                 prog.Connecter();
@@ -308,6 +366,12 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(new[] { -25d }, histo.ListeComptesAffiches.Select(o => o.Montant));
                 Assert.Equal(new[] { "2-XYZ-789", lang.Total + ": -25 €" }, new[] { histo.MsgImmCar, histo.MontantGlobal });
                 Assert.Empty(prog.MessageBox.Messages);
+
+                // "Plus d'infos" sur la dépense des vacances montre son détail
+                details.SelectedOpeIndex = 0;
+                details.MoreInfos.Execute(null);
+                Assert.Equal("Date: " + D(2, 1).ToShortDateString() + "\nCatégorie: " + lang.Holidays + " - Carburant\nMontant: -40 €\nCompte: Courant"
+                    + "\nVéhicule: Clio\nKm au compteur: 500\nLitres achetés: 20\nLieu: ", prog.MessageBox.Messages.Single());
             }
         }
 

@@ -21,8 +21,8 @@ namespace TallaVo.Tests.Ecrans
     {
         /// <summary>
         /// Une première connexion fait connaître l'utilisateur à l'hôte, pour écrire ses comptes,
-        /// catégories et véhicule ; les écrans de gestion, construits ensuite comme au démarrage,
-        /// les diffusent à la connexion qui suit (les dépenses prévues passent par le récapitulatif).
+        /// catégories et véhicule ; les écrans de gestion les diffusent à la connexion qui suit (les
+        /// dépenses prévues passent par le récapitulatif).
         /// </summary>
         private static IFileXmlHandlerService Preparer(ProgrammeTest p)
         {
@@ -31,8 +31,6 @@ namespace TallaVo.Tests.Ecrans
             xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 500) });
             xml.WriteFileCategories(new List<string> { "Courses" });
             xml.WriteFileVoitures(new List<Voiture> { new Voiture { Modele = "Clio", KmParcourus = 10000 } });
-            object[] ecrans = { p.Locator.ComptesHandler, p.Locator.CatHandler, p.Locator.CarsHandler, p.Locator.GestionPretsVM,
-                p.Locator.DepensesPrevueManagerVM, p.Locator.RecapDepensesFutures };
             return xml;
         }
 
@@ -49,6 +47,10 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(lang.CheckValuesErrorTitle + "\n- " + lang.TheAccount + "\n- " + lang.InvalidAmount + "\n- " + lang.TheCategory + "\n",
                     p.MessageBox.Messages.Single());
                 Assert.Empty(xml.ReadOperationsBancaires(DateTime.Today, DateTime.Today));
+                // Un "+" de tête marque un crédit et seul part de l'expression
+                vm.Montant = "+10+5";
+                Assert.Equal(new object[] { "15", true }, new object[] { vm.Montant, vm.IsCredite });
+                vm.IsCredite = false;
 
                 vm.IndexCompte = 1;
                 vm.SelectedAccountKey = "Courant";
@@ -85,6 +87,9 @@ namespace TallaVo.Tests.Ecrans
                 vm.Valider.Execute(null);
                 Assert.Equal(lang.CheckValuesErrorTitle + "\n- " + lang.OtherType + "\n- " + lang.TheAccount + "\n- " + lang.TheVehicle + "\n- " + lang.InvalidAmount + "\n",
                     p.MessageBox.Messages.Single());
+                vm.Montant = "+10+5";
+                Assert.Equal(new object[] { "15", true }, new object[] { vm.Montant, vm.IsCredite });
+                vm.IsCredite = false;
 
                 vm.IndexVoiture = 1;
                 vm.SelectedCarKey = "Clio";
@@ -120,8 +125,7 @@ namespace TallaVo.Tests.Ecrans
                 p.Connecter();
                 // 100 kg et 1 passage compris, 2 € le kg et 3 € le passage en plus, taxe de 50 €
                 ViewModelLocator.ServiceFileXMLHandler.WriteFileParametresLeveePoubelle(new LeveePoubelle(1, 100, 2, 3) { TaxeCommunale = 50 });
-                // L'écran des paramètres reçoit la connexion d'abord et les envoie aux levées
-                object dechets = p.Locator.DechetsHandler;
+                // L'écran des paramètres reçoit la connexion avant les levées et les leur envoie
                 EncodageLeveesViewModel vm = p.Locator.EncodageLeveeVM;
                 p.Connecter();
 
@@ -140,6 +144,12 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(lang.SupplAndMunicipalTax + " 43 + 50 = 93 €", vm.CoutGlobal);
                 // Le fichier de l'année est réécrit, sans doublons des levées déjà enregistrées
                 Assert.Equal(new[] { "80 0", "40 43" }, ViewModelLocator.ServiceFileXMLHandler.ReadLeveesPoubelles(DateTime.Now.Year).Select(l => l.NbKg + " " + l.CoutLevee));
+
+                // Sans la première pesée, la seconde ne coûte plus rien, dans le fichier aussi
+                vm.IndexToDelete = 0;
+                vm.Delete.Execute(null);
+                Assert.Equal(new[] { "40 40 0" }, vm.ListePesees.Select(l => l.NbKg + " " + l.KgTotal + " " + l.CoutLevee));
+                Assert.Equal(new[] { "40 0" }, ViewModelLocator.ServiceFileXMLHandler.ReadLeveesPoubelles(DateTime.Now.Year).Select(l => l.NbKg + " " + l.CoutLevee));
             }
         }
 

@@ -31,9 +31,11 @@ namespace TallaVo.Tests.Ecrans
                 EncodageMvtBancaireViewModel mvt = prog.Locator.EncodageMvtBancaire;
                 prog.Connecter();
 
+                // L'écran s'ouvre sur "Choisir un compte..." : rien à supprimer
+                vm.SupprCompte.Execute(null);
                 vm.NameAccount = "Courant";
                 vm.AjouterCompte.Execute(null);
-                Assert.Equal(new[] { lang.ErrorNoAccountAmountFound }, prog.MessageBox.Messages);
+                Assert.Equal(new[] { lang.ErrorAccountCantBeDeleted, lang.ErrorNoAccountAmountFound }, prog.MessageBox.Messages);
                 Assert.Empty(Xml.ReadComptesBancaires());
 
                 vm.Montant = "500";
@@ -51,7 +53,8 @@ namespace TallaVo.Tests.Ecrans
                 vm.SelectedAccountKey = "Courant";
                 vm.SupprCompte.Execute(null);
                 Assert.Equal(new[] { "Epargne" }, Xml.ReadComptesBancaires().Keys);
-                Assert.Equal("BE01", Xml.ReadComptesBancairesSupprimes()["Courant"].NumeroCompte);
+                CompteBancaireSupprime supprime = Xml.ReadComptesBancairesSupprimes().Values.Single();
+                Assert.Equal(new object[] { "Courant", "BE01", DateTime.Today }, new object[] { supprime.Name, supprime.NumeroCompte, supprime.DateSuppression.Date });
                 Assert.Equal(new[] { AccountsManager.CHOOSE_ACCOUNT }, mvt.ListeComptes.Keys);
                 Assert.Equal(lang.MsgConfirmAccountDeleted, vm.MsgConfirm);
             }
@@ -99,9 +102,11 @@ namespace TallaVo.Tests.Ecrans
                 OperationAutoViewModel auto = prog.Locator.OperationAutoVM;
                 prog.Connecter();
 
+                // L'écran s'ouvre sur "Choisir un véhicule..." : rien à supprimer
+                vm.SupprVoiture.Execute(null);
                 vm.ModeleCar = "Clio";
                 vm.AjouterVoiture.Execute(null);
-                Assert.Equal(new[] { lang.ErrorNoMileageForVehicle }, prog.MessageBox.Messages);
+                Assert.Equal(new[] { lang.ErrorVehicleCantBeDeleted, lang.ErrorNoMileageForVehicle }, prog.MessageBox.Messages);
                 Assert.Empty(Xml.ReadVoitures());
 
                 vm.Kilometrage = "1500";
@@ -114,7 +119,8 @@ namespace TallaVo.Tests.Ecrans
                 vm.SelectedCarKey = "Clio";
                 vm.SupprVoiture.Execute(null);
                 Assert.Empty(Xml.ReadVoitures());
-                Assert.Equal("1-ABC-123", Xml.ReadVoituresSupprimes()["Clio"].PlaqueImmatriculation);
+                VoitureSupprimee supprimee = Xml.ReadVoituresSupprimes().Values.Single();
+                Assert.Equal(new object[] { "Clio", "1-ABC-123", DateTime.Today }, new object[] { supprimee.Modele, supprimee.PlaqueImmatriculation, supprimee.DateSuppression.Date });
                 Assert.Equal(new[] { CarsManager.CHOOSE_CAR }, auto.ListeVoitures.Keys);
                 Assert.Equal(lang.MsgConfirmVehicleDeleted, vm.MsgConfirm);
             }
@@ -173,6 +179,11 @@ namespace TallaVo.Tests.Ecrans
                 Assert.EndsWith(" 0 + 50 = 50 €", levees.CoutGlobal);
                 Assert.Equal(50, Xml.ReadTaxeCommunaleLeveesPoubelles(DateTime.Now.Year));
                 Assert.Equal(lang.MsgConfirmParamsUpdated, vm.MsgConfirm);
+
+                // Une taxe nulle ne remplace pas celle déjà enregistrée pour l'année
+                vm.TaxeCommunale = "0";
+                vm.Modifier.Execute(null);
+                Assert.Equal(50, Xml.ReadTaxeCommunaleLeveesPoubelles(DateTime.Now.Year));
             }
         }
 
@@ -203,6 +214,15 @@ namespace TallaVo.Tests.Ecrans
                 DepensePrevue lue = Xml.ReadDepensesPrevues().Single();
                 Assert.Equal("Assurance 25 4 Courant", lue.NomDepense + " " + lue.ExpectedAmount + " " + lue.CountByYears + " " + lue.AccountName);
 
+                // La dépense choisie montre sa fréquence ; la modifier la garde, et le "+" de tête
+                // seul part du montant
+                vm.SelectedDepenseKey = "Assurance";
+                Assert.Equal("4 fois/an", vm.CountYear);
+                vm.Montant = "+10+15";
+                vm.EditerDepense.Execute(null);
+                lue = Xml.ReadDepensesPrevues().Single();
+                Assert.Equal("Assurance 25 4 Courant", lue.NomDepense + " " + lue.ExpectedAmount + " " + lue.CountByYears + " " + lue.AccountName);
+
                 vm.SelectedDepenseKey = "Assurance";
                 vm.SupprDepense.Execute(null);
                 Assert.Empty(Xml.ReadDepensesPrevues());
@@ -226,7 +246,7 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Empty(Xml.ReadAllPrets());
 
                 vm.NomPret = "Maison";
-                vm.MontantEmprunte = "1000*120";
+                vm.MontantEmprunte = "+1000*100+20000";
                 vm.MensualiteTh = "1100";
                 vm.DureeMoisPret = "120";
                 vm.Valider.Execute(null);

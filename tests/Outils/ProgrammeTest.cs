@@ -75,9 +75,12 @@ namespace TallaVo.Tests.Outils
             get { return (ApplicationSettingsBase)typeof(ViewModelLocator).Assembly.GetType("TallaVo.Properties.Settings").GetProperty("Default").GetValue(null); }
         }
 
-        public void Connecter()
+        /// <summary>
+        /// Connecte l'utilisateur du test, ou celui nommé.
+        /// </summary>
+        public void Connecter(string nom = null)
         {
-            this.Locator.StartScreen.UserSelectedKey = this.Utilisateur.Name;
+            this.Locator.StartScreen.UserSelectedKey = nom ?? this.Utilisateur.Name;
             this.Locator.StartScreen.Connect.Execute(null);
         }
 

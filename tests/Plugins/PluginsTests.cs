@@ -125,6 +125,8 @@ namespace TallaVo.Tests.Plugins
             this.Comptes(1000, 0);
             this.xml.WriteInFilePlacements(new PlacementBancaire("Livret", DateTime.Today, DateTime.Today.AddYears(1), 200, 250, "Epargne"));
             GestionPlacementsViewModel vm = new GestionPlacementsViewModel();
+            // "Voir le PDF" a une règle : WPF ne la relit que pour une commande de CommandWpf
+            Assert.IsType<GalaSoft.MvvmLight.CommandWpf.RelayCommand>(vm.SeePDF);
             this.PdfEcrit(new global::PluginPlacement.Model.PluginPlacement(), "Placements");
 
             vm.IndexToDelete = 0;

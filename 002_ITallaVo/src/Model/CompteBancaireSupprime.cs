@@ -15,6 +15,8 @@ namespace ITallaVo.Model
         {
             Name = name;
             NumeroCompte = numeroCompte;
+            // Construit par l'écran qui supprime : la date est celle de la suppression
+            DateSuppression = DateTime.Now;
         }
 
         public DateTime DateSuppression { get; set; }

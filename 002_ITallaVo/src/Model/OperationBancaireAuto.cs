@@ -38,5 +38,26 @@ namespace ITallaVo.Model
         public double KmCompteur { get; set; }
 
         #endregion
+
+
+        #region methodes
+
+        /// <summary>
+        /// Le détail que montrent les écrans ("Plus d'infos") : une ligne par donnée, le montant tel
+        /// que l'écran l'affiche (un débit y est déjà rendu négatif).
+        /// </summary>
+        public override string ToString()
+        {
+            return "Date: " + DateOperation.ToShortDateString()
+                + "\nCatégorie: " + Categorie
+                + "\nMontant: " + Montant + " €"
+                + "\nCompte: " + NomCompteBancaire
+                + "\nVéhicule: " + ModeleVoiture
+                + "\nKm au compteur: " + KmCompteur
+                + "\nLitres achetés: " + LitresAchetes
+                + "\nLieu: " + Lieu;
+        }
+
+        #endregion
     }
 }

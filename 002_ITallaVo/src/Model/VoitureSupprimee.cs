@@ -16,6 +16,8 @@ namespace ITallaVo.Model
             Modele = modele;
             KmParcourus = kmParcourus;
             PlaqueImmatriculation = plaqueImmatriculation;
+            // Construit par l'écran qui supprime : la date est celle de la suppression
+            DateSuppression = DateTime.Now;
         }
 
         public DateTime DateSuppression { get; set; }

@@ -76,7 +76,7 @@ namespace PluginPlacement.ViewModel
             Supprimer = new GalaSoft.MvvmLight.Command.RelayCommand(SupprimerPlacement);
             Modifier = new GalaSoft.MvvmLight.Command.RelayCommand(ModifierPlacement);
             ChoosePdf = new GalaSoft.MvvmLight.Command.RelayCommand(ExecuterChoixPdf);
-            SeePDF = new GalaSoft.MvvmLight.Command.RelayCommand(OpenPDF, CanSeePDF);
+            SeePDF = new GalaSoft.MvvmLight.CommandWpf.RelayCommand(OpenPDF, CanSeePDF);
             
             // LoadAccounts must run before LoadPlacements. LoadPlacements filters investments by
             // the keys of ListeComptes and adds their values onto balances that LoadAccounts has

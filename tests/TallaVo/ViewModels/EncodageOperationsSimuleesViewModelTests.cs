@@ -36,7 +36,7 @@ namespace TallaVo.Tests.TallaVo.ViewModels
 
                 vm.Ajouter.Execute(null);
                 // Mensuelles depuis janvier sur 12 mois : +100 et -50 par mois
-                foreach (string[] ope in new[] { new[] { "Salaire", "+100" }, new[] { "Loyer", "-50" } })
+                foreach (string[] ope in new[] { new[] { "Salaire", "+60+40" }, new[] { "Loyer", "-50" } })
                 {
                     vm.Description = ope[0];
                     vm.Montant = ope[1];

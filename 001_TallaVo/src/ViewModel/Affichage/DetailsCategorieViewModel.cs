@@ -779,7 +779,7 @@ namespace TallaVo.ViewModel.Affichage
                                     if (opBanc.DateOperation >= DateDeb && opBanc.DateOperation <= DateFin)
                                     {
                                         // Vérif que l'opé correspond a la catégorie sélectionné.
-                                        if (opBanc.Categorie == "Vacances - " + this.SelectedCategory)
+                                        if (opBanc.Categorie == TallaVo.Languages.lang.Holidays + " - " + this.SelectedCategory)
                                         {
                                             // On va chercher à insérer l'opé au bon endroit: Le plus récent au plus ancien.
 
@@ -827,7 +827,7 @@ namespace TallaVo.ViewModel.Affichage
                                     if (operationAuto.DateOperation >= DateDeb && operationAuto.DateOperation <= DateFin)
                                     {
                                         // Vérif que l'opé correspond a la catégorie sélectionné.
-                                        if (operationAuto.Categorie == "Vacances - " + this.SelectedCategory)
+                                        if (operationAuto.Categorie == TallaVo.Languages.lang.Holidays + " - " + this.SelectedCategory)
                                         {
                                             // On va chercher à insérer l'opé au bon endroit: Le plus récent au plus ancien.
 
@@ -1370,13 +1370,12 @@ namespace TallaVo.ViewModel.Affichage
                 // The selected index is read straight from the grid, so it must stay within
                 // ListeComptesAffiches; ElementAt throws if it is out of range.
                 string category = ListeComptesAffiches.ElementAt(SelectedOpeIndex).Categorie;
-                if (category.Contains("Vacances"))
+                if (category.Contains(TallaVo.Languages.lang.Holidays))
                 {
-                    // Holiday categories carry the "Vacances - " prefix that StartSearch also
-                    // tests against. That prefix is 11 characters long (8 for "Vacances" plus 3
-                    // for " - "), so removing 11 characters leaves the plain category name to
-                    // match against the car lists.
-                    category = category.Remove(0, 11);
+                    // Holiday categories carry the lang.Holidays + " - " prefix that StartSearch
+                    // also tests against; removing it leaves the plain category name to match
+                    // against the car lists.
+                    category = category.Remove(0, (TallaVo.Languages.lang.Holidays + " - ").Length);
                 }
 
                 DicoCategories dico = new DicoCategories();

@@ -1190,12 +1190,12 @@ namespace TallaVo.ViewModel.Affichage
                 return false;
             }
 
-            // Holiday rows carry a prefix in front of the category name. The first 11 characters
-            // are dropped, so the rest can be compared with the car category names.
+            // Holiday rows carry the lang.Holidays prefix in front of the category name. It is
+            // dropped, so the rest can be compared with the car category names.
             string category = ListeComptesAffiches.ElementAt(SelectedOpeIndex).Categorie;
-            if (category.Contains("Vacances"))
+            if (category.Contains(TallaVo.Languages.lang.Holidays))
             {
-                category = category.Remove(0, 11);
+                category = category.Remove(0, (TallaVo.Languages.lang.Holidays + " - ").Length);
             }
             // A row counts as a car operation when its category is fuel, or belongs to the other
             // or maintenance car category sets.

@@ -497,9 +497,9 @@ namespace TallaVo.ViewModel.Affichage
                     OperationBancaireAffichee ope = this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex);
                     bool errorSearch = false;
 
-                    // Holiday rows are recognised by "Vacances" in their category. Those rows are
+                    // Holiday rows are recognised by lang.Holidays in their category. Those rows are
                     // looked up in myOpesAutoVac, and all other rows in myOpesAuto.
-                    if (ope.Categorie.Contains("Vacances"))
+                    if (ope.Categorie.Contains(TallaVo.Languages.lang.Holidays))
                     {
                         // The detailed operation is found by matching only the date, so the first
                         // holiday operation with that date is shown, even if several operations
@@ -1073,12 +1073,11 @@ namespace TallaVo.ViewModel.Affichage
             }
 
             string categorie = this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).Categorie;
-            if (categorie.Contains("Vacances"))
+            if (categorie.Contains(TallaVo.Languages.lang.Holidays))
             {
-                // When the category contains "Vacances", the first 11 characters are dropped so
-                // the remainder can be compared with the ordinary car categories. This assumes the
-                // holiday prefix is exactly 11 characters at the start of the string.
-                categorie = categorie.Remove(0, 11);
+                // When the category contains lang.Holidays, its prefix is dropped so the remainder
+                // can be compared with the ordinary car categories.
+                categorie = categorie.Remove(0, (TallaVo.Languages.lang.Holidays + " - ").Length);
             }
 
             DicoCategories dic = new DicoCategories();

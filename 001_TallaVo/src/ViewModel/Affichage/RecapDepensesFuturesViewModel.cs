@@ -307,10 +307,10 @@ namespace TallaVo.ViewModel.Affichage
                         Double iEntry = 0;
 
                         //On ajuste la premiere occurence
-                        if ((dateCurrent.Month >= dateOcc.Month) && (dateCurrent.Year >= dateOcc.Year))
+                        while (new DateTime(dateOcc.Year, dateOcc.Month, 1) <= dateCurrent)
                         {
-                            // Moves the next occurrence forward by one interval once the simulated
-                            // month has reached it. At most one step is taken per loop pass.
+                            // Moves the next occurrence forward, one interval at a time, until it
+                            // falls after the simulated month.
                             dateOcc = dateOcc.AddMonths(buttonMatches);
                         }
 

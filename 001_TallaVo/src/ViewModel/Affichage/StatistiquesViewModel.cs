@@ -658,14 +658,14 @@ namespace TallaVo.ViewModel.Affichage
                         if (cat != listeCategories.ElementAt(0))
                         {
                             //Contrai à la comptabilité d'autres périodes, on préfixe les noms des catégories afin de signifier que cette dépense est une dépense de défraiement.
-                            this.ListeCategoriesAffichees.Add(new CategorieDepense("Vacances - " + cat));
+                            this.ListeCategoriesAffichees.Add(new CategorieDepense(TallaVo.Languages.lang.Holidays + " - " + cat));
                         }
                     }
 
                     //On ajoute également les catégories automatisées à la liste.
                     foreach (String cat in this.listeCategoriesAuto)
                     {
-                        this.ListeCategoriesAffichees.Add(new CategorieDepense("Vacances - " + cat));
+                        this.ListeCategoriesAffichees.Add(new CategorieDepense(TallaVo.Languages.lang.Holidays + " - " + cat));
                     }
 
                     //On catégorise les opérations bancaires du défraiement.

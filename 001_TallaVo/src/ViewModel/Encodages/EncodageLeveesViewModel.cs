@@ -221,14 +221,20 @@ namespace TallaVo.ViewModel.Encodages
         /// </summary>
         private void ReecrireFileLevees()
         {
+            //une taxe nulle ne remplace jamais celle deja enregistree pour l'annee
+            double taxe = parametresLevee.TaxeCommunale;
+            if (taxe <= 0)
+            {
+                taxe = ViewModelLocator.ServiceFileXMLHandler.ReadTaxeCommunaleLeveesPoubelles(DateTime.Now.Year);
+            }
+
             //vide le fichier de l'annee, chaque levee y est reecrite une seule fois
             ViewModelLocator.ServiceFileXMLHandler.DeleteUserFileWithDate(ITallaVo.Services.FilesManager.FILELEVEEPOUBELLE, DateTime.Now.Year);
 
-            //ecrit la taxe communale si >0
-            if (parametresLevee.TaxeCommunale > 0)
+            //ecrit la taxe communale si >0, ou 0 devant des levees, pour que sa lecture la trouve
+            if (taxe > 0 || ListePesees.Count > 0)
             {
-                // The tax is written only when positive.
-                ViewModelLocator.ServiceFileXMLHandler.WriteTaxeCommunaleInFileLeveesPoubelles(parametresLevee.TaxeCommunale, DateTime.Now.Year);
+                ViewModelLocator.ServiceFileXMLHandler.WriteTaxeCommunaleInFileLeveesPoubelles(taxe, DateTime.Now.Year);
             }
 
             //ecrit le fichier avec tous les levees a jour
@@ -389,11 +395,13 @@ namespace TallaVo.ViewModel.Encodages
             }
             else
             {
-                // The row is dropped only in memory, and the rewrite that follows is expected to
-                // make the file reflect the removal; InitListePesee then reloads from that file.
-                ListePesees.RemoveAt(IndexToDelete);
+                // The costs are recomputed without the removed row before the year's file is
+                // rewritten with them.
+                List<LeveePoubelle> peseesRestantes = ListePesees.ToList();
+                peseesRestantes.RemoveAt(IndexToDelete);
+                ListePesees = new ObservableCollection<LeveePoubelle>();
+                CreateListePesees(peseesRestantes);
                 ReecrireFileLevees();
-                InitListePesee();
                 IndexToDelete = -1;
             }
         }

@@ -493,7 +493,7 @@ namespace TallaVo.ViewModel.Encodages
                         if (this.montant.ElementAt(0) == '+')
                         {
                             this.IsCredite = true;
-                            this.montant = this.montant.Replace("+", "");
+                            this.montant = this.montant.Substring(1);
                         }
                         if (this.montant.Contains('.')) { 
                             this.montant = this.montant.Replace(".", ",");

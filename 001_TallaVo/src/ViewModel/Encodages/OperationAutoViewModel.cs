@@ -863,7 +863,7 @@ namespace TallaVo.ViewModel.Encodages
                         if (montant.ElementAt(0) == '+')
                         {
                             this.IsCredite = true;
-                            this.montant = montant.Replace("+", "");
+                            this.montant = montant.Substring(1);
                         }
 
                         // A dot is turned into a comma before parsing, because parsing here

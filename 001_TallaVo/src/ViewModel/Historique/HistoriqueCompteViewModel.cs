@@ -1205,13 +1205,11 @@ namespace TallaVo.ViewModel.Historique
             if (SelectedOpeIndex >= 0)
             {
                 string category = ListeComptesAffiches.ElementAt(SelectedOpeIndex).Categorie;
-                // Holiday categories carry a prefix before the plain category name. When the text
-                // contains "Vacances", the first 11 characters are dropped so the remainder can be
-                // compared with the vehicle category names. The fuel check below uses equality, so
-                // the comparison only succeeds if this removal leaves exactly the category name.
-                if (category.Contains("Vacances"))
+                // Holiday categories carry the lang.Holidays prefix before the plain category name.
+                // It is dropped so the remainder can be compared with the vehicle category names.
+                if (category.Contains(lang.Holidays))
                 {
-                    category = category.Remove(0,11);
+                    category = category.Remove(0, (lang.Holidays + " - ").Length);
                 }
                 DicoCategories autoCats = new DicoCategories();
                 if (DicoCategories.CARBURANT_AUTO == category || autoCats.AutresCategoriesAuto.Contains(category) ||

@@ -1089,14 +1089,12 @@ namespace TallaVo.ViewModel.Historique
             // On récupère la catégorie de l'opération seléectionnée
             string cat = this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).Categorie;
 
-            // The holiday test here uses the literal "Vacances", while GetMoreInfos tests
-            // lang.Holidays; both must agree for a holiday row to be recognised by each.
-            if (cat.Contains("Vacances"))
+            // The same holiday test as GetMoreInfos, on the prefix the encoders write
+            if (cat.Contains(lang.Holidays))
             {
-                // Strips the first 11 characters so a holiday category can be matched against the
-                // plain vehicle categories; this assumes the holiday prefix is exactly 11
-                // characters long, and a shorter category containing "Vacances" would throw.
-                cat = cat.Remove(0, 11);
+                // Strips the holiday prefix so a holiday category can be matched against the
+                // plain vehicle categories.
+                cat = cat.Remove(0, (lang.Holidays + " - ").Length);
             }
 
             DicoCategories dico = new DicoCategories();

@@ -156,7 +156,7 @@ namespace TallaVo.ViewModel.Outils
                         if (montant.ElementAt(0) == '+')
                         {
                             IsCredite = true;
-                            montant = montant.Replace("+", "");
+                            montant = montant.Substring(1);
                         }
                         if (montant.Contains('.'))
                         {

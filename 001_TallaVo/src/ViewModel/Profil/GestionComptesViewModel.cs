@@ -298,8 +298,11 @@ namespace TallaVo.ViewModel.Profil
         {
             CompteBancaire cptToDelete = null;
             // When the placeholder or an unknown name is selected, cptToDelete stays null and the
-            // error branch runs.
-            ListeComptes.TryGetValue(SelectedAccountKey, out cptToDelete);
+            // error branch runs: the placeholder's entry holds no account to delete.
+            if (SelectedAccountKey != AccountsManager.CHOOSE_ACCOUNT)
+            {
+                ListeComptes.TryGetValue(SelectedAccountKey, out cptToDelete);
+            }
 
             if (cptToDelete != null)
             {

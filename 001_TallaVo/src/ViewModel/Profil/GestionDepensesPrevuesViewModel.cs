@@ -174,7 +174,7 @@ namespace TallaVo.ViewModel.Profil
                     this.DateDeb = depense.DateFirstTime;
                     this.Montant = depense.ExpectedAmount + "";
                     this.SelectedAccountKey = depense.AccountName;
-                    this.CountYear = depense.CountByYears + "";
+                    this.CountYear = this.ListeFrequences.FirstOrDefault(f => f.Value == depense.CountByYears).Key;
                     this.DateEco = depense.LastSpending;
                     this.MontantEco = depense.CurrentAmount + "";
                 }
@@ -211,7 +211,7 @@ namespace TallaVo.ViewModel.Profil
                     {
                         if (this.montant.ElementAt(0) == '+')
                         {
-                            this.montant = this.montant.Replace("+", "");
+                            this.montant = this.montant.Substring(1);
                         }
                         if (this.montant.Contains('.'))
                         {
@@ -249,7 +249,7 @@ namespace TallaVo.ViewModel.Profil
                     {
                         if (this.montantEco.ElementAt(0) == '+')
                         {
-                            this.montantEco = this.montantEco.Replace("+", "");
+                            this.montantEco = this.montantEco.Substring(1);
                         }
                         if (this.montantEco.Contains('.'))
                         {

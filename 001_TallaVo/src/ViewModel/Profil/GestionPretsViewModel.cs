@@ -140,7 +140,7 @@ namespace TallaVo.ViewModel.Profil
 		}
 
 		/// <summary>
-		/// Accepts an arithmetic expression. A leading '+' triggers removal of '+' characters, '.'
+		/// Accepts an arithmetic expression. A leading '+' is removed, '.'
 		/// is turned into ',' as the decimal separator, and the result is rounded to 2 decimals.
 		/// For example, "10/3" is stored as "3,33". A negative result shows an error and empties
 		/// the field.
@@ -160,7 +160,7 @@ namespace TallaVo.ViewModel.Profil
                     {
                         if (montantEmprunte.ElementAt(0) == '+')
                         {
-                            montantEmprunte = montantEmprunte.Replace("+", "");
+                            montantEmprunte = montantEmprunte.Substring(1);
                         }
                         if (montantEmprunte.Contains('.'))
                         {
@@ -242,7 +242,7 @@ namespace TallaVo.ViewModel.Profil
                     {
                         if (soldePaye.ElementAt(0) == '+')
                         {
-                            soldePaye = soldePaye.Replace("+", "");
+                            soldePaye = soldePaye.Substring(1);
                         }
                         if (soldePaye.Contains('.'))
                         {

@@ -212,9 +212,12 @@ namespace TallaVo.ViewModel.Profil
         private void ExecuterSupprVoiture()
         {
             Voiture voitureASuppr = null;
-            // The lookup uses the model text. A key that is not in the dictionary leaves
-            // voitureASuppr null and shows the error.
-            ListeVoitures.TryGetValue(SelectedCarKey, out voitureASuppr);
+            // The lookup uses the model text. The placeholder, whose entry holds no car, or a key
+            // that is not in the dictionary leaves voitureASuppr null and shows the error.
+            if (SelectedCarKey != CarsManager.CHOOSE_CAR)
+            {
+                ListeVoitures.TryGetValue(SelectedCarKey, out voitureASuppr);
+            }
             if (voitureASuppr != null)
             {
                 VoitureSupprimee voitureSupprimee = new VoitureSupprimee(voitureASuppr.Modele, voitureASuppr.KmParcourus, voitureASuppr.PlaqueImmatriculation);
