@@ -71,6 +71,10 @@ namespace TallaVo.Tests.Ecrans
                 notes.Charger.Execute(null);
                 Assert.Same(prog.Locator.PluginAfficheVM, main.CurrentVMenu);
                 Assert.Same(notes.Plugin, prog.Locator.PluginAfficheVM.CurrentPlugin);
+
+                // Le manuel qu'ouvre Aide > "Manuel utilisateur" est à côté de l'exécutable, où le programme le cherche
+                string manuel = Path.Combine(FilesManager.GetExePath(), @"Manuel\Manuel_Utilisateur.pdf".Replace('\\', Path.DirectorySeparatorChar));
+                Assert.StartsWith("%PDF", File.ReadAllText(manuel));
             }
 
             PluginsLoader.FOLDER_PLUGINS = "Absent";

@@ -170,30 +170,37 @@ namespace ITallaVo.Services
         /// </summary>
         public Dictionary<string, Voiture> ReadVoituresSupprimes(string userId)
         {
-            ConnexionDB.Open();
-            OleDbCommand cmd = new OleDbCommand();
-            cmd.Connection = ConnexionDB;
-            // OLE DB binds parameters by position. The "?" takes the first parameter added,
-            // whatever name that parameter is given.
-            cmd.CommandText = "SELECT VEH.* FROM VEHICULE VEH, CONDUCTEUR COND WHERE VEH.IS_DELETED = TRUE AND VEH.VEHICULE_ID = COND.VEHICULE_ID AND COND.USER_ID = ?";
-            // A null userId is sent as DBNull. "USER_ID = NULL" matches no row, so a null id
-            // yields no vehicles.
-            cmd.Parameters.AddWithValue("@userId", (object)userId ?? DBNull.Value);
-            OleDbDataReader reader = cmd.ExecuteReader();
-
-            Dictionary<string, Voiture> listeVoituresSuppr = new Dictionary<string, Voiture>();
-
-            while (reader.Read())
+            // La connexion partagée est fermée même si la lecture échoue
+            try
             {
-                Voiture voiture = new Voiture();
-                voiture.Modele = reader["MODELE"].ToString();
-                voiture.PlaqueImmatriculation = reader["PLAQUE_IMMATRICULATION"].ToString();
-                voiture.KmParcourus = Convert.ToDouble(reader["KM_COMPTEUR"]);
-                listeVoituresSuppr.Add(voiture.Modele, voiture);
+                ConnexionDB.Open();
+                OleDbCommand cmd = new OleDbCommand();
+                cmd.Connection = ConnexionDB;
+                // OLE DB binds parameters by position. The "?" takes the first parameter added,
+                // whatever name that parameter is given.
+                cmd.CommandText = "SELECT VEH.* FROM VEHICULE VEH, CONDUCTEUR COND WHERE VEH.IS_DELETED = TRUE AND VEH.VEHICULE_ID = COND.VEHICULE_ID AND COND.USER_ID = ?";
+                // A null userId is sent as DBNull. "USER_ID = NULL" matches no row, so a null id
+                // yields no vehicles.
+                cmd.Parameters.AddWithValue("@userId", (object)userId ?? DBNull.Value);
+                OleDbDataReader reader = cmd.ExecuteReader();
+
+                Dictionary<string, Voiture> listeVoituresSuppr = new Dictionary<string, Voiture>();
+
+                while (reader.Read())
+                {
+                    Voiture voiture = new Voiture();
+                    voiture.Modele = reader["MODELE"].ToString();
+                    voiture.PlaqueImmatriculation = reader["PLAQUE_IMMATRICULATION"].ToString();
+                    voiture.KmParcourus = Convert.ToDouble(reader["KM_COMPTEUR"]);
+                    listeVoituresSuppr.Add(voiture.Modele, voiture);
+                }
+                reader.Close();
+                return listeVoituresSuppr;
             }
-            reader.Close();
-            ConnexionDB.Close();
-            return listeVoituresSuppr;
+            finally
+            {
+                ConnexionDB.Close();
+            }
         }
         #endregion
 

@@ -275,8 +275,8 @@ namespace TallaVo.ViewModel.Fichier
                 if(IsRegistered){
                     this.IsRegistered = SendRegisterMail(this.AdrMail);
                 }
-                // Must be read after SendRegisterMail, because a failed send resets IsRegistered
-                // to false. The saved profile then records that sign-up did not happen.
+                // Read after the send: a failed send has just set IsRegistered back to false, so
+                // the saved profile then records that sign-up did not happen.
                 monUser.IsRegisteredByMail = this.IsRegistered;
                 ViewModelLocator.ServiceFileXMLHandler.WriteInFileUsers(monUser);
                 // The profile is already written to the users file and its folder created before
