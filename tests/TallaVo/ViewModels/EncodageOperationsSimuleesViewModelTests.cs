@@ -52,5 +52,51 @@ namespace TallaVo.Tests.TallaVo.ViewModels
                     ViewModelLocator.ServiceFileHandlerCompta.ReadAllSimulations().Values.ElementAt(1).Select(o => o.Montant));
             }
         }
+
+        [Fact]
+        public void OperationsUniquesEtExceptionnellesNeComptentQuUneFois()
+        {
+            using (ProgrammeTest env = new ProgrammeTest())
+            {
+                GrapheSimuCoutsViewModel graphe = SimpleIoc.Default.GetInstance<GrapheSimuCoutsViewModel>();
+                SimuCoutsPrevisionViewModel simu = SimpleIoc.Default.GetInstance<SimuCoutsPrevisionViewModel>();
+                EncodageOperationsSimuleesViewModel vm = SimpleIoc.Default.GetInstance<EncodageOperationsSimuleesViewModel>();
+                env.Connecter();
+                Messenger.Default.Send(new Dictionary<string, CompteBancaire>
+                {
+                    { AccountsManager.CHOOSE_ACCOUNT, new CompteBancaire(AccountsManager.CHOOSE_ACCOUNT, 0) },
+                    { "Courant", new CompteBancaire("Courant", 1000) }
+                }, MessengerManager.MAJ_COMPTES);
+                simu.SelectedAccountKey = "Courant";
+                void Encoder(string description, string montant, int indexPeriode)
+                {
+                    vm.Description = description;
+                    vm.Montant = montant;
+                    vm.IndexPeriode = indexPeriode;
+                    vm.DateOperation = new DateTime(2025, 6, 1);
+                    vm.Ajouter.Execute(null);
+                }
+
+                // 24 mois : Loyer mensuel, Prime unique (index 4), Voiture exceptionnelle (index 5)
+                simu.NomSimulation = "Deux ans";
+                simu.SelectedDuree = 24;
+                simu.Ajouter.Execute(null);
+                simu.Lancer.Execute(null);
+                Encoder("Loyer", "-650", 0);
+                Encoder("Prime", "+500", 4);
+                Encoder("Voiture", "-1000", 5);
+                Assert.Equal(new[] { -7300.0, -15100.0 }, graphe.ListeSoldes);
+
+                // 12 mois : la Prime unique seule
+                simu.NomSimulation = "Un an";
+                simu.SelectedDuree = 12;
+                simu.Ajouter.Execute(null);
+                simu.Lancer.Execute(null);
+                Encoder("Prime", "+500", 4);
+
+                // Rentrées unique, mensuelle, exceptionnelle et total
+                Assert.Equal(new[] { 500.0, 0, 0, 500 }, graphe.ListeRentrees.Take(4).Select(o => o.Montant));
+            }
+        }
     }
 }

@@ -290,15 +290,6 @@ namespace TallaVo.ViewModel.Outils
                             if (op.Periode == currentPrevision.DureeMois)
                             {
                                 versementUneSeuleAnnee += op.Montant;
-
-                                double mensualite = op.Montant / nbRepetitions;
-
-                                if(Math.Abs(Math.Round(mensualite, 2)*nbRepetitions) < Math.Abs(op.Montant))
-                                {
-                                    mensualite = mensualite - 0.01;
-                                }
-
-                                versementUnSeulMois += mensualite;
                             }
                             else if (op.Periode == 0)
                             {
@@ -343,16 +334,18 @@ namespace TallaVo.ViewModel.Outils
                     for (int j = debut; j < ListeSoldes.Count;)
                     {
                         // A yearly slot takes the operation as often as its period fits into
-                        // twelve months: 50 monthly adds 600, and 300 quarterly adds 1200.
+                        // twelve months: 50 monthly adds 600, and 300 quarterly adds 1200. An
+                        // exceptional or once-per-forecast operation is added once, in slot debut.
                         if (currentPrevision.DureeMois > 12)
                         {
-                            if (op.Periode != currentPrevision.DureeMois)
+                            if (op.Periode != currentPrevision.DureeMois && op.Periode != 0)
                             {
                                 ListeSoldes[j] += op.Montant * (12 / (double)op.Periode);
                             }
                             else
                             {
                                 ListeSoldes[j] += op.Montant;
+                                break;
                             }
                             j = j + 1;
                         }
