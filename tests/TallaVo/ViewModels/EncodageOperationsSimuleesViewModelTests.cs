@@ -15,6 +15,16 @@ namespace TallaVo.Tests.TallaVo.ViewModels
 {
     public class EncodageOperationsSimuleesViewModelTests
     {
+        // Le compte Courant (solde 1000) tel que le gestionnaire des comptes l'envoie aux écrans
+        private static void EnvoyerCompteCourant()
+        {
+            Messenger.Default.Send(new Dictionary<string, CompteBancaire>
+            {
+                { AccountsManager.CHOOSE_ACCOUNT, new CompteBancaire(AccountsManager.CHOOSE_ACCOUNT, 0) },
+                { "Courant", new CompteBancaire("Courant", 1000) }
+            }, MessengerManager.MAJ_COMPTES);
+        }
+
         [Fact]
         public void DeuxOperationsChangentLeSoldeFinalDuGrapheEtSontSauvegardees()
         {
@@ -24,11 +34,7 @@ namespace TallaVo.Tests.TallaVo.ViewModels
                 SimuCoutsPrevisionViewModel simu = SimpleIoc.Default.GetInstance<SimuCoutsPrevisionViewModel>();
                 EncodageOperationsSimuleesViewModel vm = SimpleIoc.Default.GetInstance<EncodageOperationsSimuleesViewModel>();
                 env.Connecter();
-                Messenger.Default.Send(new Dictionary<string, CompteBancaire>
-                {
-                    { AccountsManager.CHOOSE_ACCOUNT, new CompteBancaire(AccountsManager.CHOOSE_ACCOUNT, 0) },
-                    { "Courant", new CompteBancaire("Courant", 1000) }
-                }, MessengerManager.MAJ_COMPTES);
+                EnvoyerCompteCourant();
                 simu.NomSimulation = "Budget";
                 simu.SelectedAccountKey = "Courant";
                 simu.Ajouter.Execute(null);
@@ -62,11 +68,7 @@ namespace TallaVo.Tests.TallaVo.ViewModels
                 SimuCoutsPrevisionViewModel simu = SimpleIoc.Default.GetInstance<SimuCoutsPrevisionViewModel>();
                 EncodageOperationsSimuleesViewModel vm = SimpleIoc.Default.GetInstance<EncodageOperationsSimuleesViewModel>();
                 env.Connecter();
-                Messenger.Default.Send(new Dictionary<string, CompteBancaire>
-                {
-                    { AccountsManager.CHOOSE_ACCOUNT, new CompteBancaire(AccountsManager.CHOOSE_ACCOUNT, 0) },
-                    { "Courant", new CompteBancaire("Courant", 1000) }
-                }, MessengerManager.MAJ_COMPTES);
+                EnvoyerCompteCourant();
                 simu.SelectedAccountKey = "Courant";
                 void Encoder(string description, string montant, int indexPeriode)
                 {
