@@ -159,7 +159,7 @@ namespace TallaVo.ViewModel
             set
             {
                 curseurApp = value;
-                RaisePropertyChanged("curseurApp");
+                RaisePropertyChanged("CurseurApp");
             }
         }
 
@@ -169,7 +169,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemGestionPrets = value;
-                RaisePropertyChanged("itemGestionPrets");
+                RaisePropertyChanged("ItemGestionPrets");
             }
         }
 
@@ -179,7 +179,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemHistoriquePrets = value;
-                RaisePropertyChanged("itemHistoriquePrets");
+                RaisePropertyChanged("ItemHistoriquePrets");
             }
         }
 
@@ -189,7 +189,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemRecapPrets = value;
-                RaisePropertyChanged("itemRecapPrets");
+                RaisePropertyChanged("ItemRecapPrets");
             }
         }
 
@@ -199,7 +199,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemRecapDepensesPrevues = value;
-                RaisePropertyChanged("itemRecapDepensesPrevues");
+                RaisePropertyChanged("ItemRecapDepensesPrevues");
             }
         }
 
@@ -209,7 +209,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemGestionDepensesPrevues = value;
-                RaisePropertyChanged("itemGestionDepensesPrevues");
+                RaisePropertyChanged("ItemGestionDepensesPrevues");
             }
         }
 
@@ -219,7 +219,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemCalculateurSalaire = value;
-                RaisePropertyChanged("itemCalculateurSalaire");
+                RaisePropertyChanged("ItemCalculateurSalaire");
             }
         }
 
@@ -229,7 +229,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemShowOutputParams = value;
-                RaisePropertyChanged("itemShowOutputParams");
+                RaisePropertyChanged("ItemShowOutputParams");
             }
         }
 
@@ -239,7 +239,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemShowUserManuel = value;
-                RaisePropertyChanged("itemShowUserManuel");
+                RaisePropertyChanged("ItemShowUserManuel");
             }
         }
 
@@ -249,7 +249,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemContactSupport = value;
-                RaisePropertyChanged("itemContactSupport");
+                RaisePropertyChanged("ItemContactSupport");
             }
         }
 
@@ -259,7 +259,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemHistoriqueCpteBanc = value;
-                RaisePropertyChanged("itemHistoriqueCpteBanc");
+                RaisePropertyChanged("ItemHistoriqueCpteBanc");
             }
         }
 
@@ -269,7 +269,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemCloseApp = value;
-                RaisePropertyChanged("itemCloseApp");
+                RaisePropertyChanged("ItemCloseApp");
             }
         }
 
@@ -279,7 +279,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemGestionTemplateBancaire = value;
-                RaisePropertyChanged("itemGestionTemplateBancaire");
+                RaisePropertyChanged("ItemGestionTemplateBancaire");
             }
         }
 
@@ -289,7 +289,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemCreatePDF = value;
-                RaisePropertyChanged("itemCreatePDF");
+                RaisePropertyChanged("ItemCreatePDF");
             }
         }
 
@@ -299,7 +299,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemGestionDechets = value;
-                RaisePropertyChanged("itemGestionDechets");
+                RaisePropertyChanged("ItemGestionDechets");
             }
         }
 
@@ -309,7 +309,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemEncodageMvtBancaireAuto = value;
-                RaisePropertyChanged("itemEncodageMvtBancaireAuto");
+                RaisePropertyChanged("ItemEncodageMvtBancaireAuto");
             }
         }
 
@@ -319,7 +319,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemSituationFinances = value;
-                RaisePropertyChanged("itemSituationFinances");
+                RaisePropertyChanged("ItemSituationFinances");
             }
         }
 
@@ -329,7 +329,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemStatistiques = value;
-                RaisePropertyChanged("itemStatistiques");
+                RaisePropertyChanged("ItemStatistiques");
             }
         }
 
@@ -339,7 +339,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemUserParametres = value;
-                RaisePropertyChanged("itemUserParametres");
+                RaisePropertyChanged("ItemUserParametres");
             }
         }
 
@@ -349,7 +349,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemCalculateurMonnaie = value;
-                RaisePropertyChanged("itemCalculateurMonnaie");
+                RaisePropertyChanged("ItemCalculateurMonnaie");
             }
         }
 
@@ -359,7 +359,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemEncodageLevee = value;
-                RaisePropertyChanged("itemEncodageLevee");
+                RaisePropertyChanged("ItemEncodageLevee");
             }
         }
 
@@ -369,7 +369,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemGestionCategorie = value;
-                RaisePropertyChanged("itemGestionCategorie");
+                RaisePropertyChanged("ItemGestionCategorie");
             }
         }
 
@@ -379,7 +379,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemGestionVoiture = value;
-                RaisePropertyChanged("itemGestionVoiture");
+                RaisePropertyChanged("ItemGestionVoiture");
             }
         }
 
@@ -389,7 +389,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemEcranConnexion = value;
-                RaisePropertyChanged("itemEcranConnexion");
+                RaisePropertyChanged("ItemEcranConnexion");
             }
         }
 
@@ -399,7 +399,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemHistoriqueAuto = value;
-                RaisePropertyChanged("itemHistoriqueAuto");
+                RaisePropertyChanged("ItemHistoriqueAuto");
             }
         }
 
@@ -409,7 +409,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemEncodageMvtBancaireInterne = value;
-                RaisePropertyChanged("itemEncodageMvtBancaireInterne");
+                RaisePropertyChanged("ItemEncodageMvtBancaireInterne");
             }
         }
 
@@ -419,7 +419,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemNewSimulation = value;
-                RaisePropertyChanged("itemNewSimulation");
+                RaisePropertyChanged("ItemNewSimulation");
             }
         }
 
@@ -429,7 +429,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemEncodageSimulation = value;
-                RaisePropertyChanged("itemEncodageSimulation");
+                RaisePropertyChanged("ItemEncodageSimulation");
             }
         }
 
@@ -439,7 +439,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemGestionCompte = value;
-                RaisePropertyChanged("itemGestionCompte");
+                RaisePropertyChanged("ItemGestionCompte");
             }
         }
 
@@ -449,7 +449,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemCreateUser = value;
-                RaisePropertyChanged("itemCreateUser");
+                RaisePropertyChanged("ItemCreateUser");
             }
         }
 
@@ -459,7 +459,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemDetailsCategorie = value;
-                RaisePropertyChanged("itemDetailsCategorie");
+                RaisePropertyChanged("ItemDetailsCategorie");
             }
         }
 
@@ -469,7 +469,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemDetailsCompte = value;
-                RaisePropertyChanged("itemDetailsCompte");
+                RaisePropertyChanged("ItemDetailsCompte");
             }
         }
 
@@ -479,7 +479,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemDetailsVoiture = value;
-                RaisePropertyChanged("itemDetailsVoiture");
+                RaisePropertyChanged("ItemDetailsVoiture");
             }
         }
 
@@ -489,7 +489,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemDetailsLeveePoubelle = value;
-                RaisePropertyChanged("itemDetailsLeveePoubelle");
+                RaisePropertyChanged("ItemDetailsLeveePoubelle");
             }
         }
 
@@ -499,7 +499,7 @@ namespace TallaVo.ViewModel
             set
             {
                 itemEncodageMvtBancaire = value;
-                RaisePropertyChanged("itemEncodageMvtBancaire");
+                RaisePropertyChanged("ItemEncodageMvtBancaire");
             }
         }
 
@@ -509,7 +509,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemEncodageOpeBanc= value;
-                RaisePropertyChanged("menuItemEncodageOpeBanc");
+                RaisePropertyChanged("MenuItemEncodageOpeBanc");
             }
         }
 
@@ -519,7 +519,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemDetails = value;
-                RaisePropertyChanged("menuItemDetails");
+                RaisePropertyChanged("MenuItemDetails");
             }
         }
 
@@ -529,7 +529,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemHistorique = value;
-                RaisePropertyChanged("menuItemHistorique");
+                RaisePropertyChanged("MenuItemHistorique");
             }
         }
 
@@ -552,7 +552,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemHelp = value;
-                RaisePropertyChanged("menuItemHelp");
+                RaisePropertyChanged("MenuItemHelp");
             }
         }
 
@@ -565,7 +565,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemFichier = value;
-                RaisePropertyChanged("menuItemFichier");
+                RaisePropertyChanged("MenuItemFichier");
             }
         }
 
@@ -578,7 +578,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemEncodage = value;
-                RaisePropertyChanged("menuItemEncodage");
+                RaisePropertyChanged("MenuItemEncodage");
             }
         }
 
@@ -591,7 +591,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemAffichage = value;
-                RaisePropertyChanged("menuItemAffichage");
+                RaisePropertyChanged("MenuItemAffichage");
             }
         }
 
@@ -604,7 +604,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemOutils = value;
-                RaisePropertyChanged("menuItemOutils");
+                RaisePropertyChanged("MenuItemOutils");
             }
         }
 
@@ -617,7 +617,7 @@ namespace TallaVo.ViewModel
             set
             {
                 menuItemProfil = value;
-                RaisePropertyChanged("menuItemProfil");
+                RaisePropertyChanged("MenuItemProfil");
             }
         }
 
@@ -630,7 +630,7 @@ namespace TallaVo.ViewModel
             set
             {
                 currentVMenu = value;
-                RaisePropertyChanged("currentVMenu");
+                RaisePropertyChanged("CurrentVMenu");
             }
         }
 
@@ -658,7 +658,7 @@ namespace TallaVo.ViewModel
                     CurrentUser = new User(InfosMenuTallaVo.PROFIL, string.Empty);
                     Messenger.Default.Send(1, MessengerManager.LOGOUT);
                 }
-                RaisePropertyChanged("isLogin");
+                RaisePropertyChanged("IsLogin");
             }
         }
 
@@ -671,7 +671,7 @@ namespace TallaVo.ViewModel
             set
             {
                 currentUser = value;
-                RaisePropertyChanged("currentUser");
+                RaisePropertyChanged("CurrentUser");
             }
         }
 
@@ -721,7 +721,7 @@ namespace TallaVo.ViewModel
             set
             {
                 hActu = value;
-                RaisePropertyChanged("hActu");
+                RaisePropertyChanged("HActu");
             }
         }
 
@@ -731,7 +731,7 @@ namespace TallaVo.ViewModel
             set
             {
                 titleWindow = value;
-                RaisePropertyChanged("titleWindow");
+                RaisePropertyChanged("TitleWindow");
             }
         }
         #endregion

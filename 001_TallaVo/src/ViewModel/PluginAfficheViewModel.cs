@@ -23,7 +23,7 @@ namespace TallaVo.ViewModel
         public IPlugin CurrentPlugin
         {
             get { return currentPlugin; }
-            set { currentPlugin = value; RaisePropertyChanged("currentPlugin"); }
+            set { currentPlugin = value; RaisePropertyChanged("CurrentPlugin"); }
         }
 
         public override bool CanCreatePDF

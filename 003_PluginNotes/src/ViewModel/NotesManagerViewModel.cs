@@ -124,9 +124,7 @@ namespace PluginNotes.ViewModel
             set
             {
                 titreNotes = value;
-                // Lower-case name does not match the property, so bindings on TitreNotes are not
-                // told of the change.
-                this.RaisePropertyChanged("titreNotes");
+                this.RaisePropertyChanged("TitreNotes");
             }
         }
 
@@ -140,8 +138,7 @@ namespace PluginNotes.ViewModel
             set
             {
                 contenu = value;
-                // Raised with the field name, not Contenu.
-                this.RaisePropertyChanged("contenu");
+                this.RaisePropertyChanged("Contenu");
             }
         }
 
@@ -212,7 +209,7 @@ namespace PluginNotes.ViewModel
             {
                 listeNotes = value;
                 // Raised as "listeNotes", not ListeNotes.
-                this.RaisePropertyChanged("listeNotes");
+                this.RaisePropertyChanged("ListeNotes");
             }
         }
 
@@ -234,7 +231,7 @@ namespace PluginNotes.ViewModel
                     Contenu = ListeNotes.ElementAt(IndexToDelete).Contenu;
                 }
 
-                this.RaisePropertyChanged("indexToDelete");
+                this.RaisePropertyChanged("IndexToDelete");
             }
         }
 

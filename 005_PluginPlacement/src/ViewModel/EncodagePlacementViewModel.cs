@@ -76,7 +76,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listeDepensesAffichees = value;
-                RaisePropertyChanged("listeDepensesAffichees");
+                RaisePropertyChanged("ListeDepensesAffichees");
             }
         }
 
@@ -86,7 +86,7 @@ namespace PluginPlacement.ViewModel
             set 
             { 
                 myCategories = value;
-                RaisePropertyChanged("myCategories");
+                RaisePropertyChanged("MyCategories");
             }
         }
 
@@ -96,7 +96,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listeNamesPlacements = value;
-                RaisePropertyChanged("listeNamesPlacements");
+                RaisePropertyChanged("ListeNamesPlacements");
             }
         }
 
@@ -106,7 +106,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 canBeEdited = value;
-                RaisePropertyChanged("canBeEdited");
+                RaisePropertyChanged("CanBeEdited");
             }
         }
 
@@ -123,7 +123,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 dateFin = value;
-                RaisePropertyChanged("dateFin");
+                RaisePropertyChanged("DateFin");
             }
         }
 
@@ -140,7 +140,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 
@@ -155,7 +155,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listeDepenses = value;
-                RaisePropertyChanged("listeDepenses");
+                RaisePropertyChanged("ListeDepenses");
             }
         }
 
@@ -165,7 +165,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listePlacements = value;
-                RaisePropertyChanged("listePlacements");
+                RaisePropertyChanged("ListePlacements");
             }
         }
 
@@ -175,7 +175,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listeComptesDebit = value;
-                RaisePropertyChanged("listeComptesDebit");
+                RaisePropertyChanged("ListeComptesDebit");
             }
         }
 
@@ -185,7 +185,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listeComptesCredit = value;
-                RaisePropertyChanged("listeComptesCredit");
+                RaisePropertyChanged("ListeComptesCredit");
             }
         }
 
@@ -198,7 +198,7 @@ namespace PluginPlacement.ViewModel
 	    set
 	    {
 		visibilityDates = value;
-		RaisePropertyChanged("visibilityDates");
+		RaisePropertyChanged("VisibilityDates");
 	    }
 	}
 
@@ -227,7 +227,7 @@ namespace PluginPlacement.ViewModel
                     SoldeSelectedDepense = string.Empty;
                     MsgConfirm=string.Empty;
                 }
-                RaisePropertyChanged("selectedDepenseKey");
+                RaisePropertyChanged("SelectedDepenseKey");
             }
         }
 
@@ -238,7 +238,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 soldeSelectedDepense = value;
-                RaisePropertyChanged("soldeSelectedDepense");
+                RaisePropertyChanged("SoldeSelectedDepense");
             }
         }
 
@@ -267,7 +267,7 @@ namespace PluginPlacement.ViewModel
 	    set
 	    {
 		msgConfirm = value;
-		RaisePropertyChanged("msgConfirm");
+		RaisePropertyChanged("MsgConfirm");
 	    }
 	}
 
@@ -281,7 +281,7 @@ namespace PluginPlacement.ViewModel
 	    set
 	    {
 		nom = value;
-		RaisePropertyChanged("nom");
+		RaisePropertyChanged("Nom");
 	    }
 	}
 
@@ -303,7 +303,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 pdfUri = value;
-                RaisePropertyChanged("pdfUri");
+                RaisePropertyChanged("PdfUri");
             }
         }
         /// <summary>
@@ -350,7 +350,7 @@ namespace PluginPlacement.ViewModel
                 }
 
                 ReloadListeDepensesByAccount();
-                RaisePropertyChanged("selectedAccountKeyDebit");
+                RaisePropertyChanged("SelectedAccountKeyDebit");
             }
         }
 
@@ -379,7 +379,7 @@ namespace PluginPlacement.ViewModel
                     MsgNumCompteCredit = string.Empty;
                     SoldeSelectedAccountCredit = string.Empty;
                 }
-                RaisePropertyChanged("selectedAccountKeyCredit");
+                RaisePropertyChanged("SelectedAccountKeyCredit");
             }
         }
 
@@ -390,7 +390,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 msgNumCompteDebit = value;
-                RaisePropertyChanged("msgNumCompteDebit");
+                RaisePropertyChanged("MsgNumCompteDebit");
             }
         }
 
@@ -401,7 +401,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 msgNumCompteCredit = value;
-                RaisePropertyChanged("msgNumCompteCredit");
+                RaisePropertyChanged("MsgNumCompteCredit");
             }
         }
 
@@ -431,7 +431,7 @@ namespace PluginPlacement.ViewModel
 		    DateDeb = DateTime.Now;
 		    DateFin = DateTime.Now;
                 }
-                RaisePropertyChanged("selectedPlacementKey");
+                RaisePropertyChanged("SelectedPlacementKey");
             }
         }
 
@@ -504,13 +504,13 @@ namespace PluginPlacement.ViewModel
                         
 
                     }
-                    RaisePropertyChanged("montant");
+                    RaisePropertyChanged("Montant");
                 }
                 catch(FormatException)
                 {
                     ServiceProvider.GetService<IMessageBoxService>().ShowError("La somme investie n'est pas un nombre!");
                     montant=string.Empty;
-                    RaisePropertyChanged("montant");
+                    RaisePropertyChanged("Montant");
                 }
             }
         }

@@ -106,7 +106,7 @@ namespace PluginPlacement.ViewModel
                 if (value) { HeightExpander = 370; }
                 else { HeightExpander = 25; }
 
-                RaisePropertyChanged("isExpanded");
+                RaisePropertyChanged("IsExpanded");
             }
         }
 
@@ -119,7 +119,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listeComptes = value;
-                RaisePropertyChanged("listeComptes");
+                RaisePropertyChanged("ListeComptes");
             }
         }
 
@@ -132,7 +132,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listeOtherComptes = value;
-                RaisePropertyChanged("listeOtherComptes");
+                RaisePropertyChanged("ListeOtherComptes");
             }
         }
 
@@ -145,7 +145,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 comptePlacement = value;
-                RaisePropertyChanged("comptePlacement");
+                RaisePropertyChanged("ComptePlacement");
             }
         }
 
@@ -158,7 +158,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 heightExpander = value;
-                RaisePropertyChanged("heightExpander");
+                RaisePropertyChanged("HeightExpander");
             }
         }
 
@@ -185,7 +185,7 @@ namespace PluginPlacement.ViewModel
                     PdfUri = ListePlacements.ElementAt(IndexToDelete).PdfLinked;
                 }
 
-                RaisePropertyChanged("indexToDelete");
+                RaisePropertyChanged("IndexToDelete");
             }
         }
 
@@ -198,7 +198,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 pdfUri = value;
-                RaisePropertyChanged("pdfUri");
+                RaisePropertyChanged("PdfUri");
             }
         }
 
@@ -213,7 +213,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 msgNumCompte = value;
-                RaisePropertyChanged("msgNumCompte");
+                RaisePropertyChanged("MsgNumCompte");
             }
         }
 
@@ -226,7 +226,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 msgNumOtherCompte = value;
-                RaisePropertyChanged("msgNumOtherCompte");
+                RaisePropertyChanged("MsgNumOtherCompte");
             }
         }
 
@@ -249,7 +249,7 @@ namespace PluginPlacement.ViewModel
                 }
                 else { MsgNumCompte = string.Empty; }
 
-                RaisePropertyChanged("selectedAccountKey");
+                RaisePropertyChanged("SelectedAccountKey");
             }
         }
 
@@ -273,7 +273,7 @@ namespace PluginPlacement.ViewModel
                 }
                 else { MsgNumOtherCompte = string.Empty; }
 
-                RaisePropertyChanged("selectedOtherAccountKey");
+                RaisePropertyChanged("SelectedOtherAccountKey");
             }
         }
 
@@ -286,7 +286,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 nom = value;
-                RaisePropertyChanged("nom");
+                RaisePropertyChanged("Nom");
             }
         }
 
@@ -348,13 +348,13 @@ namespace PluginPlacement.ViewModel
                             
                     }
 
-                    RaisePropertyChanged("montant");
+                    RaisePropertyChanged("Montant");
                 }
                 catch (FormatException)
                 {
                     ServiceProvider.GetService<IMessageBoxService>().ShowError("La somme investie n'est pas un nombre!");
                     montant = string.Empty;
-                    RaisePropertyChanged("montant");
+                    RaisePropertyChanged("Montant");
                 }
             }
         }
@@ -382,13 +382,13 @@ namespace PluginPlacement.ViewModel
                         double v = double.Parse(valeurActu);
                     }
 
-                    RaisePropertyChanged("valeurActu");
+                    RaisePropertyChanged("ValeurActu");
                 }
                 catch (FormatException)
                 {
                     ServiceProvider.GetService<IMessageBoxService>().ShowError("La valeur actuelle n'est pas un nombre!");
                     valeurActu = string.Empty;
-                    RaisePropertyChanged("valeurActu");
+                    RaisePropertyChanged("ValeurActu");
                 }
             }
         }
@@ -402,7 +402,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 dateFin = value;
-                RaisePropertyChanged("dateFin");
+                RaisePropertyChanged("DateFin");
             }
         }
 
@@ -415,7 +415,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 
@@ -428,7 +428,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 dateOperation = value;
-                RaisePropertyChanged("dateOperation");
+                RaisePropertyChanged("DateOperation");
             }
         }
 
@@ -441,7 +441,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 listePlacements = value;
-                RaisePropertyChanged("listePlacements");
+                RaisePropertyChanged("ListePlacements");
             }
         }
 
@@ -454,7 +454,7 @@ namespace PluginPlacement.ViewModel
             set
             {
                 myCategories = value;
-                RaisePropertyChanged("myCategories");
+                RaisePropertyChanged("MyCategories");
             }
         }
 

@@ -63,7 +63,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 selectedOpeIndex = value;
-                this.RaisePropertyChanged("selectedOpeIndex");
+                this.RaisePropertyChanged("SelectedOpeIndex");
             }
         }
 
@@ -91,7 +91,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.isVacances = value;
-                this.RaisePropertyChanged("isVacances");
+                this.RaisePropertyChanged("IsVacances");
             }
         }
 
@@ -108,7 +108,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.isOtherPeriods = value;
-                this.RaisePropertyChanged("isOtherPeriods");
+                this.RaisePropertyChanged("IsOtherPeriods");
             }
         }
 
@@ -141,7 +141,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.myCategories = value;
-                this.RaisePropertyChanged("myCategories");
+                this.RaisePropertyChanged("MyCategories");
             }
         }
 
@@ -158,7 +158,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.userList = value;
-                this.RaisePropertyChanged("userList");
+                this.RaisePropertyChanged("UserList");
             }
         }
 
@@ -183,7 +183,7 @@ namespace TallaVo.ViewModel.Affichage
                     UserList.TryGetValue(this.UserSelectedKey, out userSelected);
                 }
 
-                this.RaisePropertyChanged("userSelectedKey");
+                this.RaisePropertyChanged("UserSelectedKey");
             }
         }
 
@@ -200,7 +200,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.montantGlobal = value;
-                this.RaisePropertyChanged("montantGlobal");
+                this.RaisePropertyChanged("MontantGlobal");
             }
         }
 
@@ -217,7 +217,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.selectedCategory = value;
-                this.RaisePropertyChanged("selectedCategory");
+                this.RaisePropertyChanged("SelectedCategory");
             }
         }
 
@@ -234,7 +234,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.dateFin = value;
-                this.RaisePropertyChanged("dateFin");
+                this.RaisePropertyChanged("DateFin");
             }
         }
 
@@ -251,7 +251,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.dateDeb = value;
-                this.RaisePropertyChanged("dateDeb");
+                this.RaisePropertyChanged("DateDeb");
             }
         }
 

@@ -68,7 +68,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 datePesee = value;
-                base.RaisePropertyChanged("datePesee");
+                base.RaisePropertyChanged("DatePesee");
             }
         }
 
@@ -78,7 +78,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeAnnees = value;
-                base.RaisePropertyChanged("listeAnnees");
+                base.RaisePropertyChanged("ListeAnnees");
             }
         }
 
@@ -88,7 +88,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 coutGlobal = value;
-                base.RaisePropertyChanged("coutGlobal");
+                base.RaisePropertyChanged("CoutGlobal");
             }
         }
 
@@ -98,7 +98,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listePesees = value;
-                base.RaisePropertyChanged("listePesees");
+                base.RaisePropertyChanged("ListePesees");
             }
         }
 

@@ -89,7 +89,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 selectedOpeIndex = value;
-                RaisePropertyChanged("selectedOpeIndex");
+                RaisePropertyChanged("SelectedOpeIndex");
             }
         }
 
@@ -116,7 +116,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 isVacances = value;
-                RaisePropertyChanged("isVacances");
+                RaisePropertyChanged("IsVacances");
             }
         }
 
@@ -132,7 +132,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 isOtherPeriods = value;
-                RaisePropertyChanged("isOtherPeriods");
+                RaisePropertyChanged("IsOtherPeriods");
             }
         }
 
@@ -157,7 +157,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 userList = value;
-                RaisePropertyChanged("userList");
+                RaisePropertyChanged("UserList");
             }
         }
 
@@ -182,7 +182,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 montantGlobal = value;
-                RaisePropertyChanged("montantGlobal");
+                RaisePropertyChanged("MontantGlobal");
             }
         }
 
@@ -204,7 +204,7 @@ namespace TallaVo.ViewModel.Affichage
                     // If the key is not in UserList, TryGetValue sets userSelected to null.
                     this.UserList.TryGetValue(this.UserSelectedKey, out this.userSelected);
                 }
-                RaisePropertyChanged("userSelectedKey");
+                RaisePropertyChanged("UserSelectedKey");
             }
         }
 
@@ -235,7 +235,7 @@ namespace TallaVo.ViewModel.Affichage
                     this.MsgImmCar = string.Empty;
                 }
 
-                RaisePropertyChanged("selectedCarKey");
+                RaisePropertyChanged("SelectedCarKey");
             }
         }
 
@@ -251,7 +251,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 msgImmCar = value;
-                RaisePropertyChanged("msgImmCar");
+                RaisePropertyChanged("MsgImmCar");
             }
         }
 
@@ -267,7 +267,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.listeVoitures = value;
-                RaisePropertyChanged("listeVoitures");
+                RaisePropertyChanged("ListeVoitures");
             }
         }
 
@@ -283,7 +283,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.voitureGeree = value;
-                RaisePropertyChanged("voitureGeree");
+                RaisePropertyChanged("VoitureGeree");
             }
         }
 
@@ -299,7 +299,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateFin = value;
-                RaisePropertyChanged("dateFin");
+                RaisePropertyChanged("DateFin");
             }
         }
 
@@ -315,7 +315,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 

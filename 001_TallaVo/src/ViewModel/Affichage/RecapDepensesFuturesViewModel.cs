@@ -78,7 +78,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeDepenses = value;
-                RaisePropertyChanged("listeDepenses");
+                RaisePropertyChanged("ListeDepenses");
             }
         }
 
@@ -91,7 +91,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateFin = value;
-                RaisePropertyChanged("dateFin");
+                RaisePropertyChanged("DateFin");
             }
         }
 
@@ -104,7 +104,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 
@@ -125,7 +125,7 @@ namespace TallaVo.ViewModel.Affichage
                 // chosen month. For example, February gives the 28th or 29th.
                 DateFin = new DateTime(DateTime.Now.Year, endMonth, 1).AddMonths(1);
                 DateFin = DateFin.AddDays(-1);
-                RaisePropertyChanged("endPeriod");
+                RaisePropertyChanged("EndPeriod");
             }
         }
 
@@ -143,7 +143,7 @@ namespace TallaVo.ViewModel.Affichage
                 // Keeps today's day but clamps it to the month's length. For example, the 31st
                 // with February chosen gives the 28th or 29th.
                 DateDeb = new DateTime(DateTime.Now.Year, startMonth, Math.Min(DateTime.Now.Day, DateTime.DaysInMonth(DateTime.Now.Year, startMonth)));
-                RaisePropertyChanged("startPeriod");
+                RaisePropertyChanged("StartPeriod");
             }
         }
 
@@ -156,7 +156,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 msgDepensesMonth = value;
-                RaisePropertyChanged("msgDepensesMonth");
+                RaisePropertyChanged("MsgDepensesMonth");
             }
         }
 

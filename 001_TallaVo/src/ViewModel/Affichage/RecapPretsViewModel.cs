@@ -65,10 +65,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.listePretsAffichees = value;
-                // The name passed is the lowercase field name, not the property name, so bindings
-                // on ListePretsAffichees are not told of a replacement; MaJAllPrets assigns a new
-                // collection through this setter.
-                RaisePropertyChanged("listePretsAffichees");
+                RaisePropertyChanged("ListePretsAffichees");
             }
         }
 
@@ -93,7 +90,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.msgPretGlobal = value;
-                RaisePropertyChanged("msgPretGlobal");
+                RaisePropertyChanged("MsgPretGlobal");
             }
         }
 
@@ -106,7 +103,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.msgMensualiteGlobale= value;
-                RaisePropertyChanged("msgMensualiteGlobale");
+                RaisePropertyChanged("MsgMensualiteGlobale");
             }
         }
         #endregion

@@ -89,7 +89,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 choosenDate = value;
-                RaisePropertyChanged("choosenDate");
+                RaisePropertyChanged("ChoosenDate");
                 CalculerValuesGraphiques();
                 AnneeEnCours = "Année " + choosenDate.Year;
             }
@@ -103,7 +103,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 total = value;
-                RaisePropertyChanged("total");
+                RaisePropertyChanged("Total");
             }
         }
         /// <summary>
@@ -115,7 +115,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 valuesGraphiqueAffichees = value;
-                RaisePropertyChanged("valuesGraphiqueAffichees");
+                RaisePropertyChanged("ValuesGraphiqueAffichees");
             }
         }
         /// <summary>
@@ -127,7 +127,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 valuesGraphique = value;
-                RaisePropertyChanged("valuesGraphique");
+                RaisePropertyChanged("ValuesGraphique");
             }
         }
         /// <summary>
@@ -139,7 +139,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeComptes = value;
-                RaisePropertyChanged("listeComptes");
+                RaisePropertyChanged("ListeComptes");
             }
         }
         /// <summary>
@@ -151,7 +151,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeComptesCredit = value;
-                RaisePropertyChanged("listeComptesCredit");
+                RaisePropertyChanged("ListeComptesCredit");
             }
         }
         /// <summary>
@@ -163,7 +163,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeComptesSuppr = value;
-                RaisePropertyChanged("listeComptesSuppr");
+                RaisePropertyChanged("ListeComptesSuppr");
             }
         }
         /// <summary>
@@ -175,7 +175,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 msgAmountToSpend = value;
-                RaisePropertyChanged("msgAmountToSpend");
+                RaisePropertyChanged("MsgAmountToSpend");
             }
         }
         /// <summary>
@@ -203,7 +203,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 headerVisibilityCredit = value;
-                RaisePropertyChanged("headerVisibilityCredit");
+                RaisePropertyChanged("HeaderVisibilityCredit");
             }
         }
         /// <summary>
@@ -215,7 +215,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 headerVisibilitySuppr = value;
-                RaisePropertyChanged("headerVisibilitySuppr");
+                RaisePropertyChanged("HeaderVisibilitySuppr");
             }
         }
         /// <summary>
@@ -227,7 +227,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 msgSolde = value;
-                RaisePropertyChanged("msgSolde");
+                RaisePropertyChanged("MsgSolde");
             }
         }
         /// <summary>
@@ -239,7 +239,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 anneeEnCours = value;
-                RaisePropertyChanged("anneeEnCours");
+                RaisePropertyChanged("AnneeEnCours");
             }
         }
         /// <summary>
@@ -251,7 +251,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 colorMsgCcl = value;
-                RaisePropertyChanged("colorMsgCcl");
+                RaisePropertyChanged("ColorMsgCcl");
             }
         }
         /// <summary>
@@ -263,7 +263,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 msgCcl = value;
-                RaisePropertyChanged("msgCcl");
+                RaisePropertyChanged("MsgCcl");
             }
         }
         /// <summary>
@@ -275,7 +275,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 isExpanded = value;
-                RaisePropertyChanged("isExpanded");
+                RaisePropertyChanged("IsExpanded");
             }
         }
         #endregion

@@ -97,7 +97,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.userList = value;
-                RaisePropertyChanged("userList");
+                RaisePropertyChanged("UserList");
             }
         }
 
@@ -121,7 +121,7 @@ namespace TallaVo.ViewModel.Affichage
                     // a notification of its own.
                     this.UserList.TryGetValue(this.UserSelectedKey, out this.userSelected);
                 }
-                RaisePropertyChanged("userSelectedKey");
+                RaisePropertyChanged("UserSelectedKey");
             }
         }
 
@@ -138,7 +138,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 totalGlobal = value;
-                RaisePropertyChanged("totalGlobal");
+                RaisePropertyChanged("TotalGlobal");
             }
         }
 
@@ -155,7 +155,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 totalCredit = value;
-                RaisePropertyChanged("totalCredit");
+                RaisePropertyChanged("TotalCredit");
             }
         }
 
@@ -172,7 +172,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 totalDepenses = value;
-                RaisePropertyChanged("totalDepenses");
+                RaisePropertyChanged("TotalDepenses");
             }
         }
 
@@ -201,7 +201,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.isVacances = value;
-                RaisePropertyChanged("isVacances");
+                RaisePropertyChanged("IsVacances");
             }
         }
 
@@ -218,7 +218,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 isOtherPeriods = value;
-                RaisePropertyChanged("isOtherPeriods");
+                RaisePropertyChanged("IsOtherPeriods");
             }
         }
 
@@ -234,7 +234,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateFin = value;
-                RaisePropertyChanged("dateFin");
+                RaisePropertyChanged("DateFin");
             }
         }
 
@@ -250,7 +250,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 
@@ -299,7 +299,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.selectedIndexCategory = value;
-                RaisePropertyChanged("selectedIndexCategory");
+                RaisePropertyChanged("SelectedIndexCategory");
             }
         }
 

@@ -61,7 +61,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.isCheckedTable = value;
-                RaisePropertyChanged("isCheckedTable");
+                RaisePropertyChanged("IsCheckedTable");
             }
         }
 
@@ -74,7 +74,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.isCheckedGraph = value;
-                RaisePropertyChanged("isCheckedGraph");
+                RaisePropertyChanged("IsCheckedGraph");
             }
         }
 

@@ -66,7 +66,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 indexToDelete = value;
-                RaisePropertyChanged("indexToDelete");
+                RaisePropertyChanged("IndexToDelete");
             }
         }
 
@@ -82,7 +82,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 datePesee = value;
-                RaisePropertyChanged("datePesee");
+                RaisePropertyChanged("DatePesee");
             }
         }
 
@@ -98,7 +98,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 coutGlobal = value;
-                RaisePropertyChanged("coutGlobal");
+                RaisePropertyChanged("CoutGlobal");
             }
         }
 
@@ -134,7 +134,7 @@ namespace TallaVo.ViewModel.Encodages
                         }
                     }
 
-                    RaisePropertyChanged("pesee");
+                    RaisePropertyChanged("Pesee");
                 }
                 catch (FormatException)
                 {
@@ -158,7 +158,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 listePesees = value;
-                RaisePropertyChanged("listePesees");
+                RaisePropertyChanged("ListePesees");
             }
         }
 

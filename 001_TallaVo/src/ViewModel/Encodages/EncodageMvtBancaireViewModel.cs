@@ -154,7 +154,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.dateOperation = value;
-                this.RaisePropertyChanged("dateOperation");
+                this.RaisePropertyChanged("DateOperation");
             }
         }
 
@@ -172,7 +172,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listePrets = value;
-                this.RaisePropertyChanged("listePrets");
+                this.RaisePropertyChanged("ListePrets");
             }
         }
 
@@ -190,7 +190,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeDepenses = value;
-                this.RaisePropertyChanged("listeDepenses");
+                this.RaisePropertyChanged("ListeDepenses");
             }
         }
 
@@ -208,7 +208,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeComptes = value;
-                this.RaisePropertyChanged("listeComptes");
+                this.RaisePropertyChanged("ListeComptes");
             }
         }
 
@@ -226,7 +226,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeTemplatesOperations = value;
-                this.RaisePropertyChanged("listeTemplatesOperations");
+                this.RaisePropertyChanged("ListeTemplatesOperations");
             }
         }
 
@@ -244,7 +244,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.selectedPretKey = value;
-                this.RaisePropertyChanged("selectedPretKey");
+                this.RaisePropertyChanged("SelectedPretKey");
             }
         }
 
@@ -279,7 +279,7 @@ namespace TallaVo.ViewModel.Encodages
                     this.selectedDepense = null;
                     this.SoldeSelectedDepense = string.Empty;
                 }
-                this.RaisePropertyChanged("selectedDepenseKey");
+                this.RaisePropertyChanged("SelectedDepenseKey");
             }
         }
 
@@ -308,7 +308,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.msgNumCompte = value;
-                this.RaisePropertyChanged("msgNumCompte");
+                this.RaisePropertyChanged("MsgNumCompte");
             }
         }
 
@@ -326,7 +326,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.msgConfirm = value;
-                this.RaisePropertyChanged("msgConfirm");
+                this.RaisePropertyChanged("MsgConfirm");
             }
         }
 
@@ -341,7 +341,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.pdfUri = value;
-                this.RaisePropertyChanged("pdfUri");
+                this.RaisePropertyChanged("PdfUri");
             }
         }
 
@@ -372,7 +372,7 @@ namespace TallaVo.ViewModel.Encodages
                 // The expense list is reloaded because the total entry is tagged with the selected
                 // account.
                 this.ReloadListeDepensesByAccount();
-                this.RaisePropertyChanged("selectedAccountKey");
+                this.RaisePropertyChanged("SelectedAccountKey");
             }
         }
 
@@ -390,7 +390,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.soldeSelectedAccount = value;
-                this.RaisePropertyChanged("soldeSelectedAccount");
+                this.RaisePropertyChanged("SoldeSelectedAccount");
             }
         }
 
@@ -408,7 +408,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.soldeSelectedDepense = value;
-                this.RaisePropertyChanged("soldeSelectedDepense");
+                this.RaisePropertyChanged("SoldeSelectedDepense");
             }
         }
 
@@ -426,7 +426,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.selectedCategory = value;
-                this.RaisePropertyChanged("selectedCategory");
+                this.RaisePropertyChanged("SelectedCategory");
             }
         }
 
@@ -444,7 +444,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.place = value;
-                this.RaisePropertyChanged("place");
+                this.RaisePropertyChanged("Place");
             }
         }
 
@@ -462,7 +462,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.commentaire = value;
-                this.RaisePropertyChanged("commentaire");
+                this.RaisePropertyChanged("Commentaire");
             }
         }
 
@@ -505,7 +505,7 @@ namespace TallaVo.ViewModel.Encodages
                             this.montant = (double.Parse(this.montant) * -1).ToString();
                         }
                     }
-                    this.RaisePropertyChanged("montant");
+                    this.RaisePropertyChanged("Montant");
                 }
                 catch (FormatException)
                 {
@@ -528,7 +528,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isPretStop = value;
-                this.RaisePropertyChanged("isPretStop");
+                this.RaisePropertyChanged("IsPretStop");
             }
         }
 
@@ -555,7 +555,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isNewTemplateOperation = value;
-                this.RaisePropertyChanged("isNewTemplateOperation");
+                this.RaisePropertyChanged("IsNewTemplateOperation");
             }
         }
 
@@ -576,7 +576,7 @@ namespace TallaVo.ViewModel.Encodages
                 // A change of direction reloads the expense list, because the total and the
                 // amounts shown use monthly amounts on a credit and expected amounts on a debit.
                 this.ReloadListeDepensesByAccount();
-                this.RaisePropertyChanged("isCredite");
+                this.RaisePropertyChanged("IsCredite");
             }
         }
 
@@ -594,7 +594,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isDebite = value;
-                this.RaisePropertyChanged("isDebite");
+                this.RaisePropertyChanged("IsDebite");
             }
         }
 
@@ -612,7 +612,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isVacances = value;
-                this.RaisePropertyChanged("isVacances");
+                this.RaisePropertyChanged("IsVacances");
             }
         }
 
@@ -630,7 +630,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.indexCompte = value;
-                this.RaisePropertyChanged("indexCompte");
+                this.RaisePropertyChanged("IndexCompte");
             }
         }
 
@@ -677,7 +677,7 @@ namespace TallaVo.ViewModel.Encodages
                         this.SelectedPretKey = tempOpeBanc.NomPret;
                     }
                 }
-                this.RaisePropertyChanged("indexTemplateOperation");
+                this.RaisePropertyChanged("IndexTemplateOperation");
             }
         }
 
@@ -695,7 +695,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listePretsAffichees = value;
-                this.RaisePropertyChanged("listePretsAffichees");
+                this.RaisePropertyChanged("ListePretsAffichees");
             }
         }
 
@@ -713,7 +713,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeDepensesAffichees = value;
-                this.RaisePropertyChanged("listeDepensesAffichees");
+                this.RaisePropertyChanged("ListeDepensesAffichees");
             }
         }
 
@@ -731,7 +731,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.myCategories = value;
-                this.RaisePropertyChanged("myCategories");
+                this.RaisePropertyChanged("MyCategories");
             }
         }
 
@@ -749,7 +749,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.templatesOperations = value;
-                this.RaisePropertyChanged("templatesOperations");
+                this.RaisePropertyChanged("TemplatesOperations");
             }
         }
 

@@ -170,7 +170,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.dateOperation = value;
-                this.RaisePropertyChanged("dateOperation");
+                this.RaisePropertyChanged("DateOperation");
             }
         }
 
@@ -184,7 +184,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listePrets = value;
-                this.RaisePropertyChanged("listePrets");
+                this.RaisePropertyChanged("ListePrets");
             }
         }
 
@@ -198,7 +198,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeDepenses = value;
-                this.RaisePropertyChanged("listeDepenses");
+                this.RaisePropertyChanged("ListeDepenses");
             }
         }
 
@@ -212,7 +212,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeComptes = value;
-                this.RaisePropertyChanged("listeComptes");
+                this.RaisePropertyChanged("ListeComptes");
             }
         }
 
@@ -226,7 +226,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeVoitures = value;
-                this.RaisePropertyChanged("listeVoitures");
+                this.RaisePropertyChanged("ListeVoitures");
             }
         }
 
@@ -254,7 +254,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isPretStop = value;
-                this.RaisePropertyChanged("isPretStop");
+                this.RaisePropertyChanged("IsPretStop");
             }
         }
 
@@ -281,7 +281,7 @@ namespace TallaVo.ViewModel.Encodages
                 // is computed differently for each.
                 this.ReloadListeDepensesByAccount();
 
-                this.RaisePropertyChanged("isCredite");
+                this.RaisePropertyChanged("IsCredite");
             }
         }
 
@@ -295,7 +295,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isDebite = value;
-                this.RaisePropertyChanged("isDebite");
+                this.RaisePropertyChanged("IsDebite");
             }
         }
 
@@ -323,7 +323,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isVacances = value;
-                this.RaisePropertyChanged("isVacances");
+                this.RaisePropertyChanged("IsVacances");
             }
         }
 
@@ -337,7 +337,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isEnabledKM = value;
-                this.RaisePropertyChanged("isEnabledKM");
+                this.RaisePropertyChanged("IsEnabledKM");
             }
         }
 
@@ -351,7 +351,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.isEnabledOpe = value;
-                this.RaisePropertyChanged("isEnabledOpe");
+                this.RaisePropertyChanged("IsEnabledOpe");
             }
         }
 
@@ -381,7 +381,7 @@ namespace TallaVo.ViewModel.Encodages
                     this.IsEnabledOpe = true;
                 }
 
-                this.RaisePropertyChanged("isAutre");
+                this.RaisePropertyChanged("IsAutre");
             }
         }
 
@@ -409,7 +409,7 @@ namespace TallaVo.ViewModel.Encodages
                     this.IsEnabledOpe = true;
                 }
 
-                this.RaisePropertyChanged("isEntretien");
+                this.RaisePropertyChanged("IsEntretien");
             }
         }
 
@@ -437,7 +437,7 @@ namespace TallaVo.ViewModel.Encodages
                     this.LitresAchetes = "0";
                 }
 
-                this.RaisePropertyChanged("isCarburant");
+                this.RaisePropertyChanged("IsCarburant");
             }
         }
 
@@ -452,7 +452,7 @@ namespace TallaVo.ViewModel.Encodages
             {
                 this.voitureGeree = value;
                 this.AfficherConso();
-                this.RaisePropertyChanged("voitureGeree");
+                this.RaisePropertyChanged("VoitureGeree");
             }
         }
 
@@ -467,7 +467,7 @@ namespace TallaVo.ViewModel.Encodages
             {
                 this.selectedPretKey = value;
 
-                this.RaisePropertyChanged("selectedPretKey");
+                this.RaisePropertyChanged("SelectedPretKey");
             }
         }
 
@@ -507,7 +507,7 @@ namespace TallaVo.ViewModel.Encodages
                     this.SoldeSelectedDepense = string.Empty;
                 }
 
-                this.RaisePropertyChanged("selectedDepenseKey");
+                this.RaisePropertyChanged("SelectedDepenseKey");
             }
         }
 
@@ -521,7 +521,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.soldeSelectedDepense = value;
-                this.RaisePropertyChanged("soldeSelectedDepense");
+                this.RaisePropertyChanged("SoldeSelectedDepense");
             }
         }
 
@@ -561,7 +561,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.pdfUri = value;
-                this.RaisePropertyChanged("pdfUri");
+                this.RaisePropertyChanged("PdfUri");
             }
         }
 
@@ -575,7 +575,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.commentaire = value;
-                this.RaisePropertyChanged("commentaire");
+                this.RaisePropertyChanged("Commentaire");
             }
         }
 
@@ -589,7 +589,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.msgImmCar = value;
-                this.RaisePropertyChanged("msgImmCar");
+                this.RaisePropertyChanged("MsgImmCar");
             }
         }
 
@@ -603,7 +603,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.msgNumCompte = value;
-                this.RaisePropertyChanged("msgNumCompte");
+                this.RaisePropertyChanged("MsgNumCompte");
             }
         }
 
@@ -617,7 +617,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.msgConfirm = value;
-                this.RaisePropertyChanged("msgConfirm");
+                this.RaisePropertyChanged("MsgConfirm");
             }
         }
 
@@ -645,7 +645,7 @@ namespace TallaVo.ViewModel.Encodages
                     this.MsgImmCar = string.Empty;
                 }
 
-                this.RaisePropertyChanged("selectedCarKey");
+                this.RaisePropertyChanged("SelectedCarKey");
             }
         }
 
@@ -677,7 +677,7 @@ namespace TallaVo.ViewModel.Encodages
                 // chosen spending.
                 this.ReloadListeDepensesByAccount();
 
-                this.RaisePropertyChanged("selectedAccountKey");
+                this.RaisePropertyChanged("SelectedAccountKey");
             }
         }
 
@@ -691,7 +691,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.soldeSelectedAccount = value;
-                this.RaisePropertyChanged("soldeSelectedAccount");
+                this.RaisePropertyChanged("SoldeSelectedAccount");
             }
         }
 
@@ -705,7 +705,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.msgConso = value;
-                this.RaisePropertyChanged("msgConso");
+                this.RaisePropertyChanged("MsgConso");
             }
         }
 
@@ -719,7 +719,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.stateVisibility = value;
-                this.RaisePropertyChanged("stateVisibility");
+                this.RaisePropertyChanged("StateVisibility");
             }
         }
 
@@ -751,7 +751,7 @@ namespace TallaVo.ViewModel.Encodages
                     this.IsEnabledKM = true;
                 }
 
-                this.RaisePropertyChanged("selectedEntretien");
+                this.RaisePropertyChanged("SelectedEntretien");
             }
         }
 
@@ -791,7 +791,7 @@ namespace TallaVo.ViewModel.Encodages
                         }
                     }
 
-                    this.RaisePropertyChanged("litresAchetes");
+                    this.RaisePropertyChanged("LitresAchetes");
                 }
                 catch (FormatException)
                 {
@@ -835,7 +835,7 @@ namespace TallaVo.ViewModel.Encodages
                         }
                     }
 
-                    this.RaisePropertyChanged("kmParcourus");
+                    this.RaisePropertyChanged("KMParcourus");
                 }
                 catch (FormatException)
                 {
@@ -887,7 +887,7 @@ namespace TallaVo.ViewModel.Encodages
                         }
                     }
 
-                    this.RaisePropertyChanged("montant");
+                    this.RaisePropertyChanged("Montant");
                 }
                 catch (FormatException)
                 {
@@ -906,7 +906,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.lieu = value;
-                this.RaisePropertyChanged("lieu");
+                this.RaisePropertyChanged("Lieu");
             }
         }
 
@@ -920,7 +920,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listePretsAffichees = value;
-                this.RaisePropertyChanged("listePretsAffichees");
+                this.RaisePropertyChanged("ListePretsAffichees");
             }
         }
 
@@ -934,7 +934,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeDepensesAffichees = value;
-                this.RaisePropertyChanged("listeDepensesAffichees");
+                this.RaisePropertyChanged("ListeDepensesAffichees");
             }
         }
 
@@ -948,7 +948,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.listeOpeEntretien = value;
-                this.RaisePropertyChanged("listeOpeEntretien");
+                this.RaisePropertyChanged("ListeOpeEntretien");
             }
         }
 
@@ -962,7 +962,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.templatesOperations = value;
-                this.RaisePropertyChanged("templatesOperations");
+                this.RaisePropertyChanged("TemplatesOperations");
             }
         }
 
@@ -1111,7 +1111,7 @@ namespace TallaVo.ViewModel.Encodages
                     }
                 }
 
-                this.RaisePropertyChanged("indexTemplateOperation");
+                this.RaisePropertyChanged("IndexTemplateOperation");
             }
         }
 
@@ -1125,7 +1125,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.indexVoiture = value;
-                this.RaisePropertyChanged("indexVoiture");
+                this.RaisePropertyChanged("IndexVoiture");
             }
         }
 
@@ -1139,7 +1139,7 @@ namespace TallaVo.ViewModel.Encodages
             set
             {
                 this.indexCompte = value;
-                this.RaisePropertyChanged("indexCompte");
+                this.RaisePropertyChanged("IndexCompte");
             }
         }
 

@@ -79,7 +79,7 @@ namespace TallaVo.ViewModel.Fichier
             set
             {
                 labelButtonConnexion = value;
-                RaisePropertyChanged("labelButtonConnexion");
+                RaisePropertyChanged("LabelButtonConnexion");
             }
         }
 
@@ -92,7 +92,7 @@ namespace TallaVo.ViewModel.Fichier
             set
             {
                 codeCouleurBandeau = value;
-                RaisePropertyChanged("codeCouleurBandeau");
+                RaisePropertyChanged("CodeCouleurBandeau");
             }
         }
 
@@ -118,7 +118,7 @@ namespace TallaVo.ViewModel.Fichier
                 //mise a jour des langages
                 InitLanguages();
                
-                RaisePropertyChanged("userSelectedKey");
+                RaisePropertyChanged("UserSelectedKey");
             }
         }
 
@@ -147,7 +147,7 @@ namespace TallaVo.ViewModel.Fichier
                     CodeCouleurBandeau = "#00000000";
                 }
 
-                RaisePropertyChanged("userSelected");
+                RaisePropertyChanged("UserSelected");
             }
         }
 
@@ -160,7 +160,7 @@ namespace TallaVo.ViewModel.Fichier
             set
             {
                 userList = value;
-                RaisePropertyChanged("userList");
+                RaisePropertyChanged("UserList");
             }
         }
 
@@ -215,7 +215,7 @@ namespace TallaVo.ViewModel.Fichier
             {
                 labelButtonConnexion = TallaVo.Languages.lang.Connexion;
             }
-            RaisePropertyChanged("labelButtonConnexion");
+            RaisePropertyChanged("LabelButtonConnexion");
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace TallaVo.ViewModel.Help
             set
             {
                 this.currentUser = value;
-                RaisePropertyChanged("currentUser");
+                RaisePropertyChanged("CurrentUser");
             }
         }
 
@@ -113,7 +113,7 @@ namespace TallaVo.ViewModel.Help
             set
             {
                 this.contentMail = value;
-                RaisePropertyChanged("contentMail");
+                RaisePropertyChanged("ContentMail");
             }
         }
 
@@ -126,7 +126,7 @@ namespace TallaVo.ViewModel.Help
             set
             {
                 this.subjectMail = value;
-                RaisePropertyChanged("subjectMail");
+                RaisePropertyChanged("SubjectMail");
             }
         }
 
@@ -139,7 +139,7 @@ namespace TallaVo.ViewModel.Help
             set
             {
                 this.fromMail = value;
-                RaisePropertyChanged("fromMail");
+                RaisePropertyChanged("FromMail");
             }
         }
 
@@ -152,7 +152,7 @@ namespace TallaVo.ViewModel.Help
             set
             {
                 this.msgConfirm = value;
-                RaisePropertyChanged("msgConfirm");
+                RaisePropertyChanged("MsgConfirm");
             }
         }
         #endregion

@@ -177,7 +177,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 selectedOpeIndex = value;
-                RaisePropertyChanged("selectedOpeIndex");
+                RaisePropertyChanged("SelectedOpeIndex");
             }
         }
 
@@ -204,7 +204,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 isVacances = value;
-                RaisePropertyChanged("isVacances");
+                RaisePropertyChanged("IsVacances");
             }
         }
 
@@ -220,7 +220,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 isOtherPeriods = value;
-                RaisePropertyChanged("isOtherPeriods");
+                RaisePropertyChanged("IsOtherPeriods");
             }
         }
 
@@ -251,7 +251,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 userList = value;
-                RaisePropertyChanged("userList");
+                RaisePropertyChanged("UserList");
             }
         }
 
@@ -276,7 +276,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 montantGlobal = value;
-                RaisePropertyChanged("montantGlobal");
+                RaisePropertyChanged("MontantGlobal");
             }
         }
 
@@ -298,7 +298,7 @@ namespace TallaVo.ViewModel.Historique
                 {
                     UserList.TryGetValue(UserSelectedKey, out userSelected);
                 }
-                RaisePropertyChanged("userSelectedKey");
+                RaisePropertyChanged("UserSelectedKey");
             }
         }
 
@@ -314,7 +314,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 msgNumCompte = value;
-                RaisePropertyChanged("msgNumCompte");
+                RaisePropertyChanged("MsgNumCompte");
             }
         }
 
@@ -341,7 +341,7 @@ namespace TallaVo.ViewModel.Historique
                 {
                     MsgNumCompte = string.Empty;
                 }
-                RaisePropertyChanged("selectedAccountKey");
+                RaisePropertyChanged("SelectedAccountKey");
             }
         }
 
@@ -357,7 +357,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 listeComptes = value;
-                RaisePropertyChanged("listeComptes");
+                RaisePropertyChanged("ListeComptes");
             }
         }
 
@@ -373,7 +373,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 dateFin = value;
-                RaisePropertyChanged("dateFin");
+                RaisePropertyChanged("DateFin");
             }
         }
 
@@ -389,7 +389,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 

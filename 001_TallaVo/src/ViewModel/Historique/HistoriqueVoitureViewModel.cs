@@ -185,9 +185,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.selectedOpeIndex = value;
-                // The name raised is the field name in lower case, not the property name; bindings
-                // listen for whichever name is raised here.
-                this.RaisePropertyChanged("selectedOpeIndex");
+                this.RaisePropertyChanged("SelectedOpeIndex");
             }
         }
 
@@ -209,7 +207,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.isVacances = value;
-                this.RaisePropertyChanged("isVacances");
+                this.RaisePropertyChanged("IsVacances");
             }
         }
 
@@ -226,7 +224,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.isOtherPeriods = value;
-                this.RaisePropertyChanged("isOtherPeriods");
+                this.RaisePropertyChanged("IsOtherPeriods");
             }
         }
 
@@ -259,7 +257,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.userList = value;
-                this.RaisePropertyChanged("userList");
+                this.RaisePropertyChanged("UserList");
             }
         }
 
@@ -281,7 +279,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.montantGlobal = value;
-                this.RaisePropertyChanged("montantGlobal");
+                this.RaisePropertyChanged("MontantGlobal");
             }
         }
 
@@ -304,7 +302,7 @@ namespace TallaVo.ViewModel.Historique
                     this.UserList.TryGetValue(this.UserSelectedKey, out this.userSelected);
                 }
 
-                this.RaisePropertyChanged("userSelectedKey");
+                this.RaisePropertyChanged("UserSelectedKey");
             }
         }
 
@@ -334,7 +332,7 @@ namespace TallaVo.ViewModel.Historique
                     this.MsgImmCar = string.Empty;
                 }
 
-                this.RaisePropertyChanged("selectedCarKey");
+                this.RaisePropertyChanged("SelectedCarKey");
             }
         }
 
@@ -351,7 +349,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.msgImmCar = value;
-                this.RaisePropertyChanged("msgImmCar");
+                this.RaisePropertyChanged("MsgImmCar");
             }
         }
 
@@ -368,7 +366,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.listeVoitures = value;
-                this.RaisePropertyChanged("listeVoitures");
+                this.RaisePropertyChanged("ListeVoitures");
             }
         }
 
@@ -385,7 +383,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.voitureGeree = value;
-                this.RaisePropertyChanged("voitureGeree");
+                this.RaisePropertyChanged("VoitureGeree");
             }
         }
 
@@ -402,7 +400,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.dateFin = value;
-                this.RaisePropertyChanged("dateFin");
+                this.RaisePropertyChanged("DateFin");
             }
         }
 
@@ -419,7 +417,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.dateDeb = value;
-                this.RaisePropertyChanged("dateDeb");
+                this.RaisePropertyChanged("DateDeb");
             }
         }
 

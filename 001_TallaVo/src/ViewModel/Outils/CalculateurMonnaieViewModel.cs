@@ -97,7 +97,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 msgSolde = value;
-                this.RaisePropertyChanged("msgSolde");
+                this.RaisePropertyChanged("MsgSolde");
             }
         }
 
@@ -120,7 +120,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece001 = value;
-                    this.RaisePropertyChanged("piece001");
+                    this.RaisePropertyChanged("Piece001");
                 }
                 catch (Exception )
                 {
@@ -147,7 +147,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece002 = value;
-                    this.RaisePropertyChanged("piece002");
+                    this.RaisePropertyChanged("Piece002");
                 }
                 catch (Exception)
                 {
@@ -172,7 +172,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece005 = value;
-                    this.RaisePropertyChanged("piece005");
+                    this.RaisePropertyChanged("Piece005");
                 }
                 catch (Exception)
                 {
@@ -197,7 +197,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece010 = value;
-                    this.RaisePropertyChanged("piece010");
+                    this.RaisePropertyChanged("Piece010");
                 }
                 catch (Exception)
                 {
@@ -222,7 +222,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece020 = value;
-                    this.RaisePropertyChanged("piece020");
+                    this.RaisePropertyChanged("Piece020");
                 }
                 catch (Exception)
                 {
@@ -247,7 +247,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece050 = value;
-                    this.RaisePropertyChanged("piece050");
+                    this.RaisePropertyChanged("Piece050");
                 }
                 catch (Exception)
                 {
@@ -272,7 +272,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece1 = value;
-                    this.RaisePropertyChanged("piece1");
+                    this.RaisePropertyChanged("Piece1");
                 }
                 catch (Exception)
                 {
@@ -297,7 +297,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     piece2 = value;
-                    this.RaisePropertyChanged("piece2");
+                    this.RaisePropertyChanged("Piece2");
                 }
                 catch (Exception)
                 {
@@ -323,7 +323,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     billet5 = value;
-                    this.RaisePropertyChanged("billet5");
+                    this.RaisePropertyChanged("Billet5");
                 }
                 catch (Exception)
                 {
@@ -348,7 +348,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     billet10 = value;
-                    this.RaisePropertyChanged("billet10");
+                    this.RaisePropertyChanged("Billet10");
                 }
                 catch (Exception)
                 {
@@ -373,7 +373,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     billet20 = value;
-                    this.RaisePropertyChanged("billet20");
+                    this.RaisePropertyChanged("Billet20");
                 }
                 catch (Exception)
                 {
@@ -398,7 +398,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     billet50 = value;
-                    this.RaisePropertyChanged("billet50");
+                    this.RaisePropertyChanged("Billet50");
                 }
                 catch (Exception)
                 {
@@ -423,7 +423,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     billet500 = value;
-                    this.RaisePropertyChanged("billet500");
+                    this.RaisePropertyChanged("Billet500");
                 }
                 catch (Exception)
                 {
@@ -449,7 +449,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     billet200 = value;
-                    this.RaisePropertyChanged("billet200");
+                    this.RaisePropertyChanged("Billet200");
                 }
                 catch (Exception)
                 {
@@ -474,7 +474,7 @@ namespace TallaVo.ViewModel.Outils
                         throw new Exception();
 
                     billet100 = value;
-                    this.RaisePropertyChanged("billet100");
+                    this.RaisePropertyChanged("Billet100");
                 }
                 catch (Exception)
                 {

@@ -70,7 +70,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 soldeDeb = value;
-                RaisePropertyChanged("soldeDeb");
+                RaisePropertyChanged("SoldeDeb");
             }
         }
         /** Propriété soldeFinal, montant final à la fin de la simulation */
@@ -80,7 +80,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 soldeFinal = value;
-                RaisePropertyChanged("soldeFinal");
+                RaisePropertyChanged("SoldeFinal");
             }
         }
         /** Propriété coutMensuel, cout des operations mensuelles */
@@ -90,7 +90,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 coutMensuel = value;
-                RaisePropertyChanged("coutMensuel");
+                RaisePropertyChanged("CoutMensuel");
             }
         }
         /** Propriété aEcoMensuel, cout des epargnes programméees */
@@ -100,7 +100,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 aEcoMensuel = value;
-                RaisePropertyChanged("aEcoMensuel");
+                RaisePropertyChanged("AEcoMensuel");
             }
         }
         /** Propriété valuesGraphique, tableau clés-valeurs associées au graphique */
@@ -119,7 +119,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 listeSorties = value;
-                RaisePropertyChanged("listeSorties");
+                RaisePropertyChanged("ListeSorties");
             }
         }
         /** Propriété listeRentrees, tableau des rentrees */
@@ -129,7 +129,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 listeRentrees = value;
-                RaisePropertyChanged("listeRentrees");
+                RaisePropertyChanged("ListeRentrees");
             }
         }
         #endregion

@@ -64,19 +64,19 @@ namespace TallaVo.ViewModel.Profil
         public string MsgConfirm
         {
             get { return msgConfirm; }
-            set { msgConfirm = value; RaisePropertyChanged("msgConfirm"); }
+            set { msgConfirm = value; RaisePropertyChanged("MsgConfirm"); }
         }
 
         public string NomCategorie
         {
             get { return nomCategorie; }
-            set { nomCategorie = value; RaisePropertyChanged("nomCategorie"); }
+            set { nomCategorie = value; RaisePropertyChanged("NomCategorie"); }
         }
 
         public string SelectedCategorie
         {
             get { return selectedCategorie; }
-            set { selectedCategorie = value; RaisePropertyChanged("selectedCategorie"); }
+            set { selectedCategorie = value; RaisePropertyChanged("SelectedCategorie"); }
         }
 
         public ObservableCollection<string> ListeCategories
@@ -88,7 +88,7 @@ namespace TallaVo.ViewModel.Profil
         public int CanvasTopMsgConfirm
         {
             get { return canvasTopMsgConfirm; }
-            set { canvasTopMsgConfirm = value; RaisePropertyChanged("canvasTopMsgConfirm"); }
+            set { canvasTopMsgConfirm = value; RaisePropertyChanged("CanvasTopMsgConfirm"); }
         }
 
         #region Propriétés Override/New/Virtuelles

@@ -89,13 +89,13 @@ namespace TallaVo.ViewModel.Profil
         public bool IsCheckedPlacement
         {
             get { return isCheckedPlacement; }
-            set { isCheckedPlacement = value; RaisePropertyChanged("isCheckedPlacement"); }
+            set { isCheckedPlacement = value; RaisePropertyChanged("IsCheckedPlacement"); }
         }
 
         public bool IsCheckedCredit
         {
             get { return isCheckedCredit; }
-            set { isCheckedCredit = value; RaisePropertyChanged("isCheckedCredit"); }
+            set { isCheckedCredit = value; RaisePropertyChanged("IsCheckedCredit"); }
         }
         public Dictionary<string, CompteBancaire> ListeComptes
         {
@@ -112,19 +112,19 @@ namespace TallaVo.ViewModel.Profil
         public int CanvasTopMsgConfirm
         {
             get { return canvasTopMsgConfirm; }
-            set { canvasTopMsgConfirm = value; RaisePropertyChanged("canvasTopMsgConfirm"); }
+            set { canvasTopMsgConfirm = value; RaisePropertyChanged("CanvasTopMsgConfirm"); }
         }
 
         public int IndexCompte
         {
             get { return indexCompte; }
-            set { indexCompte = value; RaisePropertyChanged("indexCompte"); }
+            set { indexCompte = value; RaisePropertyChanged("IndexCompte"); }
         }
 
         public CompteBancaire CompteGere
         {
             get { return compteGere; }
-            set { compteGere = value; RaisePropertyChanged("compteGere"); }
+            set { compteGere = value; RaisePropertyChanged("CompteGere"); }
         }
 
         public string UriCpteBancaire { get; set; }
@@ -132,18 +132,18 @@ namespace TallaVo.ViewModel.Profil
         public string MsgNumCompte
         {
             get { return msgNumCompte; }
-            set { msgNumCompte = value; RaisePropertyChanged("msgNumCompte"); }
+            set { msgNumCompte = value; RaisePropertyChanged("MsgNumCompte"); }
         }
         public string NumCompte
         {
             get { return numCompte; }
-            set { numCompte = value; RaisePropertyChanged("numCompte"); }
+            set { numCompte = value; RaisePropertyChanged("NumCompte"); }
         }
 
         public string MsgConfirm
         {
             get { return msgConfirm; }
-            set { msgConfirm = value; RaisePropertyChanged("msgConfirm"); }
+            set { msgConfirm = value; RaisePropertyChanged("MsgConfirm"); }
         }
 
         public string SelectedAccountKey
@@ -167,14 +167,14 @@ namespace TallaVo.ViewModel.Profil
                 {
                     MsgNumCompte = string.Empty;
                 }
-                RaisePropertyChanged("selectedAccountKey");
+                RaisePropertyChanged("SelectedAccountKey");
             }
         }
 
         public string NameAccount
         {
             get { return nameAccount; }
-            set { nameAccount = value; RaisePropertyChanged("nameAccount"); }
+            set { nameAccount = value; RaisePropertyChanged("NameAccount"); }
         }
 
         public string Montant
@@ -201,7 +201,7 @@ namespace TallaVo.ViewModel.Profil
 
                         montant = value;
                     }
-                    RaisePropertyChanged("montant");
+                    RaisePropertyChanged("Montant");
                 }
                 catch (FormatException)
                 {

@@ -73,7 +73,7 @@ namespace TallaVo.ViewModel.Profil
         public DateTime DateDeb
         {
             get { return dateDeb; }
-            set { dateDeb = value; RaisePropertyChanged("dateDeb"); }
+            set { dateDeb = value; RaisePropertyChanged("DateDeb"); }
         }
 
         public string TaxeCommunale
@@ -100,7 +100,7 @@ namespace TallaVo.ViewModel.Profil
                         taxeCommunale = "0";
                     }
 
-                    RaisePropertyChanged("taxeCommunale");
+                    RaisePropertyChanged("TaxeCommunale");
                 }
                 catch (FormatException)
                 {
@@ -112,7 +112,7 @@ namespace TallaVo.ViewModel.Profil
         public string MsgConfirm
         {
             get { return msgConfirm; }
-            set { msgConfirm = value; RaisePropertyChanged("msgConfirm"); }
+            set { msgConfirm = value; RaisePropertyChanged("MsgConfirm"); }
         }
 
         public string NbPassagesAn
@@ -136,7 +136,7 @@ namespace TallaVo.ViewModel.Profil
                         SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le nombre de passages doit être positif!");
                         nbPassagesAn = "0";
                     }
-                    RaisePropertyChanged("nbPassagesAn");
+                    RaisePropertyChanged("NbPassagesAn");
                 }
                 catch (FormatException)
                 {
@@ -163,7 +163,7 @@ namespace TallaVo.ViewModel.Profil
                         SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le nombre de kg doit être positif!");
                         nbKgAn = "0";
                     }
-                    RaisePropertyChanged("nbKgAn");
+                    RaisePropertyChanged("NbKgAn");
                 }
                 catch (FormatException)
                 {
@@ -190,7 +190,7 @@ namespace TallaVo.ViewModel.Profil
                         SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le montant doit être positif!");
                         supplLevee = "0";
                     }
-                    RaisePropertyChanged("supplLevee");
+                    RaisePropertyChanged("SupplLevee");
                 }
                 catch (FormatException)
                 {
@@ -217,7 +217,7 @@ namespace TallaVo.ViewModel.Profil
                         SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le montant doit être positif!");
                         supplKg = "0";
                     }
-                    RaisePropertyChanged("supplKg");
+                    RaisePropertyChanged("SupplKg");
                 }
                 catch (FormatException)
                 {

@@ -61,7 +61,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
                 this.canvasTopMsgConfirm = value;
-                RaisePropertyChanged("canvasTopMsgConfirm");
+                RaisePropertyChanged("CanvasTopMsgConfirm");
             }
         }
 
@@ -74,7 +74,7 @@ namespace TallaVo.ViewModel.Profil
                 // IsNewEpargne depends on both the new-expense state and the amount, so it is
                 // recomputed whenever either one changes.
                 this.IsNewEpargne = value && this.Montant != string.Empty;
-                RaisePropertyChanged("isNew");
+                RaisePropertyChanged("IsNew");
             }
         }
 
@@ -84,7 +84,7 @@ namespace TallaVo.ViewModel.Profil
             set 
             {
                 this.isNewEpargne = value;
-                RaisePropertyChanged("isNewEpargne");
+                RaisePropertyChanged("IsNewEpargne");
             }
         }
 
@@ -94,7 +94,7 @@ namespace TallaVo.ViewModel.Profil
             set 
             { 
                 this.dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 
@@ -104,7 +104,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
                 this.dateEco = value;
-                RaisePropertyChanged("dateEco");
+                RaisePropertyChanged("DateEco");
             }
         }
 
@@ -120,7 +120,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
                 this.listeDepenses = value;
-                RaisePropertyChanged("listeDepenses");
+                RaisePropertyChanged("ListeDepenses");
             }
         }
 
@@ -136,7 +136,7 @@ namespace TallaVo.ViewModel.Profil
             set 
             { 
                 this.listeComptes = value;
-                RaisePropertyChanged("listeComptes");
+                RaisePropertyChanged("ListeComptes");
             }
         }
 
@@ -146,7 +146,7 @@ namespace TallaVo.ViewModel.Profil
             set 
             {
                 this.msgConfirm = value;
-                RaisePropertyChanged("msgConfirm");
+                RaisePropertyChanged("MsgConfirm");
             }
         }
 
@@ -178,7 +178,7 @@ namespace TallaVo.ViewModel.Profil
                     this.DateEco = depense.LastSpending;
                     this.MontantEco = depense.CurrentAmount + "";
                 }
-                RaisePropertyChanged("selectedDepenseKey");
+                RaisePropertyChanged("SelectedDepenseKey");
             }
         }
 
@@ -188,7 +188,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
                 this.countYear = value;
-                RaisePropertyChanged("countYear");
+                RaisePropertyChanged("CountYear");
             }
         }
 
@@ -224,7 +224,7 @@ namespace TallaVo.ViewModel.Profil
                             this.montant = (double.Parse(this.montant) * -1) + "";
                         }
                     }
-                    RaisePropertyChanged("montant");
+                    RaisePropertyChanged("Montant");
                 }
                 catch (FormatException)
                 {
@@ -265,7 +265,7 @@ namespace TallaVo.ViewModel.Profil
                     // Uses the raw value, so an empty input always clears IsNewEpargne even while
                     // IsNew is true.
                     this.IsNewEpargne = this.IsNew && value != string.Empty;
-                    RaisePropertyChanged("montantEco");
+                    RaisePropertyChanged("MontantEco");
                 }
                 catch (FormatException)
                 {
@@ -286,7 +286,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
                 this.nomDepense = value;
-                RaisePropertyChanged("nomDepense");
+                RaisePropertyChanged("NomDepense");
             }
         }
 
@@ -296,7 +296,7 @@ namespace TallaVo.ViewModel.Profil
             set 
             {
                 this.msgNumCompte = value;
-                RaisePropertyChanged("msgNumCompte");
+                RaisePropertyChanged("MsgNumCompte");
             }
         }
 
@@ -324,7 +324,7 @@ namespace TallaVo.ViewModel.Profil
                     this.MsgNumCompte = string.Empty;
                 }
 
-                RaisePropertyChanged("selectedAccountKey");
+                RaisePropertyChanged("SelectedAccountKey");
             }
         }
         #endregion

@@ -66,7 +66,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
                 dateDeb = value;
-                RaisePropertyChanged("dateDeb");
+                RaisePropertyChanged("DateDeb");
             }
         }
 
@@ -122,7 +122,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
 				msgConfirm = value;
-                this.RaisePropertyChanged("msgConfirm");
+                this.RaisePropertyChanged("MsgConfirm");
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace TallaVo.ViewModel.Profil
             set
             {
 				nomPret = value;
-                RaisePropertyChanged("nomPret");
+                RaisePropertyChanged("NomPret");
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace TallaVo.ViewModel.Profil
                         }
                     }
 
-                    RaisePropertyChanged("montantEmprunte");
+                    RaisePropertyChanged("MontantEmprunte");
                 }
                 catch (FormatException e)
                 {
@@ -215,7 +215,7 @@ namespace TallaVo.ViewModel.Profil
                         }
                     }
 
-                    RaisePropertyChanged("mensualiteTh");
+                    RaisePropertyChanged("MensualiteTh");
                 }
                 catch (FormatException e)
                 {
@@ -259,7 +259,7 @@ namespace TallaVo.ViewModel.Profil
                         }
                     }
 
-                    RaisePropertyChanged("soldePaye");
+                    RaisePropertyChanged("SoldePaye");
                 }
                 catch (FormatException e)
                 {
@@ -292,7 +292,7 @@ namespace TallaVo.ViewModel.Profil
                         }
                     }
 
-                    RaisePropertyChanged("dureeMoisPret");
+                    RaisePropertyChanged("DureeMoisPret");
                 }
                 catch (FormatException e)
                 {
@@ -326,7 +326,7 @@ namespace TallaVo.ViewModel.Profil
                         }
                     }
 
-                    RaisePropertyChanged("nbMensPayees");
+                    RaisePropertyChanged("NbMensPayees");
                 }
                 catch (FormatException e)
                 {

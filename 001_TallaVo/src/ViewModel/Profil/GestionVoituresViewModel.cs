@@ -71,28 +71,28 @@ namespace TallaVo.ViewModel.Profil
             set
             {
                 listeVoitures = value;
-                RaisePropertyChanged("listeVoitures");
+                RaisePropertyChanged("ListeVoitures");
             }
         }
         /** Voiture ajoutée */
-        public Voiture VoitureGeree { get => voitureGeree; set { voitureGeree = value; RaisePropertyChanged("voitureGeree"); } }
+        public Voiture VoitureGeree { get => voitureGeree; set { voitureGeree = value; RaisePropertyChanged("VoitureGeree"); } }
 
         /** Commande Ajouter une voiture (controle affichages et conditions) */
         public ICommand AjouterVoiture { get => ajouterVoiture; set => ajouterVoiture = value; }
         /** Commande Supprimer une voiture (controle affichages et conditions) */
         public ICommand SupprVoiture { get => supprVoiture; set { supprVoiture = value; } }
         /** Position verticale du message de confirmation */
-        public int CanvasTopMsgConfirm { get => canvasTopMsgConfirm; set { canvasTopMsgConfirm = value; RaisePropertyChanged("canvasTopMsgConfirm"); } }
+        public int CanvasTopMsgConfirm { get => canvasTopMsgConfirm; set { canvasTopMsgConfirm = value; RaisePropertyChanged("CanvasTopMsgConfirm"); } }
         /** Indice de la voiture géré */
-        public int IndexVoiture { get => indexVoiture; set { indexVoiture = value; RaisePropertyChanged("indexVoiture"); } }
+        public int IndexVoiture { get => indexVoiture; set { indexVoiture = value; RaisePropertyChanged("IndexVoiture"); } }
         /** Uri de l'image de plaque */
         public string UriPlaque { get; set; }
         /** Msg plaque de la voiture */
-        public string MsgImmCar { get => msgImmCar; set { msgImmCar = value; RaisePropertyChanged("msgImmCar"); } }
+        public string MsgImmCar { get => msgImmCar; set { msgImmCar = value; RaisePropertyChanged("MsgImmCar"); } }
         /** Immatriculation de la voiture */
-        public string Immatriculation { get => immatriculation; set { immatriculation = value; RaisePropertyChanged("immatriculation"); } }
+        public string Immatriculation { get => immatriculation; set { immatriculation = value; RaisePropertyChanged("Immatriculation"); } }
         /** Message de confirmation */
-        public string MsgConfirm { get => msgConfirm; set { msgConfirm = value; RaisePropertyChanged("msgConfirm"); } }
+        public string MsgConfirm { get => msgConfirm; set { msgConfirm = value; RaisePropertyChanged("MsgConfirm"); } }
         /** Kilométrage de la voiture */
         public string Kilometrage
         {
@@ -118,7 +118,7 @@ namespace TallaVo.ViewModel.Profil
                         double km = double.Parse(value);
                         kilometrage = value;
                     }
-                    RaisePropertyChanged("kilometrage");
+                    RaisePropertyChanged("Kilometrage");
                 }
                 catch (FormatException)
                 {
@@ -143,11 +143,11 @@ namespace TallaVo.ViewModel.Profil
                 {
                     MsgImmCar = string.Empty;
                 }
-                RaisePropertyChanged("selectedCarKey");
+                RaisePropertyChanged("SelectedCarKey");
             }
         }
         /** Modele de la voiture */
-        public string ModeleCar { get => modeleCar; set { modeleCar = value; RaisePropertyChanged("modeleCar"); } }
+        public string ModeleCar { get => modeleCar; set { modeleCar = value; RaisePropertyChanged("ModeleCar"); } }
 
         /** Indique si le bouton créer PDF peut être actif */
         public override bool CanCreatePDF
