@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -488,13 +489,13 @@ namespace PluginPlacement.ViewModel
                 try
                 {
                     montant = value;
-                    // A dot is turned into a comma so "12.5" parses as 12,5 with a comma-decimal
-                    // culture; negatives and non-numbers are rejected and the field is cleared.
+                    // A dot is turned into the culture's decimal separator so "12.5" parses as
+                    // 12,5; negatives and non-numbers are rejected and the field is cleared.
                     if (montant!=string.Empty)
                     {
                         if (montant.Contains("."))
                         {
-                            montant=montant.Replace(".", ",");
+                            montant=montant.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
                         if (double.Parse(montant)<0)
                         {

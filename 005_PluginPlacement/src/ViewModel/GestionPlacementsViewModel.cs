@@ -8,6 +8,7 @@ using PluginPlacement.ViewModel;
 using ServicesGeneraux.Interfaces;
 using ServicesGeneraux.Model;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -327,14 +328,14 @@ namespace PluginPlacement.ViewModel
                 try
                 {
                     montant = value;
-                    // A dot is turned into a comma before parsing with the current culture, so
-                    // "12.5" is stored and parsed as "12,5". An empty value is kept as is and is
+                    // A dot is turned into the current culture's decimal separator before
+                    // parsing, so "12.5" is read as 12,5. An empty value is kept as is and is
                     // not parsed.
                     if (montant != string.Empty)
                     {
                         if (montant.Contains("."))
                         {
-                            montant = montant.Replace(".", ",");
+                            montant = montant.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
 
                         // Negative amounts are refused and the field is cleared. Zero passes here
@@ -374,7 +375,7 @@ namespace PluginPlacement.ViewModel
                     {
                         if (valeurActu.Contains("."))
                         {
-                            valeurActu = valeurActu.Replace(".", ",");
+                            valeurActu = valeurActu.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
 
                         // The parse result is discarded; it only checks that the text is a number.

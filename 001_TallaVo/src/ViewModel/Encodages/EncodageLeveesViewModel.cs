@@ -6,6 +6,7 @@ using ITallaVo.Interfaces;
 using ITallaVo.Model;
 using ITallaVo.Model.Managers;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -121,12 +122,12 @@ namespace TallaVo.ViewModel.Encodages
                     {
                         if (pesee.Contains('.'))
                         {
-                            pesee = pesee.Replace(".", ",");
+                            pesee = pesee.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
 
-                        // The comma swap above means parsing follows a culture whose decimal
-                        // separator is a comma; an empty result here skips the check. Negative
-                        // input is cleared after the error.
+                        // The dot swap above gives the current culture's decimal separator;
+                        // an empty result here skips the check. Negative input is cleared after
+                        // the error.
                         if (double.Parse(pesee) < 0)
                         {
                             ViewModelLocator.ServiceMessageBox.ShowError("Le nombre de kg doit être positif!");

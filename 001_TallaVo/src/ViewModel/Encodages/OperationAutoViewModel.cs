@@ -9,6 +9,7 @@ using ITallaVo.Model;
 using ITallaVo.Model.Managers;
 using ServicesGeneraux.Interfaces;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -773,7 +774,7 @@ namespace TallaVo.ViewModel.Encodages
                     {
                         if (value.Contains('.'))
                         {
-                            value = value.Replace('.', ',');
+                            value = value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
 
                         // A negative value is rejected and the field is cleared. An unparsable
@@ -818,7 +819,7 @@ namespace TallaVo.ViewModel.Encodages
                     {
                         if (value.Contains('.'))
                         {
-                            value = value.Replace('.', ',');
+                            value = value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
 
                         // Negative km are rejected and the field is cleared. Unparsable input

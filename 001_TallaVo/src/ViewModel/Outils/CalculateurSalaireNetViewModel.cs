@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using GalaSoft.MvvmLight;
@@ -122,10 +123,10 @@ namespace TallaVo.ViewModel.Outils
                 try
                 {
                     salaireBrut = value;
-                    // A dot is replaced by a comma before parsing so that either separator typed
-                    // by the user is read the same way.
+                    // A dot is replaced by the culture's decimal separator before parsing so that
+                    // either separator typed by the user is read the same way.
                     if (salaireBrut.Contains('.'))
-                        salaireBrut = salaireBrut.Replace(".", ",");
+                        salaireBrut = salaireBrut.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
 
                     // A value that is not a number, including an empty string, throws
                     // FormatException here. The catch then leaves the field holding the raw text,

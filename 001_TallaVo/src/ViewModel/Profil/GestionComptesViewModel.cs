@@ -8,6 +8,7 @@ using ITallaVo.Model;
 using ITallaVo.Model.Managers;
 using ServicesGeneraux.Interfaces;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -188,12 +189,11 @@ namespace TallaVo.ViewModel.Profil
                     montant = value;
                     if (montant != string.Empty)
                     {
-                        // A dot becomes a comma before parsing, so "12.50" is stored as "12,50".
-                        // Double.Parse uses the current culture, so the comma is read as the
-                        // decimal separator only where the culture uses one.
+                        // A dot becomes the current culture's decimal separator before parsing,
+                        // so "12.50" is stored as "12,50" where the culture uses a comma.
                         if (value.Contains("."))
                         {
-                            value = value.Replace('.', ',');
+                            value = value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
                         // The parsed value is discarded: parsing only validates the text. On a
                         // FormatException the notification below is skipped.

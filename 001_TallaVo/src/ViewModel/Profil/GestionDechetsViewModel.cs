@@ -8,6 +8,7 @@ using ITallaVo.Model;
 using ITallaVo.Model.Managers;
 using ServicesGeneraux.Interfaces;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -85,13 +86,13 @@ namespace TallaVo.ViewModel.Profil
                 {
                     taxeCommunale = value;
                     // Each numeric setter follows the same pattern: store the raw text, turn dots
-                    // into commas, parse with the current culture, and replace a negative value
-                    // with "0" after an error. For example, "-3.5" becomes "-3,5", parses as
-                    // negative and ends as "0". Text that fails to parse is kept, but no
+                    // into the culture's decimal separator, parse with the current culture, and
+                    // replace a negative value with "0" after an error. For example, "-3.5"
+                    // parses as negative and ends as "0". Text that fails to parse is kept, but no
                     // notification is raised.
                     if (taxeCommunale.Contains('.'))
                     {
-                        taxeCommunale = taxeCommunale.Replace(".", ",");
+                        taxeCommunale = taxeCommunale.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                     }
 
                     if (Double.Parse(taxeCommunale) < 0)
@@ -155,7 +156,7 @@ namespace TallaVo.ViewModel.Profil
                     nbKgAn = value;
                     if (nbKgAn.Contains('.'))
                     {
-                        nbKgAn = nbKgAn.Replace(".", ",");
+                        nbKgAn = nbKgAn.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                     }
 
                     if (Double.Parse(nbKgAn) < 0)
@@ -182,7 +183,7 @@ namespace TallaVo.ViewModel.Profil
                     supplLevee = value;
                     if (supplLevee.Contains('.'))
                     {
-                        supplLevee = supplLevee.Replace(".", ",");
+                        supplLevee = supplLevee.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                     }
 
                     if (Double.Parse(supplLevee) < 0)
@@ -209,7 +210,7 @@ namespace TallaVo.ViewModel.Profil
                     supplKg = value;
                     if (supplKg.Contains('.'))
                     {
-                        supplKg = supplKg.Replace(".", ",");
+                        supplKg = supplKg.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                     }
 
                     if (Double.Parse(supplKg) < 0)

@@ -1,5 +1,6 @@
 using ITallaVo.Interfaces;
 using System;
+using System.Globalization;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Ioc;
 using TallaVo.Model.Workers;
@@ -205,7 +206,7 @@ namespace TallaVo.ViewModel.Profil
                     {
                         if (mensualiteTh.Contains('.'))
                         {
-                            mensualiteTh = mensualiteTh.Replace(".", ",");
+                            mensualiteTh = mensualiteTh.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
 
                         if (double.Parse(mensualiteTh) < 0)

@@ -3,6 +3,7 @@ using ITallaVo.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -106,12 +107,11 @@ namespace TallaVo.ViewModel.Profil
                     kilometrage = value;
                     if (kilometrage != string.Empty)
                     {
-                        // Accepts both "12.5" and "12,5" by normalising to a comma. double.Parse
-                        // reads that comma as the decimal separator only under a culture that uses
-                        // one.
+                        // Accepts "12.5" by normalising the dot to the current culture's decimal
+                        // separator, the one double.Parse reads.
                         if(value.Contains("."))
                         {
-                            value = value.Replace('.', ',');
+                            value = value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
                         // Parsed only to check the text; the number is read again when the car is
                         // added.
