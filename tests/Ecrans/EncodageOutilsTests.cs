@@ -10,6 +10,7 @@ using TallaVo.Tests.Outils;
 using TallaVo.ViewModel;
 using TallaVo.ViewModel.Encodages;
 using TallaVo.ViewModel.Outils;
+using TallaVo.ViewModel.Profil;
 using Xunit;
 
 namespace TallaVo.Tests.Ecrans
@@ -85,7 +86,7 @@ namespace TallaVo.Tests.Ecrans
                 p.Connecter();
 
                 vm.Valider.Execute(null);
-                Assert.Equal(lang.CheckValuesErrorTitle + "\n- " + lang.OtherType + "\n- " + lang.TheAccount + "\n- " + lang.TheVehicle + "\n- " + lang.InvalidAmount + "\n",
+                Assert.Equal(lang.CheckValuesErrorTitle + "\n- " + lang.OtherType + "\n- " + lang.TheAccount + "\n- " + lang.TheVehicle + "\n- " + lang.InvalidAmount + "\n- " + lang.NoKmTraveled + "\n",
                     p.MessageBox.Messages.Single());
                 vm.Montant = "+10+5";
                 Assert.Equal(new object[] { "15", true }, new object[] { vm.Montant, vm.IsCredite });
@@ -114,6 +115,151 @@ namespace TallaVo.Tests.Ecrans
                 TemplateOperationBancaireAuto template = xml.ReadTemplatesOperationsBancairesAuto()["Plein"];
                 Assert.Equal("Carburant Clio Courant 60 40", string.Join(" ", template.Categorie, template.ModeleVoiture, template.NomCompteBancaire, template.Montant, template.LitresAchetes));
                 Assert.Equal("10500", vm.KMParcourus);
+            }
+        }
+
+        [Fact]
+        public void OperationAuto_MontantNegatifApresCreditDebite_TextesInvalidesEtKmVideRefuses_CarburantSansVehiculeRefuse()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                IFileXmlHandlerService xml = Preparer(p);
+                OperationAutoViewModel vm = p.Locator.OperationAutoVM;
+                p.Connecter();
+                string titre = lang.CheckValuesErrorTitle + "\n- ";
+
+                // Un plein débité sans véhicule choisi
+                vm.IsCarburant = true;
+                vm.IsAutre = false;
+                vm.IsDebite = true;
+                vm.KMParcourus = "10500";
+                vm.Valider.Execute(null);
+                Assert.Contains("- " + lang.TheVehicle + "\n", p.MessageBox.Messages.Last());
+
+                vm.IndexVoiture = 1;
+                vm.SelectedCarKey = "Clio";
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = "Courant";
+                vm.IsCarburant = false;
+                vm.IsAutre = true;
+                vm.SelectedEntretien = "Achat véhicule";
+                // Un texte qui n'est pas un nombre est vidé : le formulaire le refuse
+                vm.Montant = "dix";
+                vm.Valider.Execute(null);
+                Assert.Equal(titre + lang.InvalidAmount + "\n", p.MessageBox.Messages.Last());
+                vm.Montant = "30";
+                vm.KMParcourus = string.Empty;
+                vm.Valider.Execute(null);
+                Assert.Equal(titre + lang.NoKmTraveled + "\n", p.MessageBox.Messages.Last());
+                vm.KMParcourus = "dix";
+                vm.Valider.Execute(null);
+                Assert.Equal(titre + lang.NoKmTraveled + "\n", p.MessageBox.Messages.Last());
+
+                // Un plein débité, km toujours vide
+                vm.IsCarburant = true;
+                vm.IsAutre = false;
+                vm.LitresAchetes = "dix";
+                // Un montant négatif tapé après un crédit en fait un débit
+                vm.Montant = "+10";
+                vm.Montant = "-60";
+                vm.Valider.Execute(null);
+                Assert.Equal(titre + lang.PurchasedLitersEqualsZero + "\n- " + lang.NoKmTraveled + "\n", p.MessageBox.Messages.Last());
+                vm.KMParcourus = "10500";
+                vm.LitresAchetes = "40";
+                vm.Valider.Execute(null);
+
+                OperationBancaireAuto ope = xml.ReadOperationsBancairesAuto(DateTime.Today, DateTime.Today).Single();
+                Assert.Equal("False 60 440", string.Join(" ", ope.IsCredite, ope.Montant, ope.SoldeCompteBancaire));
+            }
+        }
+
+        [Fact]
+        public void OperationAuto_DepensesPrevues_PayerToutAvecMoinsQueDu_CreditEtDebitDUneDepense()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                IFileXmlHandlerService xml = Preparer(p);
+                // Deux dépenses mensuelles dues ce mois-ci, 50 et 30 à épargner
+                DateTime mois = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+                xml.WriteInFileDepensesPrevues(new DepensePrevue("Loyer", mois, 50, 0, 12, "Courant"));
+                xml.WriteInFileDepensesPrevues(new DepensePrevue("Gaz", mois, 30, 0, 12, "Courant"));
+                OperationAutoViewModel vm = p.Locator.OperationAutoVM;
+                p.Connecter();
+                vm.IndexVoiture = 1;
+                vm.SelectedCarKey = "Clio";
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = "Courant";
+
+                // La liste rechargée n'a qu'une fois l'entrée « payer tout », de 80 sur un crédit
+                vm.IsCredite = true;
+                Assert.Equal(new[] { SpendingManager.CHOOSE_SPENDING, "Loyer", "Gaz", SpendingManager.PAYMENT_ALL_SPENDINGS }, vm.ListeDepensesAffichees);
+                Assert.Equal("80 €", vm.ListeDepenses[SpendingManager.PAYMENT_ALL_SPENDINGS].SpendingMonthly);
+
+                // 50 reçus sur 80 dus : le loyer reçoit ses 50, le gaz rien
+                vm.SelectedEntretien = "Parking";
+                vm.SelectedDepenseKey = SpendingManager.PAYMENT_ALL_SPENDINGS;
+                vm.Montant = "50";
+                vm.Valider.Execute(null);
+                Assert.Equal(new[] { 50d, 0d }, xml.ReadDepensesPrevues().Select(d => d.CurrentAmount));
+
+                // Un crédit sur une dépense l'augmente
+                vm.SelectedEntretien = "Parking";
+                vm.IsCredite = true;
+                vm.SelectedDepenseKey = "Gaz";
+                vm.Montant = "20";
+                vm.Valider.Execute(null);
+                Assert.Equal(new[] { 50d, 20d }, xml.ReadDepensesPrevues().Select(d => d.CurrentAmount));
+
+                // Sans sens choisi, la question répond « débit » et la dépense choisie reste : le
+                // montant payé est comparé au montant prévu puis retiré de l'épargne
+                vm.SelectedEntretien = "Parking";
+                vm.SelectedDepenseKey = "Loyer";
+                vm.Montant = "40";
+                vm.Valider.Execute(null);
+                Assert.StartsWith("Le montant de l'opération débitée ne correspond pas", p.MessageBox.Messages.Last());
+                vm.Montant = "50";
+                vm.Valider.Execute(null);
+                Assert.Equal(new[] { 0d, 20d }, xml.ReadDepensesPrevues().Select(d => d.CurrentAmount));
+                Assert.Equal(520, AccountsManager.ReadAllAccounts()["Courant"].SoldeActu);
+            }
+        }
+
+        [Fact]
+        public void OperationAuto_TemplateChoisiApresSuppressionEtAjout_EstCeluiAffiche_TemplateALaValidationGardeLePret()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                IFileXmlHandlerService xml = Preparer(p);
+                xml.WriteInFileTemplateOpeBancaireAuto(new TemplateOperationBancaireAuto { NomTemplate = "Parking", Montant = 5, NomCompteBancaire = "Courant", ModeleVoiture = "Clio" });
+                xml.WriteInFileTemplateOpeBancaireAuto(new TemplateOperationBancaireAuto { NomTemplate = "Péage", Montant = 8, NomCompteBancaire = "Courant", ModeleVoiture = "Clio" });
+                xml.WriteFilePrets(new List<PretFinancier> { new PretFinancier("Voiture", 10000, 200, 60, true, 2000, 10, DateTime.Today) });
+                GestionTemplateBancaireViewModel gestion = p.Locator.TemplateBancaireManagerVM;
+                OperationAutoViewModel vm = p.Locator.OperationAutoVM;
+                p.Connecter();
+
+                // Le template ajouté après une suppression est choisi sous le nom affiché
+                gestion.IndexTemplateOperationAuto = 1;
+                gestion.DeleteTemplOpeBancAuto.Execute(null);
+                vm.Montant = "12";
+                p.MessageBox.ReponseTexte = "Lavage";
+                vm.CreateTemplate.Execute(null);
+                Assert.Equal(new[] { "Choisir un template...", "Péage", "Lavage" }, vm.TemplatesOperations);
+
+                vm.IndexTemplateOperation = 2;
+                Assert.Equal("12", vm.Montant);
+
+                // Le template demandé à la validation garde le prêt choisi
+                vm.IndexVoiture = 1;
+                vm.SelectedCarKey = "Clio";
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = "Courant";
+                vm.SelectedEntretien = "Parking";
+                vm.Montant = "-5";
+                vm.SelectedPretKey = "Voiture";
+                vm.IsNewTemplateOperation = true;
+                p.MessageBox.ReponseTexte = "Mensualité";
+                vm.Valider.Execute(null);
+                Assert.Equal("Voiture", xml.ReadTemplatesOperationsBancairesAuto()["Mensualité"].NomPret);
             }
         }
 

@@ -778,8 +778,7 @@ namespace TallaVo.ViewModel.Encodages
                         }
 
                         // A negative value is rejected and the field is cleared. An unparsable
-                        // value raises FormatException; the raw text has already been stored at
-                        // that point, and no property change is raised.
+                        // value raises FormatException, and the field is cleared as well.
                         if (double.Parse(value) < 0)
                         {
                             ViewModelLocator.ServiceMessageBox.ShowError("Les litres achetés doivent être positifs!");
@@ -797,6 +796,8 @@ namespace TallaVo.ViewModel.Encodages
                 catch (FormatException)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Les litres achetés ne sont pas un nombre!");
+                    this.litresAchetes = string.Empty;
+                    this.RaisePropertyChanged("LitresAchetes");
                 }
             }
         }
@@ -822,8 +823,8 @@ namespace TallaVo.ViewModel.Encodages
                             value = value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
 
-                        // Negative km are rejected and the field is cleared. Unparsable input
-                        // leaves the raw text stored without raising a property change.
+                        // Negative km are rejected and the field is cleared, and so is unparsable
+                        // input.
                         if (double.Parse(value) < 0)
                         {
                             ViewModelLocator.ServiceMessageBox.ShowError("Les km doivent être positifs!");
@@ -841,6 +842,8 @@ namespace TallaVo.ViewModel.Encodages
                 catch (FormatException)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Les km ne sont pas un nombre!");
+                    this.kmParcourus = string.Empty;
+                    this.RaisePropertyChanged("KMParcourus");
                 }
             }
         }
@@ -880,10 +883,16 @@ namespace TallaVo.ViewModel.Encodages
                         this.montant = Math.Round(cm.CalculerExpressionBasique(this.montant), 2) + string.Empty;
 
                         // A negative result marks the operation as a debit, and the absolute value
-                        // is stored.
+                        // is stored. A credit already set, by a credit template for example, is
+                        // cleared; only then, because clearing it reloads the spending list.
                         if (double.Parse(this.montant) < 0)
                         {
                             this.IsDebite = true;
+                            if (this.IsCredite)
+                            {
+                                this.IsCredite = false;
+                            }
+
                             this.montant = (double.Parse(this.montant) * -1) + string.Empty;
                         }
                     }
@@ -893,6 +902,8 @@ namespace TallaVo.ViewModel.Encodages
                 catch (FormatException)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le montant n'est pas un nombre!");
+                    this.montant = string.Empty;
+                    this.RaisePropertyChanged("Montant");
                 }
             }
         }
@@ -1044,10 +1055,10 @@ namespace TallaVo.ViewModel.Encodages
                 this.indexTemplateOperation = value;
 
                 // Index 0 is the "choose a template" placeholder. Only higher indexes load a
-                // template, picked by its position in ListeTemplatesOperations.
+                // template, picked by the name shown at that position in TemplatesOperations.
                 if (value > 0)
                 {
-                    TemplateOperationBancaireAuto tmp = this.ListeTemplatesOperations.ElementAt(value).Value;
+                    TemplateOperationBancaireAuto tmp = this.ListeTemplatesOperations[this.TemplatesOperations.ElementAt(value)];
 
                     this.SelectedAccountKey = tmp.NomCompteBancaire;
 
@@ -1423,6 +1434,18 @@ namespace TallaVo.ViewModel.Encodages
         {
             if (this.ListeDepenses != null)
             {
+                // The "pay all" entry is rebuilt on every reload, so any copy left from an earlier
+                // reload is removed first, before the list and the total are built from the
+                // spendings. Otherwise it would be listed twice and counted in the new total.
+                int index = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
+
+                // Objet créé à chaque ouverture de cette méthode et pas détruit pour le moment
+                // On vérifie qu'il n'est pas déjà dans notre collection par securité
+                if (index >= 0)
+                {
+                    ListeDepenses.Remove(SpendingManager.PAYMENT_ALL_SPENDINGS);
+                }
+
                 this.ListeDepensesAffichees = new ObservableCollection<string>();
                 this.ListeDepensesAffichees.Add(SpendingManager.CHOOSE_SPENDING);
                 double totalAmount = 0;
@@ -1439,17 +1462,7 @@ namespace TallaVo.ViewModel.Encodages
                     }
                 }
 
-                // The "pay all" entry is rebuilt on every reload, so any copy left from an earlier
-                // reload is removed first. Otherwise the Add below would throw on a duplicate key.
-                int index = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
                 DepensePrevueAffichee payAll = this.RecalculateTotalAmountSpendings();
-
-                // Objet créé à chaque ouverture de cette méthode et pas détruit pour le moment
-                // On vérifie qu'il n'est pas déjà dans notre collection par securité
-                if (index >= 0)
-                {
-                    ListeDepenses.Remove(SpendingManager.PAYMENT_ALL_SPENDINGS);
-                }
 
                 ListeDepenses.Add(payAll.NomDepense, payAll);
                 ListeDepensesAffichees.Add(payAll.NomDepense);
@@ -1548,9 +1561,11 @@ namespace TallaVo.ViewModel.Encodages
             {
                 bool isCreditOk = IsCredite;
                 // When neither credit nor debit is set, the user is asked; answering No makes it a
-                // credit.
+                // credit. Setting IsCredite reloads the spending list, so the chosen spending is
+                // chosen again afterwards.
                 if (!IsCredite && !IsDebite)
                 {
+                    string depenseChoisie = this.SelectedDepenseKey;
                     CustomDialogResults res = ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.ErrorTransactionNotDebitOrCredit + "\n" + lang.ShouldTransactionBeDebited + "\n" + lang.IfNotThenTransactionCredited, lang.AskTransactionDebit, CustomDialogIcons.Question);
                     if (res == CustomDialogResults.Yes)
                     {
@@ -1564,6 +1579,8 @@ namespace TallaVo.ViewModel.Encodages
                         this.IsDebite = false;
                         this.IsCredite = true;
                     }
+
+                    this.SelectedDepenseKey = depenseChoisie;
                 }
                 
                 // A debit that is linked to a planned spending must match that spending's
@@ -1678,6 +1695,13 @@ namespace TallaVo.ViewModel.Encodages
 
                     this.isAccountMaJ = false;
                     Messenger.Default.Send(listeAllComptes, MessengerManager.MAJ_COMPTES);
+
+                    // The template is made before the loan update and the reset, which both clear
+                    // the chosen loan.
+                    if (this.IsNewTemplateOperation)
+                    {
+                        this.HandleNewTemplate(tmpOBA);
+                    }
                  
                     if (SelectedPretKey != CHOIX_PRET)
                     {
@@ -1688,11 +1712,6 @@ namespace TallaVo.ViewModel.Encodages
                     // the next entry.
                     this.InitGen();
                     this.KMParcourus = this.ListeVoitures.ElementAt(this.IndexVoiture).Value.KmParcourus + string.Empty;
-
-                    if (this.IsNewTemplateOperation)
-                    {
-                        this.HandleNewTemplate(tmpOBA);
-                    }
 
                     MsgConfirm += lang.MsgConfirmTransactionMade + " " + nomCompte;
 
@@ -1796,12 +1815,11 @@ namespace TallaVo.ViewModel.Encodages
                         else
                         {
                             int cpt = 0;
-                            // When the credit is short, oldMontant is filled from the first
-                            // displayed spending onward, each getting its full monthly amount,
-                            // until the total is used up. oldMontant is the total monthly due, not
-                            // the amount credited, so the amount credited does not set how much is
-                            // shared out.
-                            while (cpt < ListeDepensesAffichees.Count - 1 && oldMontant > 0)
+                            // When the credit is short, the amount credited is shared from the
+                            // first displayed spending onward, each getting its full monthly
+                            // amount, until it is used up; the first one it cannot cover gets
+                            // what is left.
+                            while (cpt < ListeDepensesAffichees.Count - 1 && montant > 0)
                             {
                                 string name = ListeDepensesAffichees.ElementAt(cpt);
                                 DepensePrevueAffichee tmpAff;
@@ -1811,18 +1829,16 @@ namespace TallaVo.ViewModel.Encodages
                                         name != SpendingManager.PAYMENT_ALL_SPENDINGS && tmpAff != null)
                                 {
                                     double expectedAmount = double.Parse(tmpAff.SpendingMonthly.Remove(tmpAff.SpendingMonthly.Length - 2));
-                                    // A spending whose monthly amount exactly equals what is left
-                                    // matches neither branch, so it receives nothing.
-                                    if (oldMontant - expectedAmount > 0)
+                                    if (montant - expectedAmount >= 0)
                                     {
                                         tmpAff.CurrentAmount += expectedAmount;
-                                        oldMontant -= expectedAmount;
+                                        montant -= expectedAmount;
                                         SpendingManager.UpdateSpending(tmpAff);
                                     }
-                                    else if (oldMontant - expectedAmount < 0 && oldMontant > 0)
+                                    else if (montant - expectedAmount < 0 && montant > 0)
                                     {
-                                        tmpAff.CurrentAmount += oldMontant;
-                                        oldMontant = 0;
+                                        tmpAff.CurrentAmount += montant;
+                                        montant = 0;
                                         SpendingManager.UpdateSpending(tmpAff);
                                     }
                                 }
@@ -1853,15 +1869,15 @@ namespace TallaVo.ViewModel.Encodages
                 }
                 else
                 {
-                    // For a single spending, a credit lowers its current amount and a debit raises
-                    // it.
+                    // For a single spending, as for "pay all", a credit raises its current amount
+                    // and a debit lowers it.
                     if (ope.IsCredite)
                     {
-                        this.selectedDepense.CurrentAmount -= montant;
+                        this.selectedDepense.CurrentAmount += montant;
                     }
                     else
                     {
-                        this.selectedDepense.CurrentAmount += montant;
+                        this.selectedDepense.CurrentAmount -= montant;
                     }
 
                     SpendingManager.UpdateSpending(this.selectedDepense);
@@ -2019,15 +2035,16 @@ namespace TallaVo.ViewModel.Encodages
                 if (IsCarburant)
                 {
                     // For a fuel debit, the odometer must have moved since the last refuelling.
-                    // Unparsable km would throw here.
-                    if (this.VoitureGeree.KmParcourus == double.Parse(this.KMParcourus))
+                    // A missing car or an empty km field is reported by its own check.
+                    if (this.VoitureGeree != null && this.KMParcourus != string.Empty &&
+                        this.VoitureGeree.KmParcourus == double.Parse(this.KMParcourus))
                     {
                             messageErreur += "- " + lang.NoMoreKmTraveledLastRefueling +  "\n";
                     }
                 }
             }
-            // Because KMParcourus must equal "0", an empty km field never triggers this.
-            if((KMParcourus == "0") && (IsEnabledKM  || KMParcourus.Equals(string.Empty)))
+            // An empty km field is reported too, as the operation could not be built without it.
+            if((KMParcourus == "0" && IsEnabledKM) || KMParcourus.Equals(string.Empty))
             {
                 messageErreur += "- " + lang.NoKmTraveled + "\n";
             }
