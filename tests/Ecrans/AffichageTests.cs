@@ -238,6 +238,42 @@ namespace TallaVo.Tests.Ecrans
                 // Le mois de la dernière épargne n'en demande plus
                 Assert.Equal(new[] { "0 €", "50 €" }, new[] { vm.ListeDepenses.Single().SpendingMonthly, vm.ListeDepenses.Single().CurrentAmountAffiche });
                 Assert.Equal(2, prog.MessageBox.Messages.Count);
+
+                // Une recherche annonce la nouvelle liste et son total
+                List<string> noms = Notifications.Suivre(vm);
+                vm.Search.Execute(null);
+                Assert.Subset(new HashSet<string>(noms), new HashSet<string> { "ListeDepenses", "MsgDepensesMonth" });
+            }
+        }
+
+        [Fact]
+        public void DepensesPrevues_EpargneAjouteeAuSoldeEnregistre()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                DateTime mois = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+                // Un découvert de 20 €, puis 100 € épargnés, pour 50 € chaque mois
+                Xml.WriteInFileDepensesPrevues(new DepensePrevue("Loyer", mois, 50, -20, 12, "Courant"));
+                Xml.WriteInFileDepensesPrevues(new DepensePrevue("Eau", mois, 50, 100, 12, "Courant"));
+                RecapDepensesFuturesViewModel vm = prog.Locator.RecapDepensesFutures;
+                prog.Connecter();
+                prog.MessageBox.Reponse = CustomDialogResults.Ok;
+
+                // Le découvert se montre à 0 €, l'épargne s'ajoute pourtant au découvert
+                DepensePrevueAffichee loyer = vm.ListeDepenses.Single(d => d.NomDepense == "Loyer");
+                Assert.Equal(new[] { "50 €", "0 €" }, new[] { loyer.SpendingMonthly, loyer.CurrentAmountAffiche });
+                loyer.MustBeUpdated = true;
+                vm.UpdateSelection.Execute(null);
+                Assert.Equal(30, Xml.ReadDepensesPrevues().Single(d => d.NomDepense == "Loyer").CurrentAmount);
+
+                // Le mois prochain montre le solde après la dépense de ce mois-ci ; l'épargne s'ajoute aux 100 € enregistrés
+                vm.StartPeriod = vm.AllMois.Keys.ElementAt(DateTime.Now.Month % 12);
+                vm.Search.Execute(null);
+                DepensePrevueAffichee eau = vm.ListeDepenses.Single(d => d.NomDepense == "Eau");
+                Assert.Equal(new[] { "50 €", "50 €" }, new[] { eau.SpendingMonthly, eau.CurrentAmountAffiche });
+                eau.MustBeUpdated = true;
+                vm.UpdateSelection.Execute(null);
+                Assert.Equal(150, Xml.ReadDepensesPrevues().Single(d => d.NomDepense == "Eau").CurrentAmount);
             }
         }
 

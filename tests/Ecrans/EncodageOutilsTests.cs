@@ -5,6 +5,7 @@ using System.Linq;
 using ITallaVo.Model;
 using ITallaVo.Model.Managers;
 using ITallaVo.Services.Interfaces;
+using ServicesGeneraux.Interfaces;
 using TallaVo.Languages;
 using TallaVo.Tests.Outils;
 using TallaVo.ViewModel;
@@ -72,6 +73,76 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(lang.TemplateName, p.MessageBox.Messages[1]);
                 Assert.StartsWith(lang.ErrorTransactionNotDebitOrCredit, p.MessageBox.Messages[2]);
                 Assert.Equal(lang.MsgConfirmTransactionMade + " Courant", vm.MsgConfirm);
+
+                // Un texte qui n'est pas un nombre est effacé : la validation le refuse
+                vm.Montant = "douze";
+                vm.SelectedCategory = "Courses";
+                vm.Valider.Execute(null);
+                Assert.Equal(lang.CheckValuesErrorTitle + "\n- " + lang.InvalidAmount + "\n", p.MessageBox.Messages.Last());
+            }
+        }
+
+        [Fact]
+        public void MvtBancaire_DepensesPrevues_CreditRepartiSensDemandeTemplateEtDebitDeToutes()
+        {
+            using (ProgrammeTest p = new ProgrammeTest())
+            {
+                IFileXmlHandlerService xml = Preparer(p);
+                DateTime mois = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+                // Mensuelles : 30 € et 50 € (60 € moins 10 € déjà épargnés) à payer ce mois-ci
+                xml.WriteInFileDepensesPrevues(new DepensePrevue("Eau", mois, 30, 0, 12, "Courant"));
+                xml.WriteInFileDepensesPrevues(new DepensePrevue("Gaz", mois, 60, 10, 12, "Courant"));
+                OperationBancaire ancienne = new OperationBancaire { NomCompteBancaire = "Courant", Montant = 5, Categorie = "Courses", Lieu = "", Commentaire = "" };
+                xml.WriteInFileTemplateOpeBancaire(new TemplateOperationBancaire(ancienne, "Ancien", "Supprimée", "Choisir un prêt..."));
+                EncodageMvtBancaireViewModel vm = p.Locator.EncodageMvtBancaire;
+                p.Connecter();
+                Func<string> epargnes = () => string.Join(" ", xml.ReadDepensesPrevues().Select(d => d.CurrentAmount));
+                Action<string, string> valider = (depense, montant) =>
+                {
+                    vm.SelectedDepenseKey = depense;
+                    vm.Montant = montant;
+                    vm.SelectedCategory = "Courses";
+                    vm.Valider.Execute(null);
+                };
+
+                // Un template dont la dépense prévue n'existe plus laisse le choix de la dépense
+                vm.IndexTemplateOperation = 1;
+                Assert.Equal(SpendingManager.CHOOSE_SPENDING, vm.SelectedDepenseKey);
+
+                // Le total, rechargé à chaque changement, n'est listé et compté qu'une fois
+                vm.IndexCompte = 1;
+                vm.SelectedAccountKey = "Courant";
+                vm.IsCredite = true;
+                Assert.Equal(new[] { SpendingManager.CHOOSE_SPENDING, "Eau", "Gaz", SpendingManager.PAYMENT_ALL_SPENDINGS }, vm.ListeDepensesAffichees);
+                vm.SelectedDepenseKey = SpendingManager.PAYMENT_ALL_SPENDINGS;
+                Assert.Equal("A payer: 80 €", vm.SoldeSelectedDepense);
+
+                // Un crédit trop court ne répartit que ce qui est crédité, dans l'ordre : 30 € couvrent l'Eau
+                valider(SpendingManager.PAYMENT_ALL_SPENDINGS, "30");
+                Assert.Equal("30 10", epargnes());
+                // puis 20 € s'ajoutent à ce que le Gaz avait déjà
+                vm.IsCredite = true;
+                valider(SpendingManager.PAYMENT_ALL_SPENDINGS, "20");
+                Assert.Equal("30 30", epargnes());
+
+                // Sans sens choisi, la réponse « crédit » garde la dépense prévue choisie
+                p.MessageBox.Reponse = CustomDialogResults.No;
+                valider("Gaz", "5");
+                Assert.Equal("30 35", epargnes());
+                p.MessageBox.Reponse = CustomDialogResults.Yes;
+
+                // Le nouveau template garde la dépense prévue de l'opération
+                vm.IsNewTemplateOperation = true;
+                p.MessageBox.ReponseTexte = "Facture gaz";
+                valider("Gaz", "-60");
+                Assert.Equal("30 -25", epargnes());
+                Assert.Equal("Gaz", xml.ReadTemplatesOperationsBancaires()["Facture gaz"].NomDepensePrevue);
+
+                // Le débit de toutes les dépenses attend la somme des montants prévus
+                vm.SelectedDepenseKey = SpendingManager.PAYMENT_ALL_SPENDINGS;
+                Assert.Equal("A épargner: 90 €", vm.SoldeSelectedDepense);
+                valider(SpendingManager.PAYMENT_ALL_SPENDINGS, "-90");
+                Assert.Equal("0 -85", epargnes());
             }
         }
 

@@ -356,17 +356,20 @@ namespace TallaVo.ViewModel.Affichage
                             depensePrevueAffichee.SpendingMonthly = Math.Round(iEntry, 2) + " €";
 
                             // Current amount
+                            // Seul le texte montre le solde simulé du mois, ramené à 0 : CurrentAmount
+                            // garde le solde enregistré, auquel s'ajoutent les épargnes.
+                            double currentAffiche;
                             if (current > 0)
                             {
                                 // Already epargned
-                                depensePrevueAffichee.CurrentAmount = Math.Max(0, current);
+                                currentAffiche = Math.Max(0, current);
                             }
                             else
                             {
                                 // In debus 
-                                depensePrevueAffichee.CurrentAmount = 0;
+                                currentAffiche = 0;
                             }
-                            depensePrevueAffichee.CurrentAmountAffiche = (depensePrevueAffichee.CurrentAmount) + " €";
+                            depensePrevueAffichee.CurrentAmountAffiche = currentAffiche + " €";
 
                             // Prochaine date de dépense
                             depensePrevueAffichee.DateFirstTime = dateOcc;

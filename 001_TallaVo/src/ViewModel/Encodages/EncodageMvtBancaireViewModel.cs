@@ -510,6 +510,8 @@ namespace TallaVo.ViewModel.Encodages
                 catch (FormatException)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le montant n'est pas un nombre!");
+                    this.montant = string.Empty;
+                    this.RaisePropertyChanged("Montant");
                 }
             }
         }
@@ -668,7 +670,9 @@ namespace TallaVo.ViewModel.Encodages
                     this.SelectedCategory = tempOpeBanc.Categorie;
                     this.Commentaire = tempOpeBanc.Commentaire;
                     this.Place = tempOpeBanc.Lieu;
-                    if(tempOpeBanc.NomDepensePrevue != null && tempOpeBanc.NomDepensePrevue != string.Empty)
+                    // Une dépense prévue supprimée depuis n'est pas choisie : la liste reste sur
+                    // "choisir".
+                    if(tempOpeBanc.NomDepensePrevue != null && tempOpeBanc.NomDepensePrevue != string.Empty && this.ListeDepenses.ContainsKey(tempOpeBanc.NomDepensePrevue))
                     {
                         this.SelectedDepenseKey = tempOpeBanc.NomDepensePrevue;
                     }
@@ -1035,6 +1039,13 @@ namespace TallaVo.ViewModel.Encodages
         {
             if(this.ListeDepenses != null)
             {
+                // L'ancienne entrée du total est retirée d'abord : elle n'est ni listée une
+                // seconde fois ni comptée dans le nouveau total.
+                int key = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
+                if (key > -1)
+                {
+                    this.ListeDepenses.Remove(SpendingManager.PAYMENT_ALL_SPENDINGS);
+                }
                 this.ListeDepensesAffichees = new ObservableCollection<string>();
                 this.ListeDepensesAffichees.Add(SpendingManager.CHOOSE_SPENDING);
                 foreach (DepensePrevueAffichee spending in this.ListeDepenses.Values)
@@ -1042,15 +1053,7 @@ namespace TallaVo.ViewModel.Encodages
                     if(spending != null)
                         this.ListeDepensesAffichees.Add(spending.NomDepense);
                 }
-                int key = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
                 DepensePrevueAffichee totalSpendings = this.RecalculateTotalAmountSpendings();
-                if (key > -1)
-                {
-                    this.ListeDepenses.Remove(SpendingManager.PAYMENT_ALL_SPENDINGS);
-                }
-                // The total is recomputed before the old total entry is removed, and
-                // RecalculateTotalAmountSpendings skips no entries by name, so the old total is
-                // counted in the new sum.
                 this.ListeDepenses.Add(totalSpendings.NomDepense, totalSpendings);
                 this.ListeDepensesAffichees.Add(totalSpendings.NomDepense);
 
@@ -1077,7 +1080,8 @@ namespace TallaVo.ViewModel.Encodages
             }
             // The total entry carries the selected account name and stores its sum as display text
             // with the same two-character suffix as the other expenses.
-            return new DepensePrevueAffichee(new DepensePrevue(SpendingManager.PAYMENT_ALL_SPENDINGS)) { AccountName = this.SelectedAccountKey, SpendingMonthly = montantTotalDepenses + " €" };
+            // Un débit lit le montant prévu affiché, qui reçoit donc la même somme.
+            return new DepensePrevueAffichee(new DepensePrevue(SpendingManager.PAYMENT_ALL_SPENDINGS)) { AccountName = this.SelectedAccountKey, SpendingMonthly = montantTotalDepenses + " €", ExpectedAmountAffiche = montantTotalDepenses + " €" };
         }
 
         private void ExecuterChoixPdf()
@@ -1121,6 +1125,8 @@ namespace TallaVo.ViewModel.Encodages
                 bool isCredite = IsCredite;
                 if (!IsCredite && !IsDebite)
                 {
+                    // La dépense prévue choisie est reprise après le rechargement de la liste.
+                    string depenseKey = this.SelectedDepenseKey;
                     if (CustomDialogResults.Yes == ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.ErrorTransactionNotDebitOrCredit + "\n" + lang.ShouldTransactionBeDebited + "\n" + lang.IfNotThenTransactionCredited, lang.AskTransactionDebit, CustomDialogIcons.Error))
                     {
                         isCredite = false;
@@ -1132,6 +1138,7 @@ namespace TallaVo.ViewModel.Encodages
                         IsDebite = false;
                         IsCredite = true;
                     }
+                    this.SelectedDepenseKey = depenseKey;
                 }
                 // A debit tied to a planned expense is accepted only when the typed amount equals
                 // amountDepensePrevueRef exactly as strings, so "45" and "45,00" do not match;
@@ -1208,6 +1215,14 @@ namespace TallaVo.ViewModel.Encodages
                     //écriture et sending du or pour ne pas reloader les comptes.
                     AccountsManager.WriteAllAccounts(allComptesBancaires);
 
+                    // Le template est créé avant les mises à jour de la dépense prévue et du prêt
+                    // et avant InitGen, qui remettent leurs choix à "choisir" ; il reçoit
+                    // l'opération déjà enregistrée.
+                    if (this.IsNewTemplateOperation)
+                    {
+                        this.HandleNewTemplate(ope);
+                    }
+
                     //Gestion du solde des dépenses prévues à payer.
                     this.MaJValuesDepensesPrevues(ope);
 
@@ -1221,13 +1236,7 @@ namespace TallaVo.ViewModel.Encodages
                     if(this.SelectedPretKey != CHOIX_PRET)
                         this.UpdatePret(ope);
 
-                    // IsNewTemplateOperation is read after this reset because InitGen does not
-                    // clear it; the template gets the already saved operation.
                     this.InitGen();
-                    if (this.IsNewTemplateOperation)
-                    {
-                        this.HandleNewTemplate(ope);
-                    }
                     // The text is appended with "+=" so that a "template added" line set by
                     // HandleNewTemplate stays in front of the transaction message.
                     this.MsgConfirm += (lang.MsgConfirmTransactionMade + " " + updatedAccountName);
@@ -1323,6 +1332,8 @@ namespace TallaVo.ViewModel.Encodages
                         }
                         else
                         {
+                            // Seul le montant crédité est réparti.
+                            amountToAdd = tempAmount;
                             // The limit Count - 1 leaves out the total entry, which is always
                             // added last by ReloadListeDepensesByAccount.
                             for (int i=0; i<this.ListeDepensesAffichees.Count - 1 && amountToAdd > 0; i++)
@@ -1338,7 +1349,7 @@ namespace TallaVo.ViewModel.Encodages
                                     // Expenses are filled in list order for as long as the
                                     // remaining amount covers a whole monthly share; the first one
                                     // it cannot cover gets the remainder.
-                                    if (amountToAdd - tempVal > 0)
+                                    if (amountToAdd - tempVal >= 0)
                                     {
                                         depTemp.CurrentAmount += tempVal;
                                         amountToAdd -= tempVal;
@@ -1346,7 +1357,7 @@ namespace TallaVo.ViewModel.Encodages
                                     }
                                     else if(amountToAdd - tempVal < 0 && amountToAdd > 0)
                                     {
-                                        depTemp.CurrentAmount = amountToAdd;
+                                        depTemp.CurrentAmount += amountToAdd;
                                         amountToAdd = 0;
                                         SpendingManager.UpdateSpending(depTemp);
                                     }
