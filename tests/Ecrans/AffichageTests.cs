@@ -209,6 +209,39 @@ namespace TallaVo.Tests.Ecrans
         }
 
         [Fact]
+        public void DetailsCategorie_DetailsDuCarburantChoisi()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                // Un plein, un plein des vacances, puis un plein plus ancien encodé en dernier
+                Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(4, 1), 60));
+                Xml.WriteInFileOpeBancaireAutoVacances(new OpeBancaireAutoVacances(lang.Holidays + " - " + DicoCategories.CARBURANT_AUTO, "", D(5, 1), "", 40, "Courant", "Clio", 0, 0, 0, "Jean"));
+                Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(2, 1), 25));
+                DetailsCategorieViewModel vm = prog.Locator.DetailsCatVM;
+                List<string> noms = Notifications.Suivre(vm);
+                prog.Connecter();
+                vm.SelectedCategory = DicoCategories.CARBURANT_AUTO;
+                vm.DateDeb = D(1, 1);
+                vm.DateFin = D(12, 31);
+                vm.IsVacances = true;
+                vm.Search.Execute(null);
+
+                // Chaque ligne montre son propre détail, le plein des vacances aussi quand les
+                // autres pleins sont passés
+                foreach (int ligne in new[] { 0, 2 })
+                {
+                    vm.SelectedOpeIndex = ligne;
+                    vm.MoreInfos.Execute(null);
+                }
+                Assert.Equal(new[] { D(2, 1), D(5, 1) }.Select(d => "Date: " + d.ToShortDateString()), prog.MessageBox.Messages.Select(m => m.Split('\n')[0]));
+
+                // La déconnexion remplace la liste montrée : la vue en est avertie
+                Messenger.Default.Send(1, MessengerManager.LOGOUT);
+                Assert.Contains("ListeComptesAffiches", noms);
+            }
+        }
+
+        [Fact]
         public void DepensesPrevues_EpargneDuMoisPuisMiseAJour()
         {
             using (ProgrammeTest prog = Demarrer())
@@ -335,6 +368,54 @@ namespace TallaVo.Tests.Ecrans
         }
 
         [Fact]
+        public void DetailsCompteEtHistorique_DetailsDeLaLigneChoisie()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 0) });
+                Xml.WriteInFileCompteBancairesDeleted(new CompteBancaireSupprime("Ancien", "BE99"));
+                // Une vidange des vacances, un plein, un plein des vacances, puis un plein plus
+                // ancien encodé en dernier
+                foreach (string compte in new[] { "Courant", "Ancien" })
+                {
+                    Xml.WriteInFileOpeBancaireAutoVacances(new OpeBancaireAutoVacances(lang.Holidays + " - Vidange", "", D(3, 1), "", 50, compte, "Clio", 0, 0, 0, "Jean"));
+                    Xml.WriteInFileOpeBancaireAuto(Auto(compte, "Clio", D(4, 1), 60));
+                    Xml.WriteInFileOpeBancaireAutoVacances(new OpeBancaireAutoVacances(lang.Holidays + " - " + DicoCategories.CARBURANT_AUTO, "", D(5, 1), "", 40, compte, "Clio", 0, 0, 0, "Jean"));
+                    Xml.WriteInFileOpeBancaireAuto(Auto(compte, "Clio", D(2, 1), 25));
+                }
+                DetailsCompteViewModel details = prog.Locator.DetailsCpteVM;
+                HistoriqueCompteViewModel histo = prog.Locator.HistoriqueCpteVM;
+                List<string> noms = Notifications.Suivre(details);
+                List<string> nomsHisto = Notifications.Suivre(histo);
+                prog.Connecter();
+                Messenger.Default.Send(1, MessengerManager.READ_OLDACCOUNTS);
+                details.SelectedAccountKey = "Courant";
+                histo.SelectedAccountKey = "Ancien";
+                details.DateDeb = histo.DateDeb = D(1, 1);
+                details.DateFin = histo.DateFin = D(12, 31);
+                details.IsVacances = histo.IsVacances = true;
+                details.Search.Execute(null);
+                histo.Search.Execute(null);
+
+                // Lignes : le plein du 2/1, la vidange, le plein du 4/1 et celui des vacances ;
+                // chacune montre son propre détail
+                foreach (int ligne in new[] { 0, 1, 3 })
+                {
+                    details.SelectedOpeIndex = histo.SelectedOpeIndex = ligne;
+                    details.MoreInfos.Execute(null);
+                    histo.MoreInfos.Execute(null);
+                }
+                Assert.Equal(new[] { D(2, 1), D(2, 1), D(3, 1), D(3, 1), D(5, 1), D(5, 1) }.Select(d => "Date: " + d.ToShortDateString()),
+                    prog.MessageBox.Messages.Select(m => m.Split('\n')[0]));
+
+                // La déconnexion remplace la liste montrée : la vue en est avertie, comme du total
+                Messenger.Default.Send(1, MessengerManager.LOGOUT);
+                Assert.All(new[] { "ListeComptesAffiches", "MontantGlobal" }, nom => Assert.Contains(nom, noms));
+                Assert.Contains("ListeComptesAffiches", nomsHisto);
+            }
+        }
+
+        [Fact]
         public void DetailsVoitureEtHistoriqueDuVehiculeSupprime()
         {
             using (ProgrammeTest prog = Demarrer())
@@ -425,6 +506,14 @@ namespace TallaVo.Tests.Ecrans
                     lang.ErrorNoAccountSelected,
                     lang.ErrorNoVehicleSelected
                 }, prog.MessageBox.Messages);
+
+                // Un rapport avant toute recherche est un rapport vide
+                prog.MessageBox.Messages.Clear();
+                prog.MessageBox.ReponseTexte = "Rapport";
+                prog.Locator.DetailsCatVM.CreatePDF();
+                prog.Locator.DetailsCpteVM.CreatePDF();
+                prog.Locator.HistoriqueCpteVM.CreatePDF();
+                Assert.Equal(3, prog.MessageBox.Messages.Count(m => m.Contains(prog.Utilisateur.FolderOutput)));
             }
         }
     }

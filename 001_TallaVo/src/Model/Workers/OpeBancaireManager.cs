@@ -32,7 +32,7 @@ namespace TallaVo.Model.Workers
         /// </summary>
         private static bool IsSelectedCarCategory(string category)
         {
-            string categorieSearch = category;
+            string categorieSearch = category.Replace(TallaVo.Languages.lang.Holidays + " - ", "");
 
             DicoCategories _tabCategories = new DicoCategories();
 

@@ -125,6 +125,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 this.listeComptesAffiches = value;
+                this.RaisePropertyChanged("ListeComptesAffiches");
             }
         }
 
@@ -440,6 +441,11 @@ namespace TallaVo.ViewModel.Affichage
         private void InitGen()
         {
             this.ListeComptesAffiches = new ObservableCollection<OperationBancaireAffichee>();
+            // Listes vides : un rapport avant toute recherche ou après la déconnexion ne contient rien
+            this.myOpes = new ObservableCollection<OperationBancaire>();
+            this.myOpesAuto = new ObservableCollection<OperationBancaireAuto>();
+            this.myOpesVacs = new ObservableCollection<OpeBancaireVacances>();
+            this.myOpesAutoVac = new ObservableCollection<OpeBancaireAutoVacances>();
             // CHOOSE_CATEGORY is the placeholder that StartSearch refuses to search on.
             this.SelectedCategory = CategoriesManager.CHOOSE_CATEGORY;
             this.MontantGlobal = "Total: 0 €";
@@ -518,11 +524,11 @@ namespace TallaVo.ViewModel.Affichage
                     // row came from. ListeComptesAffiches is built in ascending date order, so
                     // taking the earlier of the next myOpesAuto and next myOpesAutoVac operation,
                     // once per row up to SelectedOpeIndex, lands on the same operation. It relies
-                    // on both lists being filled in ascending date order, and on the grid holding
-                    // only car operations whenever this method runs.
+                    // on both lists being filled in the grid's order, as StartSearch does, and on
+                    // the grid holding only car operations whenever this method runs.
                     while (compteur <= SelectedOpeIndex && currentAuto < myOpesAuto.Count && currentVac < myOpesAutoVac.Count)
                     {
-                        if (myOpesAuto.Count > 0 && myOpesAutoVac.Count > 0)
+                        if (currentAuto + 1 < myOpesAuto.Count && currentVac + 1 < myOpesAutoVac.Count)
                         {
                             // On equal dates the holiday list wins, so for the same instant a
                             // holiday operation is counted before an ordinary one. Example: with
@@ -541,16 +547,16 @@ namespace TallaVo.ViewModel.Affichage
                         }
                         else
                         {
-                            // Reached when one of the two lists is empty; the walk then simply
-                            // advances through the non-empty one.
-                            if (myOpesAuto.Count > 0)
+                            // Reached when one of the two lists is exhausted; the walk then simply
+                            // advances through the other one.
+                            if (currentAuto + 1 < myOpesAuto.Count)
                             {
                                 currentAuto += 1;
                                 isLaTenueDesVaches = false;
                             }
                             else
                             {
-                                if (myOpesAutoVac.Count > 0)
+                                if (currentVac + 1 < myOpesAutoVac.Count)
                                 {
                                     currentVac += 1;
                                     isLaTenueDesVaches = true;
@@ -725,8 +731,8 @@ namespace TallaVo.ViewModel.Affichage
                                             int i = 0;
                                             // Same ordered insertion and sign rule as for ordinary
                                             // operations. myOpesAuto receives the operations in
-                                            // the order the file returns them, which is the order
-                                            // GetMoreInfos walks.
+                                            // the grid's order, which is the order GetMoreInfos
+                                            // walks.
                                             while (i < this.ListeComptesAffiches.Count && ListeComptesAffiches.ElementAt(i).DateOperation < operationAuto.DateOperation)
                                             {
                                                 i++;
@@ -746,7 +752,7 @@ namespace TallaVo.ViewModel.Affichage
                                                 this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(operationAuto));
                                             }
 
-                                            this.myOpesAuto.Add(operationAuto);
+                                            this.myOpesAuto.Insert(this.myOpesAuto.Count(o => o.DateOperation < operationAuto.DateOperation), operationAuto);
                                         }
                                     }
                                 }
@@ -853,7 +859,7 @@ namespace TallaVo.ViewModel.Affichage
                                                 this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(operationAuto));
                                             }
 
-                                            this.myOpesAutoVac.Add((OpeBancaireAutoVacances)operationAuto);
+                                            this.myOpesAutoVac.Insert(this.myOpesAutoVac.Count(o => o.DateOperation < operationAuto.DateOperation), (OpeBancaireAutoVacances)operationAuto);
                                         }
                                     }
                                 }

@@ -75,6 +75,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeComptesAffiches = value;
+                this.RaisePropertyChanged(() => this.ListeComptesAffiches);
             }
         }
 
@@ -403,6 +404,11 @@ namespace TallaVo.ViewModel.Affichage
         {
             this.selectedAccount = new CompteBancaire(string.Empty, 0);
             this.ListeComptesAffiches = new ObservableCollection<OperationBancaireAffichee>();
+            // Listes vides : un rapport avant toute recherche ou après la déconnexion ne contient rien
+            this.myOpes = new ObservableCollection<OperationBancaire>();
+            this.myOpesAuto = new ObservableCollection<OperationBancaireAuto>();
+            this.myOpesVacs = new ObservableCollection<OpeBancaireVacances>();
+            this.myOpesAutoVac = new ObservableCollection<OpeBancaireAutoVacances>();
             this.MsgNumCompte = string.Empty;
             this.MontantGlobal = "Total: 0 €";
             this.UriCpteBancaire = ImagesManager.IMG_COMPTE;
@@ -581,11 +587,11 @@ namespace TallaVo.ViewModel.Affichage
                                     {
                                         int it = 0;
                                         // This is an insertion sort by date. The new operation
-                                        // goes before the first displayed one that is strictly
-                                        // later, so operations with equal dates keep their reading
-                                        // order. Classic, car, holiday and holiday car operations
-                                        // are inserted in that order, which decides ties between
-                                        // types.
+                                        // goes before the first displayed one that is not earlier,
+                                        // so among equal dates the last one inserted comes first.
+                                        // Classic, car, holiday and holiday car operations are
+                                        // inserted in that order, so on equal dates holiday car
+                                        // rows come before car rows.
                                         while (it < ListeComptesAffiches.Count && ListeComptesAffiches.ElementAt(it).DateOperation < currentOp.DateOperation)
                                         {
                                             it++;
@@ -616,7 +622,8 @@ namespace TallaVo.ViewModel.Affichage
 
                             // This uses the same date check, account filter, sorted insertion and
                             // sign rule as for classic operations, but the operation is kept in
-                            // myOpesAuto for the detail view and the car section of the report.
+                            // myOpesAuto, in the grid's order, for the detail view and the car
+                            // section of the report.
                             foreach (OperationBancaireAuto op in comptesBancairesAuto)
                             {
                                 if (op.DateOperation >= DateDeb && op.DateOperation <= DateFin)
@@ -642,7 +649,7 @@ namespace TallaVo.ViewModel.Affichage
                                         {
                                             ListeComptesAffiches.Insert(it, new OperationBancaireAffichee(op));
                                         }
-                                        myOpesAuto.Add(op);
+                                        myOpesAuto.Insert(myOpesAuto.Count(o => o.DateOperation < op.DateOperation), op);
                                     }
                                 }
                             }
@@ -724,7 +731,7 @@ namespace TallaVo.ViewModel.Affichage
                                         {
                                             ListeComptesAffiches.Insert(it, new OperationBancaireAffichee(op));
                                         }
-                                        myOpesAutoVac.Add(op);
+                                        myOpesAutoVac.Insert(myOpesAutoVac.Count(o => o.DateOperation < op.DateOperation), op);
                                     }
                                 }
                             }
@@ -759,8 +766,8 @@ namespace TallaVo.ViewModel.Affichage
 
         /// <summary>
         /// This builds the report as HTML from the lists filled by the last search, then writes it
-        /// as a PDF to the current user's output folder under a name the user gives. It must not
-        /// run before a search has created these lists.
+        /// as a PDF to the current user's output folder under a name the user gives. Before any
+        /// search the lists are empty, so the report lists no operation.
         /// </summary>
         public override void CreatePDF()
         {

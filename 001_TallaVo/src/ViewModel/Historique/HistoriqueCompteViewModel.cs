@@ -236,6 +236,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 listeComptesAffiches = value;
+                RaisePropertyChanged("ListeComptesAffiches");
             }
         }
 
@@ -512,6 +513,11 @@ namespace TallaVo.ViewModel.Historique
             // day only when its seconds are zero.
             selectedAccount = new CompteBancaireSupprime(string.Empty, string.Empty);
             ListeComptesAffiches = new ObservableCollection<OperationBancaireAffichee>();
+            // Listes vides : un rapport avant toute recherche ou après la déconnexion ne contient rien
+            myOpes = new ObservableCollection<OperationBancaire>();
+            myOpesAuto = new ObservableCollection<OperationBancaireAuto>();
+            myOpesVacs = new ObservableCollection<OpeBancaireVacances>();
+            myOpesAutoVac = new ObservableCollection<OpeBancaireAutoVacances>();
             MsgNumCompte = string.Empty;
             MontantGlobal = lang.Total + ": 0 €";
             UriCpteBancaire = ImagesManager.IMG_COMPTE;
@@ -564,7 +570,7 @@ namespace TallaVo.ViewModel.Historique
                     // because each step looks at element i + 1 or k + 1 before moving to it.
                     while (j <= SelectedOpeIndex - numNull && i < myOpesAuto.Count && k < myOpesAutoVac.Count)
                     {
-                        if (myOpesAuto.Count > 0 && myOpesAutoVac.Count > 0)
+                        if (i + 1 < myOpesAuto.Count && k + 1 < myOpesAutoVac.Count)
                         {
                             // When two dates are equal, the holiday list is advanced first,
                             // because the comparison is a strict less-than.
@@ -762,7 +768,7 @@ namespace TallaVo.ViewModel.Historique
                                         {
                                             ListeComptesAffiches.Insert(j, new OperationBancaireAffichee(ope));
                                         }
-                                        myOpesAuto.Add(ope);
+                                        myOpesAuto.Insert(myOpesAuto.Count(o => o.DateOperation < ope.DateOperation), ope);
                                     }
                                 }
                             }
@@ -829,7 +835,7 @@ namespace TallaVo.ViewModel.Historique
                                         {
                                             ListeComptesAffiches.Insert(j, new OperationBancaireAffichee(ope));
                                         }
-                                        myOpesAutoVac.Add(ope);
+                                        myOpesAutoVac.Insert(myOpesAutoVac.Count(o => o.DateOperation < ope.DateOperation), ope);
                                     }
                                 }
                             }
@@ -1250,10 +1256,11 @@ namespace TallaVo.ViewModel.Historique
         private bool IsSelectedCarCategory(string category)
         {
             // Classifies a displayed row as a vehicle row. GetMoreInfos uses it to count the
-            // non-vehicle rows that come before the selection. The fuel test uses Contains rather
-            // than equality, so a fuel category with a holiday prefix still counts as a vehicle
-            // row. The two lists are matched on the exact text.
-            string cat = category;
+            // non-vehicle rows that come before the selection. The holiday prefix is dropped first,
+            // as in CanExecuteDetailsOperation, so a holiday vehicle row counts as a vehicle row.
+            // The fuel test uses Contains rather than equality; the two lists are matched on the
+            // exact text.
+            string cat = category.Replace(lang.Holidays + " - ", "");
             DicoCategories autoCats = new DicoCategories();
             if (cat.Contains(DicoCategories.CARBURANT_AUTO) || autoCats.AutresCategoriesAuto.Contains(cat) || autoCats.EntretienCategoriesAuto.Contains(cat))
             {
