@@ -163,8 +163,11 @@ namespace TallaVo.Tests.Ecrans
                 vm.DateDeb = D(1, 1);
                 vm.DateFin = D(12, 31);
                 vm.IsVacances = true;
+                List<string> noms = Notifications.Suivre(vm);
 
                 vm.Search.Execute(null);
+
+                Assert.All(new[] { "TotalCredit", "TotalDepenses", "TotalGlobal" }, nom => Assert.Contains(nom, noms));
 
                 // Le carburant n'est dans aucune liste de catégories : il a sa ligne à la fin ; la
                 // dépense des vacances a la sienne, une seule
@@ -180,6 +183,10 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(new[] { -20d, -80d, -30d }, details.ListeComptesAffiches.Select(o => o.Montant));
                 Assert.Equal("Total: -130 €", details.MontantGlobal);
                 Assert.Empty(prog.MessageBox.Messages);
+
+                // La déconnexion donne une liste vide, que la vue doit suivre
+                prog.Main.IsLogin = false;
+                Assert.Contains("ListeCategoriesAffichees", noms);
             }
         }
 
@@ -268,7 +275,10 @@ namespace TallaVo.Tests.Ecrans
                 });
                 RecapPretsViewModel recap = prog.Locator.RecapPrets;
                 HistoriquePretsViewModel histo = prog.Locator.HistoriquePretsVM;
+                List<string> noms = Notifications.Suivre(recap);
                 prog.Connecter();
+
+                Assert.All(new[] { "ListePretsAffichees", "MsgPretGlobal", "MsgMensualiteGlobale" }, nom => Assert.Contains(nom, noms));
 
                 Assert.Equal(new[] { "Voiture 12000 €", "Travaux 5000 €" }, recap.ListePretsAffichees.Select(p => p.NomPret + " " + p.MontantGlobalAffiche));
                 Assert.Equal(new[] { "Mensualité globale: 300 €", "Prêt global: 15000 €" }, new[] { recap.MsgMensualiteGlobale, recap.MsgPretGlobal });
@@ -349,6 +359,14 @@ namespace TallaVo.Tests.Ecrans
                 prog.Connecter();
                 Messenger.Default.Send(1, MessengerManager.READ_OLDCARS);
 
+                // Le PDF demandé avant toute recherche est un rapport sans opérations
+                prog.MessageBox.ReponseTexte = "Details";
+                details.CreatePDF();
+                prog.MessageBox.ReponseTexte = "Historique";
+                histo.CreatePDF();
+                Assert.True(System.IO.File.Exists(prog.Utilisateur.FolderOutput + "Details.pdf") && System.IO.File.Exists(prog.Utilisateur.FolderOutput + "Historique.pdf"));
+                prog.MessageBox.Messages.Clear();
+
                 details.SelectedCarKey = "Clio";
                 details.DateDeb = D(1, 1);
                 details.DateFin = D(12, 31);
@@ -372,6 +390,59 @@ namespace TallaVo.Tests.Ecrans
                 details.MoreInfos.Execute(null);
                 Assert.Equal("Date: " + D(2, 1).ToShortDateString() + "\nCatégorie: " + lang.Holidays + " - Carburant\nMontant: -40 €\nCompte: Courant"
                     + "\nVéhicule: Clio\nKm au compteur: 500\nLitres achetés: 20\nLieu: ", prog.MessageBox.Messages.Single());
+
+                // La déconnexion donne aux deux écrans une liste vide, que la vue doit suivre
+                List<string> nomsDetails = Notifications.Suivre(details);
+                List<string> nomsHisto = Notifications.Suivre(histo);
+                prog.Main.IsLogin = false;
+                Assert.Contains("ListeComptesAffiches", nomsDetails);
+                Assert.Contains("ListeComptesAffiches", nomsHisto);
+            }
+        }
+
+        [Fact]
+        public void DetailsVoitureEtHistorique_PlusDInfosSurChaqueLigne()
+        {
+            using (ProgrammeTest prog = Demarrer())
+            {
+                Vacances(prog, "Jean", "Courant", D(3, 1), 40, "Clio");
+                Vacances(prog, "Marie", "Courant", D(1, 5), 10, "Clio");
+                // L'ancienne Clio, remplacée par une autre Clio
+                Xml.WriteInFileVoituresDeleted(new VoitureSupprimee("Clio", 90000, "2-XYZ-789"));
+                // Écrites de la plus récente à la plus ancienne
+                foreach (int jour in new[] { 30, 20, 10 })
+                {
+                    Xml.WriteInFileOpeBancaireAuto(Auto("Courant", "Clio", D(1, jour), jour));
+                }
+                DetailsVoitureViewModel details = prog.Locator.DetailsCarVM;
+                HistoriqueVoitureViewModel histo = prog.Locator.HistoriqueCarVM;
+                prog.Connecter();
+                Messenger.Default.Send(1, MessengerManager.READ_OLDCARS);
+                details.SelectedCarKey = "Clio";
+                details.DateDeb = D(1, 1);
+                details.DateFin = D(12, 31);
+                details.IsVacances = true;
+                details.UserSelectedKey = "Marie";
+                details.Search.Execute(null);
+                histo.SelectedCarKey = "Clio";
+                histo.DateDeb = D(1, 1);
+                histo.DateFin = D(12, 31);
+                histo.IsVacances = true;
+                histo.UserSelectedKey = "Marie";
+                histo.Search.Execute(null);
+                Assert.Equal(new[] { -10d, -10d, -20d, -30d, -40d }, details.ListeComptesAffiches.Select(o => o.Montant));
+
+                for (int ligne = 0; ligne < 5; ligne++)
+                {
+                    details.SelectedOpeIndex = ligne;
+                    details.MoreInfos.Execute(null);
+                    histo.SelectedOpeIndex = ligne;
+                    histo.MoreInfos.Execute(null);
+                }
+
+                // Chaque ligne montre son opération, même placée plus loin dans sa liste que dans l'affichage
+                Assert.Equal(new[] { D(1, 5), D(1, 10), D(1, 20), D(1, 30), D(3, 1) }.SelectMany(d => new[] { d, d }).Select(d => "Date: " + d.ToShortDateString()),
+                    prog.MessageBox.Messages.Select(m => m.Split('\n')[0]));
             }
         }
 
@@ -384,11 +455,19 @@ namespace TallaVo.Tests.Ecrans
                 Xml.WriteInFileLeveesPoubelles(new LeveePoubelle(10, D(3, 1)) { CoutLevee = 2 });
                 Xml.WriteInFileLeveesPoubelles(new LeveePoubelle(15, D(2, 1)) { CoutLevee = 3 });
                 DetailsLeveePoubelleViewModel vm = prog.Locator.DetailsPoubelleVM;
+                List<string> noms = Notifications.Suivre(vm);
                 prog.Connecter();
                 // Ce que le menu envoie avant d'afficher l'écran
                 Messenger.Default.Send(1, MessengerManager.DETAILS_LEVEE_INIT);
 
+                // Le PDF demandé avant toute recherche est un tableau vide
+                prog.MessageBox.ReponseTexte = "Levees";
+                vm.CreatePDF();
+                Assert.True(System.IO.File.Exists(prog.Utilisateur.FolderOutput + "Levees.pdf"));
+
                 vm.Rechercher.Execute(null);
+
+                Assert.All(new[] { "DatePesee", "ListeAnnees", "ListePesees", "CoutGlobal" }, nom => Assert.Contains(nom, noms));
 
                 Assert.Equal(new[] { An }, vm.ListeAnnees);
                 Assert.Equal(new[] { "1 15 15", "2 10 25" }, vm.ListePesees.Select(l => l.NbPassages + " " + l.NbKg + " " + l.KgTotal));

@@ -26,7 +26,7 @@ namespace TallaVo.ViewModel.Affichage
         private int datePesee;
         private List<int> listeAnnees;
         private String coutGlobal;
-        private ObservableCollection<LeveePoubelle> listePesees;
+        private ObservableCollection<LeveePoubelle> listePesees = new ObservableCollection<LeveePoubelle>();
 
         #endregion
 

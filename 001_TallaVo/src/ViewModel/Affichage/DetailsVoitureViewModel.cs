@@ -145,6 +145,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeComptesAffiches = value;
+                RaisePropertyChanged("ListeComptesAffiches");
             }
         }
 
@@ -461,6 +462,10 @@ namespace TallaVo.ViewModel.Affichage
             // Liste des comptes affichées
             this.ListeComptesAffiches = new ObservableCollection<OperationBancaireAffichee>();
 
+            // Opérations de la dernière recherche, vides avant la première
+            this.myOpesAuto = new ObservableCollection<OperationBancaireAuto>();
+            this.myOpesAutoVac = new ObservableCollection<OpeBancaireAutoVacances>();
+
             // Montant des comptes affichées
             this.MontantGlobal = "Total: 0 €";
 
@@ -509,11 +514,9 @@ namespace TallaVo.ViewModel.Affichage
                             ++i;
                         }
 
-                        // i is an index into myOpesAutoVac, while SelectedOpeIndex is a position
-                        // in the date-sorted display list. If no match is found, i equals the
-                        // count, and the || short circuit does not apply here, so ElementAt(i) is
-                        // evaluated only when i <= SelectedOpeIndex.
-                        if (i <= this.SelectedOpeIndex && this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAutoVac.ElementAt(i).DateOperation)
+                        // i is an index into myOpesAutoVac; if no match is found, i equals the
+                        // count and ElementAt(i) is not evaluated.
+                        if (i < this.myOpesAutoVac.Count && this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAutoVac.ElementAt(i).DateOperation)
                         {
                             ViewModelLocator.ServiceMessageBox.ShowInformation(this.myOpesAutoVac.ElementAt(i).ToString());
                         }
@@ -531,9 +534,9 @@ namespace TallaVo.ViewModel.Affichage
                             ++i;
                         }
 
-                        // This applies the same position and date check as in the holiday branch,
+                        // This applies the same bound and date check as in the holiday branch,
                         // but against myOpesAuto.
-                        if (i <= this.SelectedOpeIndex && this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAuto.ElementAt(i).DateOperation)
+                        if (i < this.myOpesAuto.Count && this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAuto.ElementAt(i).DateOperation)
                         {
                             ViewModelLocator.ServiceMessageBox.ShowInformation(this.myOpesAuto.ElementAt(i).ToString());
                         }

@@ -284,6 +284,7 @@ namespace TallaVo.ViewModel.Affichage
             set
             {
                 listeCategoriesAffichees = value;
+                RaisePropertyChanged("ListeCategoriesAffichees");
             }
         }
 

@@ -241,6 +241,7 @@ namespace TallaVo.ViewModel.Historique
             set
             {
                 this.listeComptesAffiches = value;
+                this.RaisePropertyChanged("ListeComptesAffiches");
             }
         }
 
@@ -546,6 +547,9 @@ namespace TallaVo.ViewModel.Historique
         {
             this.VoitureGeree = new VoitureSupprimee(string.Empty, 0, string.Empty);
             this.ListeComptesAffiches = new ObservableCollection<OperationBancaireAffichee>();
+            // Opérations de la dernière recherche, vides avant la première
+            this.myOpesAuto = new ObservableCollection<OperationBancaireAuto>();
+            this.myOpesAutoVac = new ObservableCollection<OpeBancaireAutoVacances>();
             // The total is kept as display text, not a number, and is rebuilt after each search.
             this.MontantGlobal = lang.Total + ": 0 €";
             this.MsgImmCar = string.Empty;
@@ -584,7 +588,7 @@ namespace TallaVo.ViewModel.Historique
                         }
 
                         // On regarde si on est toujours dans la liste et dans la même opé
-                        if (i <= this.SelectedOpeIndex && (this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAutoVac.ElementAt(i).DateOperation))
+                        if (i < this.myOpesAutoVac.Count && (this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAutoVac.ElementAt(i).DateOperation))
                         {
                             ViewModelLocator.ServiceMessageBox.ShowInformation(this.myOpesAutoVac.ElementAt(i).ToString());
                         }
@@ -602,7 +606,7 @@ namespace TallaVo.ViewModel.Historique
                         }
 
                         // On regarde si on est toujours dans la liste et dans la même opé
-                        if (i <= this.SelectedOpeIndex && (this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAuto.ElementAt(i).DateOperation))
+                        if (i < this.myOpesAuto.Count && (this.ListeComptesAffiches.ElementAt(this.SelectedOpeIndex).DateOperation == this.myOpesAuto.ElementAt(i).DateOperation))
                         {
                             ViewModelLocator.ServiceMessageBox.ShowInformation(this.myOpesAuto.ElementAt(i).ToString());
                         }
