@@ -47,7 +47,7 @@ namespace TallaVo.Tests.Ecrans
         }
 
         [Fact]
-        public void CreerUtilisateurEcritSonDossierEtSonEntree_NomDUneLettreRefuse()
+        public void CreerUtilisateurEcritSonDossierEtSonEntree_NomDUneLettreOuDejaPrisRefuse()
         {
             using (ProgrammeTest prog = new ProgrammeTest())
             {
@@ -56,8 +56,15 @@ namespace TallaVo.Tests.Ecrans
 
                 vm.NameUser = "J";
                 vm.Valider.Execute(null);
-                Assert.Equal(new[] { lang.ErrorNameTooShort }, prog.MessageBox.Messages);
+                // Un nom déjà pris, ou celui de l'entrée de création, est refusé avant que son dossier
+                // et son profil soient écrits
+                vm.NameUser = "Jean";
+                vm.Valider.Execute(null);
+                vm.NameUser = UserManager.CREATE_USER;
+                vm.Valider.Execute(null);
+                Assert.Equal(new[] { lang.ErrorNameTooShort, "Un utilisateur porte déjà ce nom!", "Un utilisateur porte déjà ce nom!" }, prog.MessageBox.Messages);
                 Assert.False(Directory.Exists(FilesManager.GetPathFichiers() + "J"));
+                Assert.False(Directory.Exists(FilesManager.GetPathFichiers() + "Jean_1"));
                 Assert.Equal(new[] { "Jean" }, ViewModelLocator.ServiceFileXMLHandler.ReadUsers().Keys);
 
                 // Le dossier Anne existe déjà : le nouvel utilisateur prend Anne_1

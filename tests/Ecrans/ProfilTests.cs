@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ITallaVo.Model;
@@ -29,13 +30,19 @@ namespace TallaVo.Tests.Ecrans
             {
                 GestionComptesViewModel vm = prog.Locator.ComptesHandler;
                 EncodageMvtBancaireViewModel mvt = prog.Locator.EncodageMvtBancaire;
+                List<string> noms = Notifications.Suivre(vm);
                 prog.Connecter();
+                Assert.Contains("ListeComptesAffiches", noms);
 
                 // L'écran s'ouvre sur "Choisir un compte..." : rien à supprimer
                 vm.SupprCompte.Execute(null);
                 vm.NameAccount = "Courant";
                 vm.AjouterCompte.Execute(null);
-                Assert.Equal(new[] { lang.ErrorAccountCantBeDeleted, lang.ErrorNoAccountAmountFound }, prog.MessageBox.Messages);
+                // Un montant illisible est effacé : l'ajout le dit manquant
+                vm.Montant = "abc";
+                vm.AjouterCompte.Execute(null);
+                Assert.Equal(new[] { lang.ErrorAccountCantBeDeleted, lang.ErrorNoAccountAmountFound, "Le montant n'est pas un nombre!", lang.ErrorNoAccountAmountFound },
+                    prog.MessageBox.Messages);
                 Assert.Empty(Xml.ReadComptesBancaires());
 
                 vm.Montant = "500";
@@ -100,13 +107,18 @@ namespace TallaVo.Tests.Ecrans
             {
                 GestionVoituresViewModel vm = prog.Locator.CarsHandler;
                 OperationAutoViewModel auto = prog.Locator.OperationAutoVM;
+                List<string> noms = Notifications.Suivre(vm);
                 prog.Connecter();
 
                 // L'écran s'ouvre sur "Choisir un véhicule..." : rien à supprimer
                 vm.SupprVoiture.Execute(null);
                 vm.ModeleCar = "Clio";
                 vm.AjouterVoiture.Execute(null);
-                Assert.Equal(new[] { lang.ErrorVehicleCantBeDeleted, lang.ErrorNoMileageForVehicle }, prog.MessageBox.Messages);
+                // Un kilométrage illisible est effacé : l'ajout le dit manquant
+                vm.Kilometrage = "abc";
+                vm.AjouterVoiture.Execute(null);
+                Assert.Equal(new[] { lang.ErrorVehicleCantBeDeleted, lang.ErrorNoMileageForVehicle, "Le kilométrage n'est pas un nombre!", lang.ErrorNoMileageForVehicle },
+                    prog.MessageBox.Messages);
                 Assert.Empty(Xml.ReadVoitures());
 
                 vm.Kilometrage = "1500";
@@ -123,6 +135,9 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(new object[] { "Clio", "1-ABC-123", DateTime.Today }, new object[] { supprimee.Modele, supprimee.PlaqueImmatriculation, supprimee.DateSuppression.Date });
                 Assert.Equal(new[] { CarsManager.CHOOSE_CAR }, auto.ListeVoitures.Keys);
                 Assert.Equal(lang.MsgConfirmVehicleDeleted, vm.MsgConfirm);
+                // La vue reçoit chaque changement sous le nom de la propriété
+                Assert.Superset(new HashSet<string> { "ListeVoituresAffiches", "SelectedCarKey", "MsgImmCar", "Kilometrage", "ModeleCar", "Immatriculation", "MsgConfirm" },
+                    new HashSet<string>(noms));
             }
         }
 
@@ -133,10 +148,15 @@ namespace TallaVo.Tests.Ecrans
             {
                 GestionCategoriesViewModel vm = prog.Locator.CatHandler;
                 EncodageMvtBancaireViewModel mvt = prog.Locator.EncodageMvtBancaire;
+                List<string> noms = Notifications.Suivre(vm);
                 prog.Connecter();
+                Assert.Contains("ListeCategories", noms);
 
+                // L'écran s'ouvre sur "Choisir une catégorie..." : rien à supprimer, l'entrée reste
+                vm.SupprCategorie.Execute(null);
                 vm.AjouterCategorie.Execute(null);
-                Assert.Equal(new[] { lang.ErrorCategoryNotMentionned }, prog.MessageBox.Messages);
+                Assert.Equal(new[] { lang.ErrorCategoryNotMentionned, lang.ErrorCategoryNotMentionned }, prog.MessageBox.Messages);
+                Assert.Equal(new[] { CategoriesManager.CHOOSE_CATEGORY }, mvt.MyCategories);
                 Assert.Empty(Xml.ReadCategories());
 
                 vm.NomCategorie = "Loyer";
@@ -161,6 +181,7 @@ namespace TallaVo.Tests.Ecrans
                 // Les levées lisent les paramètres que cet écran leur envoie à la connexion : il la reçoit d'abord
                 GestionDechetsViewModel vm = prog.Locator.DechetsHandler;
                 EncodageLeveesViewModel levees = prog.Locator.EncodageLeveeVM;
+                List<string> noms = Notifications.Suivre(vm);
                 prog.Connecter();
 
                 vm.TaxeCommunale = "-5";
@@ -184,6 +205,17 @@ namespace TallaVo.Tests.Ecrans
                 vm.TaxeCommunale = "0";
                 vm.Modifier.Execute(null);
                 Assert.Equal(50, Xml.ReadTaxeCommunaleLeveesPoubelles(DateTime.Now.Year));
+
+                // Un point sépare les décimales ; un montant illisible est remis à zéro
+                vm.SupplKg = "3.5";
+                vm.SupplLevee = "abc";
+                Assert.Equal("0", vm.SupplLevee);
+                vm.Modifier.Execute(null);
+                lue = Xml.ReadParametresLeveePoubelle();
+                Assert.Equal("3.5 0", lue.PrixKgSuppl + " " + lue.PrixPassageSuppl);
+                // La vue reçoit les valeurs lues à la connexion et le message sous le nom de leur propriété
+                Assert.Superset(new HashSet<string> { "NbPassagesAn", "NbKgAn", "SupplKg", "SupplLevee", "TaxeCommunale", "DateDeb", "MsgConfirm" },
+                    new HashSet<string>(noms));
             }
         }
 
@@ -194,10 +226,14 @@ namespace TallaVo.Tests.Ecrans
             {
                 GestionComptesViewModel comptes = prog.Locator.ComptesHandler;
                 GestionDepensesPrevuesViewModel vm = prog.Locator.DepensesPrevueManagerVM;
+                List<string> noms = Notifications.Suivre(vm);
                 prog.Connecter();
+                Assert.Contains("ListeDepensesAffichees", noms);
 
+                // Un montant illisible est effacé : l'ajout le dit manquant
+                vm.Montant = "abc";
                 vm.AjouterDepense.Execute(null);
-                Assert.Equal(new[] { lang.CheckValuesErrorTitle + "\n- le nom de la dépense\n- le montant\n- le nom du compte\n" }, prog.MessageBox.Messages);
+                Assert.Equal(new[] { "Le montant n'est pas un nombre!", lang.CheckValuesErrorTitle + "\n- le nom de la dépense\n- le montant\n- le nom du compte\n" }, prog.MessageBox.Messages);
                 Assert.Empty(Xml.ReadDepensesPrevues());
 
                 // Le compte créé sur son écran arrive ici par MAJ_COMPTES
@@ -210,9 +246,13 @@ namespace TallaVo.Tests.Ecrans
                 vm.CountYear = "4 fois/an";
                 vm.SelectedAccountKey = "Courant";
                 Assert.Equal(new[] { "25", "BE01" }, new[] { vm.Montant, vm.MsgNumCompte });
+                // Un montant épargné illisible est effacé : la dépense part sans épargne
+                vm.MontantEco = "50";
+                vm.MontantEco = "abc";
                 vm.AjouterDepense.Execute(null);
                 DepensePrevue lue = Xml.ReadDepensesPrevues().Single();
                 Assert.Equal("Assurance 25 4 Courant", lue.NomDepense + " " + lue.ExpectedAmount + " " + lue.CountByYears + " " + lue.AccountName);
+                Assert.Equal(0, lue.CurrentAmount);
 
                 // La dépense choisie montre sa fréquence ; la modifier la garde, et le "+" de tête
                 // seul part du montant
@@ -223,6 +263,25 @@ namespace TallaVo.Tests.Ecrans
                 lue = Xml.ReadDepensesPrevues().Single();
                 Assert.Equal("Assurance 25 4 Courant", lue.NomDepense + " " + lue.ExpectedAmount + " " + lue.CountByYears + " " + lue.AccountName);
 
+                // Modifier refuse un montant vidé, puis le nom d'une autre dépense et un compte non choisi :
+                // rien n'est écrit
+                vm.NomDepense = "Eau";
+                vm.Montant = "30";
+                vm.SelectedAccountKey = "Courant";
+                vm.AjouterDepense.Execute(null);
+                vm.SelectedDepenseKey = "Eau";
+                vm.Montant = "";
+                vm.EditerDepense.Execute(null);
+                Assert.Equal(lang.CheckValuesErrorTitle + "\n- le montant\n", prog.MessageBox.Messages.Last());
+                vm.Montant = "40";
+                vm.NomDepense = "Assurance";
+                vm.SelectedAccountKey = AccountsManager.CHOOSE_ACCOUNT;
+                vm.EditerDepense.Execute(null);
+                Assert.Equal(lang.CheckValuesErrorTitle + "\n- ce nom existe déjà pour une dépense prévue\n- le nom du compte\n", prog.MessageBox.Messages.Last());
+                Assert.Equal(new[] { "Assurance 25", "Eau 30" }, Xml.ReadDepensesPrevues().Select(d => d.NomDepense + " " + d.ExpectedAmount));
+
+                vm.SelectedDepenseKey = "Eau";
+                vm.SupprDepense.Execute(null);
                 vm.SelectedDepenseKey = "Assurance";
                 vm.SupprDepense.Execute(null);
                 Assert.Empty(Xml.ReadDepensesPrevues());
@@ -244,6 +303,24 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal(new[] { lang.CheckValuesErrorTitle + "\n- le nom du prêt n'est pas mentionné\n- le montant emprunté n'est pas mentionné\n"
                     + "- la mensualité théorique n'est pas mentionnée\n- la durée du prêt n'est pas mentionnée\n" }, prog.MessageBox.Messages);
                 Assert.Empty(Xml.ReadAllPrets());
+
+                // Une saisie illisible est effacée : la validation la dit manquante
+                vm.NomPret = "Maison";
+                vm.MontantEmprunte = "abc";
+                vm.MensualiteTh = "abc";
+                vm.DureeMoisPret = "1.5";
+                vm.SoldePaye = "abc";
+                vm.NbMensPayees = "abc";
+                vm.Valider.Execute(null);
+                Assert.Equal(lang.CheckValuesErrorTitle + "\n- le montant emprunté n'est pas mentionné\n- la mensualité théorique n'est pas mentionnée\n"
+                    + "- la durée du prêt n'est pas mentionnée\n", prog.MessageBox.Messages.Last());
+                Assert.Empty(Xml.ReadAllPrets());
+
+                // Annuler vide le formulaire ; la vue le reçoit sous le nom de chaque propriété
+                List<string> noms = Notifications.Suivre(vm);
+                vm.Cancel.Execute(null);
+                Assert.Superset(new HashSet<string> { "NomPret", "MontantEmprunte", "MensualiteTh", "DureeMoisPret", "DateDeb", "SoldePaye", "NbMensPayees", "MsgConfirm" },
+                    new HashSet<string>(noms));
 
                 vm.NomPret = "Maison";
                 vm.MontantEmprunte = "+1000*100+20000";

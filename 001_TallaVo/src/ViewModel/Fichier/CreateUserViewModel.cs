@@ -240,6 +240,12 @@ namespace TallaVo.ViewModel.Fichier
                 {
                     throw new Exception(lang.ErrorNoValidMail);
                 }
+                // Le nom est la clé des listes d'utilisateurs : un nom déjà connu, ou celui d'une
+                // entrée de ces listes, est refusé avant que le dossier et le profil soient écrits.
+                if (userList.ContainsKey(NameUser) || NameUser == UserManager.CREATE_USER || NameUser == UserManager.NO_USER)
+                {
+                    throw new Exception("Un utilisateur porte déjà ce nom!");
+                }
                 this.NameFolder = this.NameUser;
                 // The folder name starts as the user name and only gets a suffix when that folder
                 // already exists under FilesManager.GetPathFichiers().
@@ -279,9 +285,6 @@ namespace TallaVo.ViewModel.Fichier
                 // the saved profile then records that sign-up did not happen.
                 monUser.IsRegisteredByMail = this.IsRegistered;
                 ViewModelLocator.ServiceFileXMLHandler.WriteInFileUsers(monUser);
-                // The profile is already written to the users file and its folder created before
-                // this add. If the name is already a key, the add throws and the catch shows the
-                // message anyway.
                 userList.Add(monUser.Name, monUser);
                 Messenger.Default.Send(monUser, MessengerManager.MAJ_USERS);
                 // InitGen resets the whole form, including MsgConfirm. The confirmation must

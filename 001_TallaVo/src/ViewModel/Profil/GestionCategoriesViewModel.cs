@@ -82,7 +82,7 @@ namespace TallaVo.ViewModel.Profil
         public ObservableCollection<string> ListeCategories
         {
             get { return listeCategories; }
-            set { listeCategories = value; }
+            set { listeCategories = value; RaisePropertyChanged("ListeCategories"); }
         }
 
         public int CanvasTopMsgConfirm
@@ -171,6 +171,12 @@ namespace TallaVo.ViewModel.Profil
         /// </summary>
         private void ExecuterSupprCategorie()
         {
+            // "Choisir une catégorie..." n'est pas une catégorie : il reste en tête de la liste.
+            if (SelectedCategorie == null || SelectedCategorie == CategoriesManager.CHOOSE_CATEGORY)
+            {
+                ViewModelLocator.ServiceMessageBox.ShowError(lang.ErrorCategoryNotMentionned);
+                return;
+            }
             ListeCategories.Remove(SelectedCategorie);
             SelectedCategorie = CategoriesManager.CHOOSE_CATEGORY;
             CategoriesManager.WriteAllCategories(ListeCategories);

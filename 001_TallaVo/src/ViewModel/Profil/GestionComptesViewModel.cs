@@ -107,7 +107,7 @@ namespace TallaVo.ViewModel.Profil
         public ObservableCollection<string> ListeComptesAffiches
         {
             get { return listeComptesAffiches; }
-            set { listeComptesAffiches = value; }
+            set { listeComptesAffiches = value; RaisePropertyChanged("ListeComptesAffiches"); }
         }
 
         public int CanvasTopMsgConfirm
@@ -185,7 +185,7 @@ namespace TallaVo.ViewModel.Profil
             {
                 try
                 {
-                    // The raw text is stored first, so it is kept even when parsing fails below.
+                    // The raw text is stored first; it is cleared below when parsing fails.
                     montant = value;
                     if (montant != string.Empty)
                     {
@@ -195,8 +195,7 @@ namespace TallaVo.ViewModel.Profil
                         {
                             value = value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
-                        // The parsed value is discarded: parsing only validates the text. On a
-                        // FormatException the notification below is skipped.
+                        // The parsed value is discarded: parsing only validates the text.
                         double mnt = Double.Parse(value);
 
                         montant = value;
@@ -206,6 +205,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le montant n'est pas un nombre!");
+                    montant = string.Empty;
+                    RaisePropertyChanged("Montant");
                 }
             }
         }

@@ -88,8 +88,8 @@ namespace TallaVo.ViewModel.Profil
                     // Each numeric setter follows the same pattern: store the raw text, turn dots
                     // into the culture's decimal separator, parse with the current culture, and
                     // replace a negative value with "0" after an error. For example, "-3.5"
-                    // parses as negative and ends as "0". Text that fails to parse is kept, but no
-                    // notification is raised.
+                    // parses as negative and ends as "0". Text that fails to parse also ends as "0"
+                    // after an error.
                     if (taxeCommunale.Contains('.'))
                     {
                         taxeCommunale = taxeCommunale.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
@@ -106,6 +106,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("La taxe n'est pas un nombre!");
+                    taxeCommunale = "0";
+                    RaisePropertyChanged("TaxeCommunale");
                 }
             }
         }
@@ -142,6 +144,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le nombre de passages n'est pas un nombre!");
+                    nbPassagesAn = "0";
+                    RaisePropertyChanged("NbPassagesAn");
                 }
             }
         }
@@ -169,6 +173,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le nombre de kg n'est pas un nombre!");
+                    nbKgAn = "0";
+                    RaisePropertyChanged("NbKgAn");
                 }
             }
         }
@@ -196,6 +202,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le montant n'est pas un nombre!");
+                    supplLevee = "0";
+                    RaisePropertyChanged("SupplLevee");
                 }
             }
         }
@@ -223,6 +231,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le montant n'est pas un nombre!");
+                    supplKg = "0";
+                    RaisePropertyChanged("SupplKg");
                 }
             }
         }
@@ -314,7 +324,8 @@ namespace TallaVo.ViewModel.Profil
         private void ModifierParametres()
         {
             // The text fields are parsed again with the current culture. The setters have already
-            // replaced dots with commas and negative values with "0".
+            // replaced dots with the culture's decimal separator, and negative or unreadable
+            // values with "0".
             LeveePoubelle levee = new LeveePoubelle(int.Parse(NbPassagesAn),
                 Double.Parse(NbKgAn), Double.Parse(SupplKg), Double.Parse(SupplLevee));
             levee.TaxeCommunale = Double.Parse(TaxeCommunale);

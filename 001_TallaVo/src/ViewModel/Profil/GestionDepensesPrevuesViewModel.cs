@@ -111,7 +111,11 @@ namespace TallaVo.ViewModel.Profil
         public ObservableCollection<string> ListeDepensesAffichees
         {
             get { return this.listeDepensesAffichees; }
-            set { this.listeDepensesAffichees = value; }
+            set
+            {
+                this.listeDepensesAffichees = value;
+                RaisePropertyChanged("ListeDepensesAffichees");
+            }
         }
 
         public Dictionary<string, DepensePrevue> ListeDepenses
@@ -229,6 +233,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le montant n'est pas un nombre!");
+                    this.montant = string.Empty;
+                    RaisePropertyChanged("Montant");
                 }
             }
         }
@@ -270,6 +276,9 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le montant n'est pas un nombre!");
+                    this.montantEco = string.Empty;
+                    this.IsNewEpargne = false;
+                    RaisePropertyChanged("MontantEco");
                 }
             }
         }
@@ -555,6 +564,31 @@ namespace TallaVo.ViewModel.Profil
         {
             if (this.SelectedDepenseKey != SpendingManager.CHOOSE_SPENDING)
             {
+                // Les deux montants sont lus ci-dessous, le compte se choisit comme à l'ajout et le nom
+                // d'une autre dépense ne peut pas être repris : rien n'est écrit avant.
+                string errors = lang.CheckValuesErrorTitle + "\n";
+                if (this.Montant == string.Empty)
+                {
+                    errors += "- le montant\n";
+                }
+                if (this.MontantEco == string.Empty)
+                {
+                    errors += "- le montant épargné\n";
+                }
+                if (this.NomDepense != this.SelectedDepenseKey && this.ListeDepenses.ContainsKey(this.NomDepense))
+                {
+                    errors += "- ce nom existe déjà pour une dépense prévue\n";
+                }
+                if (this.SelectedAccountKey == AccountsManager.CHOOSE_ACCOUNT)
+                {
+                    errors += "- le nom du compte\n";
+                }
+                if (!errors.Equals(lang.CheckValuesErrorTitle + "\n"))
+                {
+                    ViewModelLocator.ServiceMessageBox.ShowError(errors);
+                    return;
+                }
+
                 int freq = 0;
                 this.ListeFrequences.TryGetValue(this.CountYear, out freq);
 

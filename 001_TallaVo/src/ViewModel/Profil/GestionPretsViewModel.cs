@@ -183,6 +183,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException e)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le montant n'est pas un nombre!");
+                    montantEmprunte = string.Empty;
+                    RaisePropertyChanged("MontantEmprunte");
                 }
 			}
 		}
@@ -221,6 +223,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException e)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le montant n'est pas un nombre!");
+                    mensualiteTh = string.Empty;
+                    RaisePropertyChanged("MensualiteTh");
                 }
             }
 		}
@@ -265,6 +269,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException e)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le montant n'est pas un nombre!");
+                    soldePaye = string.Empty;
+                    RaisePropertyChanged("SoldePaye");
                 }
             }
 		}
@@ -298,6 +304,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException e)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("La durée n'est pas un nombre!");
+                    dureeMoisPret = string.Empty;
+                    RaisePropertyChanged("DureeMoisPret");
                 }
             }
 		}
@@ -332,6 +340,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException e)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("La durée n'est pas un nombre!");
+                    nbMensPayees = string.Empty;
+                    RaisePropertyChanged("NbMensPayees");
                 }
             }
 		}

@@ -65,7 +65,7 @@ namespace TallaVo.ViewModel.Profil
         #region Propriétés
 
         /** Liste des voitures present dans le foyer, affichées */
-        public ObservableCollection<string> ListeVoituresAffiches { get => listeVoituresAffiches; set => listeVoituresAffiches = value; }
+        public ObservableCollection<string> ListeVoituresAffiches { get => listeVoituresAffiches; set { listeVoituresAffiches = value; RaisePropertyChanged("ListeVoituresAffiches"); } }
         /** Liste des voitures present dans le foyer */
         public Dictionary<string, Voiture> ListeVoitures {
             get => listeVoitures;
@@ -103,7 +103,7 @@ namespace TallaVo.ViewModel.Profil
                 try
                 {
                     // The raw text is stored first. The version with the decimal point turned into
-                    // a comma replaces it only once it parses.
+                    // the culture's separator replaces it once it parses; text that fails is cleared.
                     kilometrage = value;
                     if (kilometrage != string.Empty)
                     {
@@ -123,6 +123,8 @@ namespace TallaVo.ViewModel.Profil
                 catch (FormatException)
                 {
                     SimpleIoc.Default.GetInstance<IMessageBoxService>().ShowError("Le kilométrage n'est pas un nombre!");
+                    kilometrage = string.Empty;
+                    RaisePropertyChanged("Kilometrage");
                 }
             }
         }
