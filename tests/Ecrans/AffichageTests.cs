@@ -130,6 +130,7 @@ namespace TallaVo.Tests.Ecrans
                 Xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 800) });
                 SituationFinancesViewModel situation = prog.Locator.SituationFin;
                 WindowParamsPDFViewModel dialogue = prog.Locator.WindowParamsPdfVM;
+                List<string> noms = Notifications.Suivre(dialogue);
                 prog.Connecter();
                 bool ouvert = false;
                 Messenger.Default.Register<int>(this, "Param PDF opened", x => ouvert = true);
@@ -143,6 +144,8 @@ namespace TallaVo.Tests.Ecrans
 
                 Assert.True(System.IO.File.Exists(prog.Utilisateur.FolderOutput + "Situation 01-02.pdf"));
                 Assert.Equal(string.Empty, dialogue.NomFichier);
+                // La remise à blanc des choix et du nom est annoncée
+                Assert.All(new[] { "IsCheckedTable", "IsCheckedGraph", "NomFichier" }, n => Assert.Contains(n, noms));
             }
         }
 

@@ -127,6 +127,7 @@ namespace TallaVo.Tests.Ecrans
                 ViewModelLocator.ServiceFileXMLHandler.WriteFileParametresLeveePoubelle(new LeveePoubelle(1, 100, 2, 3) { TaxeCommunale = 50 });
                 // L'écran des paramètres reçoit la connexion avant les levées et les leur envoie
                 EncodageLeveesViewModel vm = p.Locator.EncodageLeveeVM;
+                List<string> noms = Notifications.Suivre(vm);
                 p.Connecter();
 
                 vm.Ajouter.Execute(null);
@@ -150,6 +151,18 @@ namespace TallaVo.Tests.Ecrans
                 vm.Delete.Execute(null);
                 Assert.Equal(new[] { "40 40 0" }, vm.ListePesees.Select(l => l.NbKg + " " + l.KgTotal + " " + l.CoutLevee));
                 Assert.Equal(new[] { "40 0" }, ViewModelLocator.ServiceFileXMLHandler.ReadLeveesPoubelles(DateTime.Now.Year).Select(l => l.NbKg + " " + l.CoutLevee));
+
+                // Une pesée décimale tapée avec un point garde sa valeur
+                vm.DatePesee = new DateTime(DateTime.Now.Year, 2, 1);
+                vm.Pesee = "12.5";
+                vm.Ajouter.Execute(null);
+                Assert.Equal(12.5, vm.ListePesees.Last().NbKg);
+                Assert.All(new[] { "ListePesees", "CoutGlobal", "Pesee" }, n => Assert.Contains(n, noms));
+
+                // Un poids refusé vide le champ et l'annonce
+                noms.Clear();
+                vm.Pesee = "abc";
+                Assert.Equal(new[] { string.Empty, "Pesee" }, new[] { vm.Pesee, noms.Single() });
             }
         }
 
@@ -159,6 +172,7 @@ namespace TallaVo.Tests.Ecrans
             using (ProgrammeTest p = new ProgrammeTest())
             {
                 CalculateurMonnaieViewModel vm = p.Locator.CalculateurMonnaieVM;
+                List<string> noms = Notifications.Suivre(vm);
                 vm.Billet20 = 2;
                 vm.Piece050 = 3;
                 Assert.Equal(41.5 + " €", vm.MsgSolde);
@@ -167,6 +181,8 @@ namespace TallaVo.Tests.Ecrans
                 Assert.Equal("Valeur incorrecte!", p.MessageBox.Messages.Single());
                 Assert.Equal(0, vm.Billet500);
                 Assert.Equal(41.5 + " €", vm.MsgSolde);
+                // Les nombres, le refusé remis à zéro compris, et le total sont annoncés
+                Assert.All(new[] { "Billet20", "Piece050", "Billet500", "MsgSolde" }, n => Assert.Contains(n, noms));
             }
         }
 
@@ -218,6 +234,11 @@ namespace TallaVo.Tests.Ecrans
                 vm.CalculSalaireNet.Execute(null);
                 Assert.Equal(new[] { 221, 1779, 483.87, 9.3, 1285.83 }.Select(m => m + " €"),
                     new[] { vm.CotisationSociales, vm.RevenuBrutImposable, vm.PrecomptePro, vm.CotisationSpeSecuSociales, vm.SalaireNet });
+
+                // Un petit salaire : le précompte ne dépasse pas le brut imposable, le net n'est pas négatif
+                vm.SalaireBrut = "300";
+                vm.CalculSalaireNet.Execute(null);
+                Assert.Equal(new[] { 266.85, 266.85, 0 }.Select(m => m + " €"), new[] { vm.RevenuBrutImposable, vm.PrecomptePro, vm.SalaireNet });
             }
         }
 

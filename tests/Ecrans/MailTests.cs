@@ -65,8 +65,10 @@ namespace TallaVo.Tests.Ecrans
                 Assert.IsType<EcranConnexionViewModel>(main.CurrentVMenu);
 
                 // Un item du programme montre son écran, un item de plug-in l'écran des plug-ins
+                List<string> noms = Notifications.Suivre(main);
                 main.MenuItemOutils.Single(m => m.Plugin == main.ItemCalculateurMonnaie).Charger.Execute(null);
                 Assert.IsType<CalculateurMonnaieViewModel>(main.CurrentVMenu);
+                Assert.Contains("CurrentVMenu", noms);
                 MenuItemPerso notes = main.MenuItemOutils.Single(m => m.Header == "Mes notes");
                 notes.Charger.Execute(null);
                 Assert.Same(prog.Locator.PluginAfficheVM, main.CurrentVMenu);

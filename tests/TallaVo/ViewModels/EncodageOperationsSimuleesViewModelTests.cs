@@ -100,5 +100,44 @@ namespace TallaVo.Tests.TallaVo.ViewModels
                 Assert.Equal(new[] { 500.0, 0, 0, 500 }, graphe.ListeRentrees.Take(4).Select(o => o.Montant));
             }
         }
+
+        [Fact]
+        public void UnMoisCompteLaMensualiteUneFois_TrimestrielleSurTroisAnsDansLesSorties()
+        {
+            using (ProgrammeTest env = new ProgrammeTest())
+            {
+                GrapheSimuCoutsViewModel graphe = SimpleIoc.Default.GetInstance<GrapheSimuCoutsViewModel>();
+                SimuCoutsPrevisionViewModel simu = SimpleIoc.Default.GetInstance<SimuCoutsPrevisionViewModel>();
+                EncodageOperationsSimuleesViewModel vm = SimpleIoc.Default.GetInstance<EncodageOperationsSimuleesViewModel>();
+                List<string> noms = Notifications.Suivre(graphe);
+                env.Connecter();
+                EnvoyerCompteCourant();
+                simu.SelectedAccountKey = "Courant";
+                void Lancer(string nom, int duree, string description, string montant, int indexPeriode)
+                {
+                    simu.NomSimulation = nom;
+                    simu.SelectedDuree = duree;
+                    simu.Ajouter.Execute(null);
+                    simu.Lancer.Execute(null);
+                    vm.Description = description;
+                    vm.Montant = montant;
+                    vm.IndexPeriode = indexPeriode;
+                    vm.DateOperation = new DateTime(2025, 6, 5);
+                    vm.Ajouter.Execute(null);
+                }
+
+                // 1 mois : le loyer mensuel du 5 est payé une fois, dans les 10 premiers jours
+                Lancer("Un mois", 1, "Loyer", "-650", 0);
+                Assert.Equal(new[] { 350.0, 350, 350 }, graphe.ListeSoldes);
+
+                // 36 mois : un loyer trimestriel compte dans les sorties trimestrielles et le total
+                Lancer("Trois ans", 36, "Loyer", "-300", 1);
+                Assert.Equal(new[] { -200.0, -1400, -2600 }, graphe.ListeSoldes);
+                Assert.Equal(new[] { -300.0, -1200 }, new[] { graphe.ListeSorties[2].Montant, graphe.ListeSorties[6].Montant });
+
+                // Le graphe remplacé et les résultats sont annoncés
+                Assert.All(new[] { "ValuesGraphique", "SoldeDeb", "SoldeFinal", "CoutMensuel", "AEcoMensuel", "ListeRentrees", "ListeSorties" }, n => Assert.Contains(n, noms));
+            }
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace TallaVo.View.Outils
         /// </summary>
         private static bool IS_WINDOWS_OPEN = false;
         private static int NB_PASSAGES_ACTIFS = 0;
-        private WindowStats fenetreSimu;
+        private static WindowStats fenetreSimu;
 
         #endregion
 

@@ -581,9 +581,9 @@ namespace TallaVo.ViewModel.Affichage
                         ListeComptes.Add(cptAffiche);
                     }
                 }
-                // Drops the first non-credit account in the dictionary's enumeration order from
-                // the displayed table and from every total computed afterwards. ElementAt throws
-                // if every account is a credit account or the dictionary is empty.
+                // Drops the first entry, the CHOOSE_ACCOUNT placeholder that every MAJ_COMPTES
+                // sender puts first, from the displayed table and from every total computed
+                // afterwards.
                 ListeComptes.Remove(ListeComptes.ElementAt(0));
                 #region Création du message pour le compte courant
                 /*Gestion du message de solde du mois précédent du compte courant*/

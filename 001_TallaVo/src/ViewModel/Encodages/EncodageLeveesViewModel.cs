@@ -140,9 +140,8 @@ namespace TallaVo.ViewModel.Encodages
                 catch (FormatException)
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Le nombre de kg n'est pas un nombre!");
-                    // In this path RaisePropertyChanged is skipped, so the view may still show the
-                    // rejected text while the field is empty.
                     pesee = string.Empty;
+                    RaisePropertyChanged("Pesee");
                 }
             }
         }

@@ -126,6 +126,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece001 = 0;
+                    this.RaisePropertyChanged("Piece001");
                 }
                 // Placed after the try/catch so that a rejected value, reset to 0, is also
                 // reflected in the total.
@@ -153,6 +154,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece002 = 0;
+                    this.RaisePropertyChanged("Piece002");
                 }
                 this.CalculSolde();
             }
@@ -178,6 +180,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece005 = 0;
+                    this.RaisePropertyChanged("Piece005");
                 }
                 this.CalculSolde();
             }
@@ -203,6 +206,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece010 = 0;
+                    this.RaisePropertyChanged("Piece010");
                 }
                 this.CalculSolde();
             }
@@ -228,6 +232,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece020 = 0;
+                    this.RaisePropertyChanged("Piece020");
                 }
                 this.CalculSolde();
             }
@@ -253,6 +258,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece050 = 0;
+                    this.RaisePropertyChanged("Piece050");
                 }
                 this.CalculSolde();
             }
@@ -278,6 +284,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece1 = 0;
+                    this.RaisePropertyChanged("Piece1");
                 }
                 this.CalculSolde();
             }
@@ -303,6 +310,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     piece2 = 0;
+                    this.RaisePropertyChanged("Piece2");
                 }
                 this.CalculSolde();
             }
@@ -329,6 +337,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     billet5 = 0;
+                    this.RaisePropertyChanged("Billet5");
                 }
                 this.CalculSolde();
             }
@@ -354,6 +363,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     billet10 = 0;
+                    this.RaisePropertyChanged("Billet10");
                 }
                 this.CalculSolde();
             }
@@ -379,6 +389,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     billet20 = 0;
+                    this.RaisePropertyChanged("Billet20");
                 }
                 this.CalculSolde();
             }
@@ -404,6 +415,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     billet50 = 0;
+                    this.RaisePropertyChanged("Billet50");
                 }
                 this.CalculSolde();
             }
@@ -429,6 +441,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     billet500 = 0;
+                    this.RaisePropertyChanged("Billet500");
                 }
                 this.CalculSolde();
             }
@@ -455,6 +468,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     billet200 = 0;
+                    this.RaisePropertyChanged("Billet200");
                 }
                 this.CalculSolde();
             }
@@ -480,6 +494,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     ViewModelLocator.ServiceMessageBox.ShowError("Valeur incorrecte!");
                     billet100 = 0;
+                    this.RaisePropertyChanged("Billet100");
                 }
                 this.CalculSolde();
             }

@@ -235,8 +235,8 @@ namespace TallaVo.ViewModel.Outils
         private void CalculerSalaireNet()
         {
             double brut;
-            // The setter has already turned '.' into ',', so parsing depends on a comma decimal
-            // culture. If parsing fails, brut is left at 0 and the guard below shows the error.
+            // The setter has already turned '.' into the culture's decimal separator. If parsing
+            // fails, brut is left at 0 and the guard below shows the error.
             Double.TryParse(this.SalaireBrut, out brut);
 
             // Calculation needs a positive gross, one marital status and one sector. Otherwise no
@@ -349,7 +349,7 @@ namespace TallaVo.ViewModel.Outils
             double recompte = 0;
 
             // The withholding scale starts at 330 even for small amounts. At or below 1110 it
-            // stays 330, and the figure shown is not limited by the income itself.
+            // stays 330; the cap at the end keeps it within the taxable income.
             if (brutImposable <= 1110)
             {
                 recompte = 330;
@@ -382,6 +382,11 @@ namespace TallaVo.ViewModel.Outils
             if (IsIsole)
             {
                 recompte -= 24;
+            }
+            //le précompte ne dépasse jamais le brut imposable
+            if (recompte > brutImposable)
+            {
+                recompte = brutImposable;
             }
             PrecomptePro = Math.Round(recompte, 2) + " €";
             return recompte;

@@ -110,6 +110,7 @@ namespace TallaVo.ViewModel.Outils
             set
             {
                 valuesGraphique = value;
+                RaisePropertyChanged("ValuesGraphique");
             }
         }
         /** Propriété listeSorties, tableau des sorties */
@@ -208,10 +209,11 @@ namespace TallaVo.ViewModel.Outils
                             break;
                     }
 
-                    // This compares with the slot count, not the period. When the two are equal
-                    // the operation is once-per-forecast: on a 12-month forecast a yearly cost
-                    // lands in the one-time total, not the annual one.
-                    if (nbRepetitions != ListeSoldes.Count)
+                    // When the repetition count equals the slot count the operation is
+                    // once-per-forecast: on a 12-month forecast a yearly cost lands in the one-time
+                    // total, not the annual one. A period that only matches the slot count, such
+                    // as quarterly over 36 months, stays a repeated operation.
+                    if (nbRepetitions != ListeSoldes.Count || (op.Periode != currentPrevision.DureeMois && op.Periode != 0))
                     {
                         if (!op.IsCredite)
                         {
@@ -261,8 +263,7 @@ namespace TallaVo.ViewModel.Outils
                     {
 
                         // A period equal to the forecast length means once over the whole
-                        // forecast, and period 0 marks an exceptional amount. Other periods reach
-                        // no total but are still placed in the slots below.
+                        // forecast, and period 0 marks an exceptional amount.
                         if(!op.IsCredite)
                         {
                             //cout d'une seule fois pour cette annee
@@ -353,8 +354,13 @@ namespace TallaVo.ViewModel.Outils
                         {
                             // Short forecasts step by the repetition count. A quarterly operation
                             // dated January lands in slots 0, 3, 6 and 9 of a 12-month forecast; a
-                            // once-per-forecast one stops after its first slot.
+                            // once-per-forecast one stops after its first slot. The 10-day slots
+                            // of a 1-month forecast take every operation once.
                             ListeSoldes[j] += op.Montant;
+                            if (currentPrevision.DureeMois == 1)
+                            {
+                                break;
+                            }
                             j = j + nbRepetitions;
                         }
                     }
@@ -471,8 +477,7 @@ namespace TallaVo.ViewModel.Outils
         // Mise a jour des données du Graphique
         private void ReformerGraphique()
         {
-            // The ValuesGraphique setter raises no change notification. The same collection is
-            // therefore cleared and refilled, relying on its own change events.
+            // The same collection is cleared and refilled, relying on its own change events.
             ValuesGraphique.Clear();
             string period = lang.month+" ";
             // A forecast longer than 12 months has one slot per year, as set up in
