@@ -69,6 +69,11 @@ namespace TallaVo.Tests.Bibliotheque
             CompteBancaireSupprime supprime = new CompteBancaireSupprime("Ancien", "BE34") { SoldeActu = 3, IsPlacement = true, DateSuppression = JOUR };
             this.xml.WriteInFileCompteBancairesDeleted(supprime);
             Pareil(supprime, this.xml.ReadComptesBancairesSupprimes()["Ancien"]);
+
+            // Un même nom supprimé une seconde fois : la dernière suppression est relue
+            CompteBancaireSupprime encore = new CompteBancaireSupprime("Ancien", "BE56") { DateSuppression = JOUR.AddDays(1) };
+            this.xml.WriteInFileCompteBancairesDeleted(encore);
+            Pareil(encore, this.xml.ReadComptesBancairesSupprimes()["Ancien"]);
         }
 
         [Fact]
@@ -86,6 +91,11 @@ namespace TallaVo.Tests.Bibliotheque
             VoitureSupprimee supprimee = new VoitureSupprimee("Golf", 80000, "2-DEF-456") { DateSuppression = JOUR };
             this.xml.WriteInFileVoituresDeleted(supprimee);
             Pareil(supprimee, this.xml.ReadVoituresSupprimes()["Golf"]);
+
+            // Un même modèle supprimé une seconde fois : la dernière suppression est relue
+            VoitureSupprimee encore = new VoitureSupprimee("Golf", 1500, "3-GHI-789") { DateSuppression = JOUR.AddDays(1) };
+            this.xml.WriteInFileVoituresDeleted(encore);
+            Pareil(encore, this.xml.ReadVoituresSupprimes()["Golf"]);
         }
 
         [Fact]

@@ -132,10 +132,9 @@ namespace ITallaVo.Services
                         // format may fail to parse under another.
                         voiture.KmParcourus = double.Parse(node.ChildNodes.Item(2).InnerText);
                         voiture.DateSuppression = DateTime.Parse(node.ChildNodes.Item(3).InnerText);
-                        // The model name is the dictionary key. Two deleted cars with the same
-                        // model make Add throw, and the catch then returns an empty dictionary
-                        // instead of the cars read so far.
-                        listeVoiture.Add(voiture.Modele, voiture);
+                        // The model name is the dictionary key. The file is append-only, so a
+                        // model deleted twice keeps its latest entry.
+                        listeVoiture[voiture.Modele] = voiture;
                     }
                 }
                 return listeVoiture;
@@ -169,9 +168,9 @@ namespace ITallaVo.Services
                         compte.IsCredit = bool.Parse(node.ChildNodes.Item(3).InnerText);
                         compte.IsPlacement = bool.Parse(node.ChildNodes.Item(4).InnerText);
                         compte.DateSuppression = DateTime.Parse(node.ChildNodes.Item(5).InnerText);
-                        // The account name is the key. A duplicate name in the file throws here,
-                        // and the method then returns an empty dictionary.
-                        listeCompte.Add(compte.Name, compte);
+                        // The account name is the key. The file is append-only, so a name
+                        // deleted twice keeps its latest entry.
+                        listeCompte[compte.Name] = compte;
                     }
                 }
 
