@@ -55,9 +55,12 @@ namespace TallaVo.Tests.Plugins
 
             vm.TitreNotes = "Courses";
             vm.Ajouter.Execute(null);
+            List<string> noms = Notifications.Suivre(vm);
             vm.IndexToDelete = 0;
             vm.Contenu = "lait";
             vm.Modifier.Execute(null);
+            // La sélection remplit le formulaire et la remise à zéro le vide, toutes deux annoncées
+            Assert.Equal(new[] { "Contenu", "IndexToDelete", "TitreNotes" }, noms.Distinct().OrderBy(n => n));
             var note = new FileHandler().ReadFileXMLNotes().Single();
             Assert.Equal("Courses", note.Titre);
             Assert.Equal("lait", note.Contenu);
@@ -100,6 +103,7 @@ namespace TallaVo.Tests.Plugins
         {
             this.Comptes(1000, 0);
             EncodagePlacementViewModel vm = new EncodagePlacementViewModel();
+            List<string> noms = Notifications.Suivre(vm);
             vm.Montant = "200";
             vm.Valider.Execute(null);
             Assert.StartsWith("Certains champs obligatoires n'ont pas été remplis correctement:\n- le compte bancaire à créditer\n- le compte bancaire à débiter\n", this.programme.MessageBox.Messages.Single());
@@ -116,6 +120,25 @@ namespace TallaVo.Tests.Plugins
             Assert.Equal(new object[] { "Livret", 200.0, 200.0, "Epargne" }, new object[] { placement.NomPlacement, placement.Montant, placement.ValeurActu, placement.NomCompte });
             OperationBancaire ope = this.xml.ReadOperationsBancaires(DateTime.Now, DateTime.Now).Single();
             Assert.Equal(new object[] { "Courant", false, 200.0, "Placement", 800.0 }, new object[] { ope.NomCompteBancaire, ope.IsCredite, ope.Montant, ope.Categorie, ope.SoldeCompteBancaire });
+            this.Soldes(800, 200);
+            Assert.Superset(new HashSet<string> { "ListeDepensesAffichees", "CanBeEdited", "VisibilityDates", "Montant", "MsgConfirm" }, new HashSet<string>(noms));
+
+            // Le compte débité choisi à nouveau offre toujours de payer toutes les dépenses
+            vm.SelectedAccountKeyDebit = "Courant";
+            Assert.Contains(ITallaVo.Model.Managers.SpendingManager.PAYMENT_ALL_SPENDINGS, vm.ListeDepensesAffichees);
+
+            // Un nouveau placement d'un nom déjà pris, puis un montant vide : refusés sans rien écrire
+            vm.Nom = "Livret";
+            vm.DateFin = vm.DateDeb.AddYears(1);
+            vm.SelectedAccountKeyCredit = "Epargne";
+            vm.SelectedCategory = "Placement";
+            vm.Montant = "50";
+            vm.Valider.Execute(null);
+            Assert.Contains("- ce nom existe déjà pour un placement\n", this.programme.MessageBox.Messages.Last());
+            vm.Montant = string.Empty;
+            vm.Valider.Execute(null);
+            Assert.Contains("- le montant investi\n", this.programme.MessageBox.Messages.Last());
+            Assert.Single(this.xml.ReadPlacementsBancaires());
             this.Soldes(800, 200);
         }
 
@@ -138,6 +161,48 @@ namespace TallaVo.Tests.Plugins
             OperationBancaire ope = this.xml.ReadOperationsBancaires(DateTime.Now, DateTime.Now).Single();
             Assert.Equal(new object[] { "Courant", true, 250.0, "Placement", 1250.0 }, new object[] { ope.NomCompteBancaire, ope.IsCredite, ope.Montant, ope.Categorie, ope.SoldeCompteBancaire });
             this.Soldes(1250, 0);
+        }
+
+        [Fact]
+        public void GestionPlacements_ChampsVidesNomsPrisChangementDeCompteEtCloture()
+        {
+            this.xml.WriteFileComptes(new List<CompteBancaire> { new CompteBancaire("Courant", 1000), new CompteBancaire("Epargne", 0) { IsPlacement = true }, new CompteBancaire("Actions", 0) { IsPlacement = true } });
+            this.xml.WriteFileCategories(new List<string> { "Placement" });
+            this.xml.WriteInFilePlacements(new PlacementBancaire("Livret", DateTime.Today, DateTime.Today.AddYears(1), 200, 250, "Epargne"));
+            this.xml.WriteInFilePlacements(new PlacementBancaire("Bon", DateTime.Today, DateTime.Today.AddYears(1), 100, 100, "Epargne"));
+            GestionPlacementsViewModel vm = new GestionPlacementsViewModel();
+
+            // Montant et valeur actuelle vides, puis un nom déjà pris à l'ajout et à la modification
+            vm.Nom = "Obligation";
+            vm.SelectedAccountKey = "Epargne";
+            vm.DateFin = vm.DateDeb.AddYears(1);
+            vm.Ajouter.Execute(null);
+            Assert.Contains("- le montant investi\n- la valeur actuelle\n", this.programme.MessageBox.Messages.Last());
+            vm.Nom = "Livret";
+            vm.Montant = "10";
+            vm.ValeurActu = "10";
+            vm.Ajouter.Execute(null);
+            Assert.Contains("- ce nom existe déjà pour un placement\n", this.programme.MessageBox.Messages.Last());
+            vm.IndexToDelete = 1;
+            vm.Nom = "Livret";
+            vm.Modifier.Execute(null);
+            Assert.Contains("- ce nom existe déjà pour un placement\n", this.programme.MessageBox.Messages.Last());
+            Assert.Equal(new[] { "Livret", "Bon" }, this.xml.ReadPlacementsBancaires().Select(p => p.NomPlacement));
+
+            // Le placement passe sur un autre compte : sa valeur quitte son ancien compte
+            vm.IndexToDelete = 0;
+            vm.SelectedAccountKey = "Actions";
+            vm.Modifier.Execute(null);
+            Dictionary<string, CompteBancaire> comptes = this.xml.ReadComptesBancaires();
+            Assert.Equal(new[] { 100.0, 250.0 }, new[] { comptes["Epargne"].SoldeActu, comptes["Actions"].SoldeActu });
+
+            // Clôture avec le compte de destination choisi avant la ligne
+            vm.SelectedOtherAccountKey = "Courant";
+            vm.IndexToDelete = 0;
+            vm.SelectedCategory = "Placement";
+            vm.Supprimer.Execute(null);
+            OperationBancaire ope = this.xml.ReadOperationsBancaires(DateTime.Now, DateTime.Now).Single();
+            Assert.Equal(new object[] { "Courant", 1250.0 }, new object[] { ope.NomCompteBancaire, ope.SoldeCompteBancaire });
         }
     }
 }

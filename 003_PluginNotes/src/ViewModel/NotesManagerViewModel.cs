@@ -208,7 +208,6 @@ namespace PluginNotes.ViewModel
             set
             {
                 listeNotes = value;
-                // Raised as "listeNotes", not ListeNotes.
                 this.RaisePropertyChanged("ListeNotes");
             }
         }

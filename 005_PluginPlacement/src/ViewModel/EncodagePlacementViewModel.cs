@@ -719,6 +719,11 @@ namespace PluginPlacement.ViewModel
                     // shown for this account, so validation later requires Montant to equal that
                     // total.
                     ListeDepenses.ElementAt(indexDefaultSpendingKey).Value.SpendingMonthly = speedingMonthlyTotal + " €";
+                    // La liste affichée vient d'être recréée : l'option y est remise
+                    if (!ListeDepensesAffichees.Contains(SpendingManager.PAYMENT_ALL_SPENDINGS))
+                    {
+                        ListeDepensesAffichees.Add(SpendingManager.PAYMENT_ALL_SPENDINGS);
+                    }
                 }
                 else
                 {
@@ -747,6 +752,13 @@ namespace PluginPlacement.ViewModel
         private void ExecuteValider()
         {
             PlacementBancaire op = new PlacementBancaire();
+
+            // Un montant vide ne peut être lu : le formulaire est refusé avant de construire le placement
+            if (Montant == string.Empty)
+            {
+                ServiceProvider.GetService<IMessageBoxService>().ShowError(VerifierValeursEntrees());
+                return;
+            }
 
             if (CanBeEdited)
             {
@@ -999,12 +1011,20 @@ namespace PluginPlacement.ViewModel
                 {
                     message += "- le placement doit commencer avant qu'il ne se termine\n";
                 }
+                if (ListePlacements.ContainsKey(Nom))
+                {
+                    message += "- ce nom existe déjà pour un placement\n";
+                }
             }
             
             // Only the literal "0" is rejected; "0,00" or "0.0" pass this check.
             if (Montant == "0")
             {
                 message += "- le montant investi vaut 0,00 €\n";
+            }
+            if (Montant == string.Empty)
+            {
+                message += "- le montant investi\n";
             }
             if (SelectedCategory.Equals(CategoriesManager.CHOOSE_CATEGORY))
             {

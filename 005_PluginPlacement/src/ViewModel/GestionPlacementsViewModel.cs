@@ -268,7 +268,7 @@ namespace PluginPlacement.ViewModel
                 {
                     // This writes the same comptePlacement field as the investment-account
                     // selection. After choosing a destination account, comptePlacement refers to
-                    // that other account, and SupprimerPlacement uses its Name.
+                    // that other account.
                     ListeOtherComptes.TryGetValue(value, out comptePlacement);
                     MsgNumOtherCompte = comptePlacement.NumeroCompte;
                 }
@@ -830,6 +830,8 @@ namespace PluginPlacement.ViewModel
             else
             {
                 string error = VerifierValeursEntrees();
+                // Le nom d'un autre placement ferait un doublon dans le fichier des placements
+                if (ListePlacements.Where((p, index) => index != IndexToDelete).Any(p => p.NomPlacement == Nom)) error += "- ce nom existe déjà pour un placement\n";
                 // Validation passes only when no line was appended to the header. This literal
                 // must stay identical to the one in VerifierValeursEntrees.
                 if (error.Equals("Certains champs obligatoires n'ont pas été remplis correctement:\n"))
@@ -839,8 +841,10 @@ namespace PluginPlacement.ViewModel
 
                     // The old current value is read before the row is replaced so the balance can
                     // be adjusted by the difference. For example, moving from 1000 to 1100 adds
-                    // 100. Both adjustments apply to the account chosen in the form.
+                    // 100. The old value leaves the investment's own account and the new one goes
+                    // to the account chosen in the form.
                     double oldValueActu = ListePlacements.ElementAt(IndexToDelete).ValeurActu;
+                    string ancienCompte = ListePlacements.ElementAt(IndexToDelete).NomCompte;
                     // The index is saved before the list changes, because removing the row can
                     // alter the bound selection.
                     int tmp = IndexToDelete;
@@ -850,7 +854,7 @@ namespace PluginPlacement.ViewModel
                     ListePlacements.Insert(tmp, op);
 
                     int i = ListeComptes.Keys.ToList().IndexOf(op.NomCompte);
-                    ListeComptes.ElementAt(i).Value.SoldeActu -= oldValueActu;
+                    ListeComptes.ElementAt(ListeComptes.Keys.ToList().IndexOf(ancienCompte)).Value.SoldeActu -= oldValueActu;
                     ListeComptes.ElementAt(i).Value.SoldeActu += op.ValeurActu;
 
                     // The whole file is rewritten because an existing entry changed. Adding a new
@@ -891,7 +895,7 @@ namespace PluginPlacement.ViewModel
                 int j = ListeOtherComptes.Keys.ToList().IndexOf(SelectedOtherAccountKey);
                 ListeOtherComptes.Values.ElementAt(j).SoldeActu += montantSortant;
                 OperationBancaire op = new OperationBancaire();
-                op.NomCompteBancaire = comptePlacement.Name;
+                op.NomCompteBancaire = ListeOtherComptes.Values.ElementAt(j).Name;
                 // The sign of the amount only sets IsCredite. The amount itself is stored
                 // unchanged.
                 if (montantSortant < 0)
@@ -923,6 +927,8 @@ namespace PluginPlacement.ViewModel
         private void AjouterPlacement()
         {
             string error = VerifierValeursEntrees();
+            // Un nom déjà pris ferait un doublon dans le fichier des placements
+            if (ListePlacements.Any(p => p.NomPlacement == Nom)) error += "- ce nom existe déjà pour un placement\n";
             if (error.Equals("Certains champs obligatoires n'ont pas été remplis correctement:\n"))
             {
                 PlacementBancaire op = new PlacementBancaire(Nom, DateDeb, DateFin, double.Parse(Montant), double.Parse(ValeurActu), SelectedAccountKey);
@@ -1025,6 +1031,8 @@ namespace PluginPlacement.ViewModel
             if (Nom == string.Empty) error += "- le nom du placement\n";
             // Only the exact text "0" is refused, so "0,00" passes.
             if (Montant == "0") error += "- le montant investi vaut 0,00 €\n";
+            if (Montant == string.Empty) error += "- le montant investi\n";
+            if (ValeurActu == string.Empty) error += "- la valeur actuelle\n";
             // The start must be strictly before the end. InitGen sets both to now, so the user has
             // to change at least one of them.
             if (DateDeb >= DateFin) error += "- le placement doit commencer avant qu'il ne se termine\n";
