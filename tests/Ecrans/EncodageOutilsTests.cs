@@ -245,7 +245,7 @@ namespace TallaVo.Tests.Ecrans
         }
 
         [Fact]
-        public void OperationAuto_DepensesPrevues_PayerToutAvecMoinsQueDu_CreditEtDebitDUneDepense()
+        public void OperationAuto_DepensesPrevues_PayerToutAvecMoinsQueDu_CreditEtDebitDUneDepenseEtDeToutes()
         {
             using (ProgrammeTest p = new ProgrammeTest())
             {
@@ -292,6 +292,15 @@ namespace TallaVo.Tests.Ecrans
                 vm.Valider.Execute(null);
                 Assert.Equal(new[] { 0d, 20d }, xml.ReadDepensesPrevues().Select(d => d.CurrentAmount));
                 Assert.Equal(520, AccountsManager.ReadAllAccounts()["Courant"].SoldeActu);
+
+                // Le débit de toutes les dépenses attend la somme des montants prévus
+                vm.SelectedEntretien = "Parking";
+                vm.IsDebite = true;
+                vm.SelectedDepenseKey = SpendingManager.PAYMENT_ALL_SPENDINGS;
+                Assert.Equal("A épargner: 80 €", vm.SoldeSelectedDepense);
+                vm.Montant = "80";
+                vm.Valider.Execute(null);
+                Assert.Equal(new[] { -50d, -10d }, xml.ReadDepensesPrevues().Select(d => d.CurrentAmount));
             }
         }
 

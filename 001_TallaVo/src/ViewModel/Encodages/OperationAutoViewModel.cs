@@ -1497,7 +1497,9 @@ namespace TallaVo.ViewModel.Encodages
             return new DepensePrevueAffichee(new DepensePrevue(SpendingManager.PAYMENT_ALL_SPENDINGS))
             {
                 AccountName = this.SelectedAccountKey,
-                SpendingMonthly = totalAmount + " €"
+                SpendingMonthly = totalAmount + " €",
+                // Un débit lit le montant prévu affiché, qui reçoit donc la même somme.
+                ExpectedAmountAffiche = totalAmount + " €"
             };
         }
 
