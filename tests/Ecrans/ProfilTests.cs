@@ -279,8 +279,13 @@ namespace TallaVo.Tests.Ecrans
                 vm.EditerDepense.Execute(null);
                 Assert.Equal(lang.CheckValuesErrorTitle + "\n- ce nom existe déjà pour une dépense prévue\n- le nom du compte\n", prog.MessageBox.Messages.Last());
                 Assert.Equal(new[] { "Assurance 25", "Eau 30" }, Xml.ReadDepensesPrevues().Select(d => d.NomDepense + " " + d.ExpectedAmount));
+                // Renommée, la dépense est réécrite sous son nouveau nom
+                vm.NomDepense = "Gaz";
+                vm.SelectedAccountKey = "Courant";
+                vm.EditerDepense.Execute(null);
+                Assert.Equal(new[] { "Assurance 25", "Gaz 40" }, Xml.ReadDepensesPrevues().Select(d => d.NomDepense + " " + d.ExpectedAmount));
 
-                vm.SelectedDepenseKey = "Eau";
+                vm.SelectedDepenseKey = "Gaz";
                 vm.SupprDepense.Execute(null);
                 vm.SelectedDepenseKey = "Assurance";
                 vm.SupprDepense.Execute(null);

@@ -597,7 +597,7 @@ namespace TallaVo.ViewModel.Profil
                 depenseModif.LastSpending = this.DateEco;
                 depenseModif.CurrentAmount = double.Parse(this.MontantEco);
 
-                SpendingManager.UpdateSpendingDatas(depenseModif);
+                SpendingManager.UpdateSpendingDatas(depenseModif, this.SelectedDepenseKey);
 
                 // The entry is removed under the old key and added under the new name, so renaming
                 // an expense replaces its entry in both lists.

@@ -68,12 +68,14 @@ namespace ITallaVo.Model.Managers
         }
 
         /// <summary>
-        /// Remplace les données de la dépense de même nom.
+        /// Remplace les données de la dépense de même nom, ou de celle nommée ancienNom quand elle
+        /// est renommée.
         /// </summary>
-        public static void UpdateSpendingDatas(DepensePrevue depense)
+        public static void UpdateSpendingDatas(DepensePrevue depense, string ancienNom = null)
         {
             IFileXmlHandlerService service = ServiceProvider.GetService<IFileXmlHandlerService>();
-            service.WriteFileDepensesPrevues(service.ReadDepensesPrevues().Select(d => d.NomDepense == depense.NomDepense ? depense : d).ToList());
+            string nom = ancienNom ?? depense.NomDepense;
+            service.WriteFileDepensesPrevues(service.ReadDepensesPrevues().Select(d => d.NomDepense == nom ? depense : d).ToList());
         }
 
         #endregion
