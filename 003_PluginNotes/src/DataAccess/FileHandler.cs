@@ -64,7 +64,7 @@ namespace PluginNotes.DataAccess
                         newNote.AppendChild(elementTitre);
                         newNote.AppendChild(elementContenu);
 
-                        XmlNode nodeNote = node.AppendChild(newNote);
+                        node.AppendChild(newNote);
                     }
                     doc.Save(path);
                 }
