@@ -13,14 +13,12 @@ namespace ServicesGeneraux.Model
         {
             // The content is not HTML-escaped in any of these builders; markup in it passes
             // through as is.
-            string str = "<b>" + content + "</b>";
-            return str;
+            return "<b>" + content + "</b>";
         }
 
         public static string AddBaliseParagraph(string content)
         {
-            string str = "<p>" + content + "</p>";
-            return str;
+            return "<p>" + content + "</p>";
         }
 
         /// <summary>
@@ -28,26 +26,22 @@ namespace ServicesGeneraux.Model
         /// </summary>
         public static string AddBalisePagination(string content)
         {
-            string str = "<div style=\"page-break-after: always;\">" + content + "</div>";
-            return str;
+            return "<div style=\"page-break-after: always;\">" + content + "</div>";
         }
 
         public static string AddBaliseCenter(string content)
         {
-            string str = "<div align=\"center\">" + content + "</div>";
-            return str;
+            return "<div align=\"center\">" + content + "</div>";
         }
 
         public static string AddBaliseUnderlined(string content)
         {
-            string str = "<u>" + content + "</u>";
-            return str;
+            return "<u>" + content + "</u>";
         }
 
         public static string AddBaliseItalic(string content)
         {
-            string str = "<i>" + content + "</i>";
-            return str;
+            return "<i>" + content + "</i>";
         }
 
         /// <summary>
@@ -56,8 +50,7 @@ namespace ServicesGeneraux.Model
         /// </summary>
         public static string AddBaliseNewLine(string content)
         {
-            string str = content + "<br/>";
-            return str;
+            return content + "<br/>";
         }
         
         /// <summary>
@@ -92,53 +85,45 @@ namespace ServicesGeneraux.Model
 
         public static string StartTable(string content = "")
         {
-            string str = content + "<table>";
-            return str;
+            return content + "<table>";
         }
 
 
         public static string EndTable(string content)
         {
-            string str = content + "</table>";
-            return str;
+            return content + "</table>";
         }
 
         public static string StartNewLineTable(string content)
         {
-            string str = content + "<tr>";
-            return str;
+            return content + "<tr>";
         }
 
         public static string EndNewLineTable(string content)
         {
-            string str = content + "</tr>";
-            return str;
+            return content + "</tr>";
         }
 
         public static string StartNewCellTable(string content)
         {
             // Every cell has 15px right padding to keep columns apart.
-            string str = content + "<td style=\"padding-right:15px\">";
-            return str;
+            return content + "<td style=\"padding-right:15px\">";
         }
 
         public static string EndNewCellTable(string content)
         {
-            string str = content + "</td>";
-            return str;
+            return content + "</td>";
         }
 
         public static string StartPageHtml(string content)
         {
-            string str = content + "<html><body>";
-            return str;
+            return content + "<html><body>";
         }
 
 
         public static string EndPageHtml(string content)
         {
-            string str = content + "</body></html>";
-            return str;
+            return content + "</body></html>";
         }
     }
 }
