@@ -18,8 +18,7 @@ namespace ServicesGeneraux.Model
         public string GetPath()
         {
             //Renvoi le path où se trouve l'application exe
-            string exeToFolderPath = AppDomain.CurrentDomain.BaseDirectory;
-            return exeToFolderPath;
+            return AppDomain.CurrentDomain.BaseDirectory;
         }
 
         /// <summary>

@@ -20,7 +20,6 @@ namespace ServicesGeneraux.Model
             SynchronizedPechkin converter = new SynchronizedPechkin(globalConfig);
 
 
-            byte[] result;
             ObjectConfig objConfig = new ObjectConfig();
             objConfig.SetLoadImages(true);
             objConfig.SetPrintBackground(true);
@@ -29,8 +28,7 @@ namespace ServicesGeneraux.Model
             objConfig.SetAllowLocalContent(true);
             objConfig.SetCreateExternalLinks(true);
 
-            result = converter.Convert(objConfig, html);
-            pdf = result;
+            pdf = converter.Convert(objConfig, html);
         }
     }
 }
