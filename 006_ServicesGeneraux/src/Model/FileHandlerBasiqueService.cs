@@ -73,13 +73,13 @@ namespace ServicesGeneraux.Model
                 fileName = this.CheckFileName(fileName) + ".txt";
 
                 //Recherche du fichier rapport non-signé
-                string[] listFolders = Directory.GetFiles(path, fileName);
+                string[] listFichiers = Directory.GetFiles(path, fileName);
 
                 //S'il existe bien qu'1 seul fichier rapport non-signé
-                if (listFolders.Count() == 1)
+                if (listFichiers.Count() == 1)
                 {
                     //On lit les infos du fichier rapport non-signé
-                    string[] lignesFichierRead = File.ReadAllLines(listFolders[0]);
+                    string[] lignesFichierRead = File.ReadAllLines(listFichiers[0]);
 
                     // On vérifie que le fichier txt est bien un fichier de classe
 
