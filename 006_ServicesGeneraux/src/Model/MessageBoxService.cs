@@ -118,27 +118,27 @@ namespace ServicesGeneraux.Model
         /// </summary>
         private static CustomDialogResults GetResult(MessageBoxResult result)
         {
-            CustomDialogResults reslt = CustomDialogResults.None;
+            CustomDialogResults customResult = CustomDialogResults.None;
 
             switch(result)
             {
                 case MessageBoxResult.Cancel:
-                    reslt = CustomDialogResults.Cancel;
+                    customResult = CustomDialogResults.Cancel;
                     break;
                 case MessageBoxResult.No:
-                    reslt = CustomDialogResults.No;
+                    customResult = CustomDialogResults.No;
                     break;
                 case MessageBoxResult.None:
-                    reslt = CustomDialogResults.None;
+                    customResult = CustomDialogResults.None;
                     break;
                 case MessageBoxResult.OK:
-                    reslt = CustomDialogResults.Ok;
+                    customResult = CustomDialogResults.Ok;
                     break;
                 case MessageBoxResult.Yes:
-                    reslt = CustomDialogResults.Yes;
+                    customResult = CustomDialogResults.Yes;
                     break;
             }
-            return reslt;
+            return customResult;
         }
         #endregion
     }
