@@ -636,19 +636,19 @@ namespace PluginPlacement.ViewModel
         /// </summary>
         private void LoadAccounts()
         {
-            Dictionary<string, CompteBancaire> Liste = AccountsManager.ReadAllAccounts();
+            Dictionary<string, CompteBancaire> comptes = AccountsManager.ReadAllAccounts();
 
 
             ListeComptesCredit = new Dictionary<string, CompteBancaire>();
             ListeComptesDebit = new Dictionary<string, CompteBancaire>();
 
 
-            if (Liste != null && Liste.Count > 0)
+            if (comptes != null && comptes.Count > 0)
             {
                 //on met le placeholder de choosing account en premier
-                ListeComptesCredit.Add(Liste.ElementAt(0).Key,Liste.ElementAt(0).Value);
+                ListeComptesCredit.Add(comptes.ElementAt(0).Key,comptes.ElementAt(0).Value);
 
-                foreach (CompteBancaire c in Liste.Values)
+                foreach (CompteBancaire c in comptes.Values)
                 {
                     if (c.IsPlacement)
                     {
@@ -689,7 +689,7 @@ namespace PluginPlacement.ViewModel
                 ListeDepensesAffichees = new ObservableCollection<string>();
                 ListeDepensesAffichees.Add(SpendingManager.CHOOSE_SPENDING);
 
-                double speedingMonthlyTotal = 0;
+                double spendingMonthlyTotal = 0;
                 foreach (DepensePrevueAffichee dpa in ListeDepenses.Values)
                 {
                     if (dpa != null)
@@ -701,7 +701,7 @@ namespace PluginPlacement.ViewModel
                             // last two characters leaves "45,5", which double.Parse reads with the
                             // current culture. Three spendings of 45,5, 30 and 20 on this account
                             // give a total of 95,5.
-                            speedingMonthlyTotal += double.Parse(dpa.SpendingMonthly.Remove(dpa.SpendingMonthly.Length - 2));
+                            spendingMonthlyTotal += double.Parse(dpa.SpendingMonthly.Remove(dpa.SpendingMonthly.Length - 2));
                         }
                     }        
                 }
@@ -718,7 +718,7 @@ namespace PluginPlacement.ViewModel
                     // The pseudo-spending's monthly amount is the sum of every planned spending
                     // shown for this account, so validation later requires Montant to equal that
                     // total.
-                    ListeDepenses.ElementAt(indexDefaultSpendingKey).Value.SpendingMonthly = speedingMonthlyTotal + " €";
+                    ListeDepenses.ElementAt(indexDefaultSpendingKey).Value.SpendingMonthly = spendingMonthlyTotal + " €";
                     // La liste affichée vient d'être recréée : l'option y est remise
                     if (!ListeDepensesAffichees.Contains(SpendingManager.PAYMENT_ALL_SPENDINGS))
                     {
@@ -729,7 +729,7 @@ namespace PluginPlacement.ViewModel
                 {
                     d = new DepensePrevueAffichee(new DepensePrevue(SpendingManager.PAYMENT_ALL_SPENDINGS));
                     d.AccountName = SelectedAccountKeyDebit;
-                    d.SpendingMonthly = speedingMonthlyTotal + " €";
+                    d.SpendingMonthly = spendingMonthlyTotal + " €";
                     ListeDepenses.Add(d.NomDepense, d);
                     ListeDepensesAffichees.Add(d.NomDepense);
                 }
@@ -788,10 +788,10 @@ namespace PluginPlacement.ViewModel
 
         private void AjouterPlacement(PlacementBancaire placement)
         {
-            string test = VerifierValeursEntrees();
+            string message = VerifierValeursEntrees();
             // The check message starts with this header and only grows when a field fails, so an
             // unchanged header means every rule passed.
-            if (test.Equals("Certains champs obligatoires n'ont pas été remplis correctement:\n"))
+            if (message.Equals("Certains champs obligatoires n'ont pas été remplis correctement:\n"))
             {
                 //on vérifie les valeurs fournies
                 //on en profite pour compléter
@@ -838,7 +838,7 @@ namespace PluginPlacement.ViewModel
             }
             else
             {
-                ServiceProvider.GetService<IMessageBoxService>().ShowError(test);
+                ServiceProvider.GetService<IMessageBoxService>().ShowError(message);
             }
         }
 
