@@ -751,7 +751,7 @@ namespace PluginPlacement.ViewModel
 
         private void ExecuteValider()
         {
-            PlacementBancaire op = new PlacementBancaire();
+            PlacementBancaire placement = new PlacementBancaire();
 
             // Un montant vide ne peut être lu : le formulaire est refusé avant de construire le placement
             if (Montant == string.Empty)
@@ -763,7 +763,7 @@ namespace PluginPlacement.ViewModel
             if (CanBeEdited)
             {
                 // A new placement starts with its current value equal to the invested amount.
-                op = new PlacementBancaire(Nom,
+                placement = new PlacementBancaire(Nom,
                     DateDeb,
                     DateFin,
                     double.Parse(Montant),
@@ -775,7 +775,7 @@ namespace PluginPlacement.ViewModel
                 // Topping up keeps the original start date and adds the new amount to both the
                 // invested total and the current value, so 1000 invested worth 1100 plus 200
                 // becomes 1200 and 1300.
-                op = new PlacementBancaire(SelectedPlacementKey,
+                placement = new PlacementBancaire(SelectedPlacementKey,
                     selectedPlacement.DateOperation,
                     DateFin,
                     selectedPlacement.Montant+double.Parse(Montant),
@@ -783,7 +783,7 @@ namespace PluginPlacement.ViewModel
                     SelectedAccountKeyCredit);
             }
             
-            AjouterPlacement(op);
+            AjouterPlacement(placement);
         }
 
         private void AjouterPlacement(PlacementBancaire placement)

@@ -767,20 +767,20 @@ namespace PluginPlacement.ViewModel
         {
             ListePlacements = new ObservableCollection<PlacementBancaire>();
 
-            List<PlacementBancaire> listeOpe = ServiceProvider.GetService<IFileXmlHandlerService>().ReadPlacementsBancaires();
-            foreach (var ope in listeOpe)
+            List<PlacementBancaire> placementsLus = ServiceProvider.GetService<IFileXmlHandlerService>().ReadPlacementsBancaires();
+            foreach (var placement in placementsLus)
             {
                 // Investments whose account is not an investment account are neither shown nor
                 // counted. Because ReecrireFilePlacements rewrites the file from this list, the
                 // next edit or close also drops them from the file.
-                if (ListeComptes.ContainsKey(ope.NomCompte))
+                if (ListeComptes.ContainsKey(placement.NomCompte))
                 {
-                    ListePlacements.Add(ope);
-                    int i = ListeComptes.Keys.ToList().IndexOf(ope.NomCompte);
+                    ListePlacements.Add(placement);
+                    int i = ListeComptes.Keys.ToList().IndexOf(placement.NomCompte);
                     // Balances start at 0 (see LoadAccounts), so the result is the sum of current
                     // values. For example, two investments worth 1000 and 250,5 give SoldeActu
                     // 1250,5.
-                    ListeComptes.ElementAt(i).Value.SoldeActu = ListeComptes.ElementAt(i).Value.SoldeActu + ope.ValeurActu;
+                    ListeComptes.ElementAt(i).Value.SoldeActu = ListeComptes.ElementAt(i).Value.SoldeActu + placement.ValeurActu;
                 }
             }
         }
@@ -836,8 +836,8 @@ namespace PluginPlacement.ViewModel
                 // must stay identical to the one in VerifierValeursEntrees.
                 if (error.Equals("Certains champs obligatoires n'ont pas été remplis correctement:\n"))
                 {
-                    PlacementBancaire op = new PlacementBancaire(Nom, DateDeb, DateFin, double.Parse(Montant), double.Parse(ValeurActu), SelectedAccountKey);
-                    if (PdfUri != null && pdfUri != string.Empty) { op.PdfLinked = PdfUri; }
+                    PlacementBancaire placement = new PlacementBancaire(Nom, DateDeb, DateFin, double.Parse(Montant), double.Parse(ValeurActu), SelectedAccountKey);
+                    if (PdfUri != null && pdfUri != string.Empty) { placement.PdfLinked = PdfUri; }
 
                     // The old current value is read before the row is replaced so the balance can
                     // be adjusted by the difference. For example, moving from 1000 to 1100 adds
@@ -847,15 +847,15 @@ namespace PluginPlacement.ViewModel
                     string ancienCompte = ListePlacements.ElementAt(IndexToDelete).NomCompte;
                     // The index is saved before the list changes, because removing the row can
                     // alter the bound selection.
-                    int tmp = IndexToDelete;
+                    int indexPlacement = IndexToDelete;
                     ListePlacements.RemoveAt(IndexToDelete);
                     // Re-inserting at the same index keeps the row order, which is also the file
                     // order.
-                    ListePlacements.Insert(tmp, op);
+                    ListePlacements.Insert(indexPlacement, placement);
 
-                    int i = ListeComptes.Keys.ToList().IndexOf(op.NomCompte);
+                    int i = ListeComptes.Keys.ToList().IndexOf(placement.NomCompte);
                     ListeComptes.ElementAt(ListeComptes.Keys.ToList().IndexOf(ancienCompte)).Value.SoldeActu -= oldValueActu;
-                    ListeComptes.ElementAt(i).Value.SoldeActu += op.ValeurActu;
+                    ListeComptes.ElementAt(i).Value.SoldeActu += placement.ValeurActu;
 
                     // The whole file is rewritten because an existing entry changed. Adding a new
                     // investment only appends to the file.
@@ -931,14 +931,14 @@ namespace PluginPlacement.ViewModel
             if (ListePlacements.Any(p => p.NomPlacement == Nom)) error += "- ce nom existe déjà pour un placement\n";
             if (error.Equals("Certains champs obligatoires n'ont pas été remplis correctement:\n"))
             {
-                PlacementBancaire op = new PlacementBancaire(Nom, DateDeb, DateFin, double.Parse(Montant), double.Parse(ValeurActu), SelectedAccountKey);
-                if (PdfUri != null && pdfUri != string.Empty) { op.PdfLinked = PdfUri; }
+                PlacementBancaire placement = new PlacementBancaire(Nom, DateDeb, DateFin, double.Parse(Montant), double.Parse(ValeurActu), SelectedAccountKey);
+                if (PdfUri != null && pdfUri != string.Empty) { placement.PdfLinked = PdfUri; }
 
-                ListePlacements.Add(op);
-                int i = ListeComptes.Keys.ToList().IndexOf(op.NomCompte);
-                ListeComptes.ElementAt(i).Value.SoldeActu += op.ValeurActu;
+                ListePlacements.Add(placement);
+                int i = ListeComptes.Keys.ToList().IndexOf(placement.NomCompte);
+                ListeComptes.ElementAt(i).Value.SoldeActu += placement.ValeurActu;
 
-                ServiceProvider.GetService<IFileXmlHandlerService>().WriteInFilePlacements(op);
+                ServiceProvider.GetService<IFileXmlHandlerService>().WriteInFilePlacements(placement);
                 MaJFileCompte();
                 InitGen();
             }
