@@ -860,21 +860,18 @@ namespace PluginPlacement.ViewModel
         {
             //mise à jour du fichier de comptes
             Dictionary<string, CompteBancaire> all = new Dictionary<string, CompteBancaire>();
-            CompteBancaire tmp;
             foreach (CompteBancaire cb in ListeComptesDebit.Values)
             {
-                tmp = cb;
-                if (tmp != null && tmp.Name != AccountsManager.CHOOSE_ACCOUNT)
+                if (cb != null && cb.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
-                    all.Add(tmp.Name, tmp);
+                    all.Add(cb.Name, cb);
                 }
             }
             foreach (CompteBancaire cb in ListeComptesCredit.Values)
             {
-                tmp = cb;
-                if (tmp != null && tmp.Name != AccountsManager.CHOOSE_ACCOUNT)
+                if (cb != null && cb.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
-                    all.Add(tmp.Name, tmp);
+                    all.Add(cb.Name, cb);
                 }
             }
             // The saved file gets real accounts only; the placeholder is skipped in both lists.
@@ -889,18 +886,16 @@ namespace PluginPlacement.ViewModel
             all.Add(tmp2.Name, tmp2);
             foreach (CompteBancaire cb in ListeComptesDebit.Values)
             {
-                tmp = cb;
-                if (tmp != null && tmp.Name != AccountsManager.CHOOSE_ACCOUNT)
+                if (cb != null && cb.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
-                    all.Add(tmp.Name, tmp);
+                    all.Add(cb.Name, cb);
                 }
             }
             foreach (CompteBancaire cb in ListeComptesCredit.Values)
             {
-                tmp = cb;
-                if (tmp != null && tmp.Name != AccountsManager.CHOOSE_ACCOUNT)
+                if (cb != null && cb.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
-                    all.Add(tmp.Name, tmp);
+                    all.Add(cb.Name, cb);
                 }
             }
             // The second list, with the placeholder first, is broadcast so the main application

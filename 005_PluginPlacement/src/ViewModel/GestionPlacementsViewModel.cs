@@ -380,7 +380,7 @@ namespace PluginPlacement.ViewModel
 
                         // The parse result is discarded; it only checks that the text is a number.
                         // Unlike Montant, a negative current value is accepted.
-                        double v = double.Parse(valeurActu);
+                        double.Parse(valeurActu);
                     }
 
                     RaisePropertyChanged("ValeurActu");
@@ -598,10 +598,8 @@ namespace PluginPlacement.ViewModel
 
                     tableau = HtmlBuilder.EndNewLineTable(tableau);
 
-                    foreach (PlacementBancaire placement in ListePlacements)
+                    foreach (PlacementBancaire p in ListePlacements)
                     {
-                        PlacementBancaire p = placement;
-
                         tableau = HtmlBuilder.StartNewLineTable(tableau);
 
                         tableau = HtmlBuilder.StartNewCellTable(tableau);
@@ -673,9 +671,8 @@ namespace PluginPlacement.ViewModel
 
                     tableau = HtmlBuilder.EndNewLineTable(tableau);
 
-                    foreach (PlacementBancaire placement in ListePlacements)
+                    foreach (PlacementBancaire p in ListePlacements)
                     {
-                        PlacementBancaire p = placement;
                         if (p.NomCompte == SelectedAccountKey)
                         {
                             tableau = HtmlBuilder.StartNewLineTable(tableau);
@@ -969,20 +966,17 @@ namespace PluginPlacement.ViewModel
             // Account names must be unique across both dictionaries, because Dictionary.Add throws
             // on a duplicate key. The placeholder entry is left out of what is written to file.
             Dictionary<string, CompteBancaire> result = new Dictionary<string, CompteBancaire>();
-            CompteBancaire cpt;
 
-            foreach (var item in ListeComptes.Values)
+            foreach (var cpt in ListeComptes.Values)
             {
-                cpt = item;
                 if (cpt != null && cpt.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
                     result.Add(cpt.Name, cpt);
                 }
             }
 
-            foreach (var item in ListeOtherComptes.Values)
+            foreach (var cpt in ListeOtherComptes.Values)
             {
-                cpt = item;
                 if (cpt != null && cpt.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
                     result.Add(cpt.Name, cpt);
@@ -1000,18 +994,16 @@ namespace PluginPlacement.ViewModel
             // the first entry, followed by every real account.
             result.Add(otherCompte.Name, otherCompte);
 
-            foreach (var item in ListeComptes.Values)
+            foreach (var cpt in ListeComptes.Values)
             {
-                cpt = item;
                 if (cpt != null && cpt.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
                     result.Add(cpt.Name, cpt);
                 }
             }
 
-            foreach (var item in ListeOtherComptes.Values)
+            foreach (var cpt in ListeOtherComptes.Values)
             {
-                cpt = item;
                 if (cpt != null && cpt.Name != AccountsManager.CHOOSE_ACCOUNT)
                 {
                     result.Add(cpt.Name, cpt);
