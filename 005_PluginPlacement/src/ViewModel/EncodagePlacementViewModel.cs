@@ -878,12 +878,12 @@ namespace PluginPlacement.ViewModel
             ServiceProvider.GetService<IFileXmlHandlerService>().WriteFileComptes(all.Values.ToList<CompteBancaire>());
 
             //MaJ de la liste des comptes dans l'application principale, et des vues
-            CompteBancaire tmp2 = new CompteBancaire(string.Empty,0);
+            CompteBancaire comptePlaceholder = new CompteBancaire(string.Empty,0);
             // The placeholder account is taken from the credit list, where LoadAccounts put it,
             // and sent first so receivers see it at the top.
-            ListeComptesCredit.TryGetValue(AccountsManager.CHOOSE_ACCOUNT,out tmp2);
+            ListeComptesCredit.TryGetValue(AccountsManager.CHOOSE_ACCOUNT,out comptePlaceholder);
             all = new Dictionary<string, CompteBancaire>();
-            all.Add(tmp2.Name, tmp2);
+            all.Add(comptePlaceholder.Name, comptePlaceholder);
             foreach (CompteBancaire cb in ListeComptesDebit.Values)
             {
                 if (cb != null && cb.Name != AccountsManager.CHOOSE_ACCOUNT)
