@@ -1147,7 +1147,7 @@ namespace TallaVo.ViewModel
             {
                 string pathErrorFile = FilesManager.GetPathUser();
 
-                TallaVoException ce = new TallaVoException(
+                TallaVoException exception = new TallaVoException(
                     "CGN-009",
                     ex.Message,
                     lang.ErrorLoadingPluginMaintenance, pathErrorFile);
@@ -1564,7 +1564,7 @@ namespace TallaVo.ViewModel
             {
                 string pathErrorFile = FilesManager.GetPathUser();
 
-                TallaVoException ce = new TallaVoException(
+                TallaVoException exception = new TallaVoException(
                     "CGN-010",
                     ex.Message,
                     lang.ErrorLoadingPlugins,
@@ -1582,7 +1582,7 @@ namespace TallaVo.ViewModel
             {
                 string pathErrorFile = FilesManager.GetPathFichiers();
 
-                TallaVoException ce = new TallaVoException(
+                TallaVoException exception = new TallaVoException(
                     "CGN-011",
                     e.Message,
                     "Une erreur est survenue lors du chargement du PDF.",
