@@ -113,7 +113,7 @@ namespace TallaVo.ViewModel
             //Création du titre de la fenêtre
             TitleWindow = HostProvider.NAME + " " + HostProvider.VERSION + " - " + lang.MainWindow;
 
-            //Check version et lancement g?n?ration BD (Si besoins )
+            //Check version et lancement génération BD (Si besoins )
             HandleUpdate();
 
             //Enregistrement des messages
@@ -1888,7 +1888,7 @@ namespace TallaVo.ViewModel
 
         private void StopTimerHour()
         {
-            //Gestion du timer pour couper le timer s'il tourne dej?
+            //Gestion du timer pour couper le timer s'il tourne déjà
             if (this.timerHour != null)
             {
                 this.timerHour.Stop();
