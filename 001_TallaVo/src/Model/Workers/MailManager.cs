@@ -40,20 +40,20 @@ namespace TallaVo.Model.Workers
             mailMessage.Body = body;
             mailMessage.IsBodyHtml = true;
 
-            // i counts the accepted addresses. Invalid ones are dropped silently, and an empty or
+            // nbAdressesValides counts the accepted addresses. Invalid ones are dropped silently, and an empty or
             // all-invalid list returns false without sending. A null list throws in the foreach.
-            int i = 0;
+            int nbAdressesValides = 0;
             //on ajute des contacts à la liste d'envoi
             foreach(string mail in contacts)
             {
                 if (IsValidAddressMail(mail))
                 {
-                    i++;
+                    nbAdressesValides++;
                     mailMessage.To.Add(mail);
                 }
             }
 
-            if (i > 0)
+            if (nbAdressesValides > 0)
             {
                 //on tente d'envoyer le mail
                 try
@@ -143,14 +143,14 @@ namespace TallaVo.Model.Workers
 
                     infos = HtmlBuilder.AddBaliseParagraph(infos);
 
-                    string execptionMessage = HtmlBuilder.AddBaliseParagraph(e.Message);
+                    string exceptionMessage = HtmlBuilder.AddBaliseParagraph(e.Message);
                     string date = HtmlBuilder.AddBaliseParagraph("Fichier créé le " + DateTime.Now);
 
                     string titreEtInfos = titre;
                     titreEtInfos = HtmlBuilder.AddBaliseNewLine(titreEtInfos);
                     titreEtInfos += infos;
                     titreEtInfos = HtmlBuilder.AddBaliseNewLine(titreEtInfos);
-                    titreEtInfos += execptionMessage;
+                    titreEtInfos += exceptionMessage;
                     titreEtInfos = HtmlBuilder.AddBaliseNewLine(titreEtInfos);
                     titreEtInfos += date;
 
