@@ -14,12 +14,12 @@ namespace TallaVo.Model.Workers
         /// category. index must be below the collection count or ElementAt throws. A negative index
         /// gives 0.
         /// </summary>
-        public static int CountOpesBancairesClassiques(int index, ObservableCollection<OperationBancaireAffichee> listeComptesAffiches)
+        public static int CountOpesBancairesClassiques(int index, ObservableCollection<OperationBancaireAffichee> listeOpesAffichees)
         {
             int count = 0;
             for(int i = 0; i<=index; i++)
             {
-                if (!IsSelectedCarCategory(listeComptesAffiches.ElementAt(i).Categorie))
+                if (!IsSelectedCarCategory(listeOpesAffichees.ElementAt(i).Categorie))
                     count++;
             }
 
@@ -34,10 +34,10 @@ namespace TallaVo.Model.Workers
         {
             string categorieSearch = category.Replace(TallaVo.Languages.lang.Holidays + " - ", "");
 
-            DicoCategories _tabCategories = new DicoCategories();
+            DicoCategories dico = new DicoCategories();
 
             //Traitement categorie carburant
-            if (categorieSearch.Contains(DicoCategories.CARBURANT_AUTO) || _tabCategories.AutresCategoriesAuto.Contains(categorieSearch) || _tabCategories.EntretienCategoriesAuto.Contains(categorieSearch))
+            if (categorieSearch.Contains(DicoCategories.CARBURANT_AUTO) || dico.AutresCategoriesAuto.Contains(categorieSearch) || dico.EntretienCategoriesAuto.Contains(categorieSearch))
             {
                 return true;
             }
