@@ -26,7 +26,7 @@ namespace TallaVo.ViewModel
             // Only messages sent with the PREVISION_FINANCIERE_START token arrive here, and the
             // PrevisionFinanciere payload is not read.
             Messenger.Default.Register<PrevisionFinanciere>(this, MessengerManager.PREVISION_FINANCIERE_START,
-                actionReceived => GestionWindowStats(actionReceived, MessengerManager.PREVISION_FINANCIERE_START));
+                prevision => GestionWindowStats(prevision, MessengerManager.PREVISION_FINANCIERE_START));
 
             // The int carried by the language message is ignored; the title is rebuilt from the
             // current language strings.
@@ -63,7 +63,7 @@ namespace TallaVo.ViewModel
         {
         }
         //hide previous Menu and show new menu
-        private void GestionWindowStats(PrevisionFinanciere actionReceived, string message)
+        private void GestionWindowStats(PrevisionFinanciere prevision, string message)
         {
             if (MessengerManager.PREVISION_FINANCIERE_START == message)
             {
