@@ -113,7 +113,7 @@ namespace TallaVo.ViewModel
             //Création du titre de la fenêtre
             TitleWindow = HostProvider.NAME + " " + HostProvider.VERSION + " - " + lang.MainWindow;
 
-            //Check version et lancement g?n?ration BD (Si besoins )
+            //Check version et lancement génération BD (Si besoins )
             HandleUpdate();
 
             //Enregistrement des messages
@@ -1147,7 +1147,7 @@ namespace TallaVo.ViewModel
             {
                 string pathErrorFile = FilesManager.GetPathUser();
 
-                TallaVoException ce = new TallaVoException(
+                TallaVoException exception = new TallaVoException(
                     "CGN-009",
                     ex.Message,
                     lang.ErrorLoadingPluginMaintenance, pathErrorFile);
@@ -1564,7 +1564,7 @@ namespace TallaVo.ViewModel
             {
                 string pathErrorFile = FilesManager.GetPathUser();
 
-                TallaVoException ce = new TallaVoException(
+                TallaVoException exception = new TallaVoException(
                     "CGN-010",
                     ex.Message,
                     lang.ErrorLoadingPlugins,
@@ -1582,7 +1582,7 @@ namespace TallaVo.ViewModel
             {
                 string pathErrorFile = FilesManager.GetPathFichiers();
 
-                TallaVoException ce = new TallaVoException(
+                TallaVoException exception = new TallaVoException(
                     "CGN-011",
                     e.Message,
                     "Une erreur est survenue lors du chargement du PDF.",
@@ -1888,7 +1888,7 @@ namespace TallaVo.ViewModel
 
         private void StopTimerHour()
         {
-            //Gestion du timer pour couper le timer s'il tourne dej?
+            //Gestion du timer pour couper le timer s'il tourne déjà
             if (this.timerHour != null)
             {
                 this.timerHour.Stop();
