@@ -252,13 +252,13 @@ namespace TallaVo.ViewModel.Outils
                 // the first click.
                 CalculCotisationsSociales(brut);
                 double brutImposable = CalculBrutImposable(brut);
-                double recompte = CalculPrecomptePro(brutImposable);
+                double precompte = CalculPrecomptePro(brutImposable);
                 double cotSecuSoc = CalculCotisationSpecialeSecuSoc(brut);
 
                 // Net is the taxable gross minus withholding and the special contribution. The
                 // social contributions are already taken out through brutImposable, so they are
                 // not subtracted again here.
-                SalaireNet = Math.Round(brutImposable - recompte - cotSecuSoc, 2) + " €";
+                SalaireNet = Math.Round(brutImposable - precompte - cotSecuSoc, 2) + " €";
             }
         }
 
@@ -346,13 +346,13 @@ namespace TallaVo.ViewModel.Outils
         /// <param name="brutImposable">Le brut imposable</param>
         private double CalculPrecomptePro(double brutImposable)
         {
-            double recompte = 0;
+            double precompte = 0;
 
             // The withholding scale starts at 330 even for small amounts. At or below 1110 it
             // stays 330; the cap at the end keeps it within the taxable income.
             if (brutImposable <= 1110)
             {
-                recompte = 330;
+                precompte = 330;
             }
             else
             {
@@ -360,7 +360,7 @@ namespace TallaVo.ViewModel.Outils
                 {
                     // 23% of the excess over 1110. At 4775 this gives 330 + 3665 * 0.23 = 1172.95,
                     // which is the base of the next band, so the scale has no jump.
-                    recompte = 330 + ((brutImposable - 1110) * 0.23);
+                    precompte = 330 + ((brutImposable - 1110) * 0.23);
                 }
                 else
                 {
@@ -368,11 +368,11 @@ namespace TallaVo.ViewModel.Outils
                     {
                         // 14.5% above 4775. At 7025 this gives 1172.95 + 2250 * 0.145 = 1499.20,
                         // which equals the flat amount used above 7025.
-                        recompte = 1172.95 + ((brutImposable - 4775) * 0.145);
+                        precompte = 1172.95 + ((brutImposable - 4775) * 0.145);
                     }
                     else
                     {
-                        recompte = 1499.20;
+                        precompte = 1499.20;
                     }
                 }
             }
@@ -381,15 +381,15 @@ namespace TallaVo.ViewModel.Outils
             // every band by the same amount.
             if (IsIsole)
             {
-                recompte -= 24;
+                precompte -= 24;
             }
             //le précompte ne dépasse jamais le brut imposable
-            if (recompte > brutImposable)
+            if (precompte > brutImposable)
             {
-                recompte = brutImposable;
+                precompte = brutImposable;
             }
-            PrecomptePro = Math.Round(recompte, 2) + " €";
-            return recompte;
+            PrecomptePro = Math.Round(precompte, 2) + " €";
+            return precompte;
         }
 
         /// <summary>
