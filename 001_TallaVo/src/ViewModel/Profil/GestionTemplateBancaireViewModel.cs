@@ -535,7 +535,7 @@ namespace TallaVo.ViewModel.Profil
         private void HandleNewUser()
         {
             // LES OPERATIONS FINANCIERES
-            Dictionary<string, TemplateOperationBancaire> ListeTemplateOpeBanc = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancaires();
+            Dictionary<string, TemplateOperationBancaire> templatesLus = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancaires();
 
             this.ListeTemplateOpeBanc = new Dictionary<string, TemplateOperationBancaire>();
 
@@ -543,10 +543,10 @@ namespace TallaVo.ViewModel.Profil
 
             // If a saved template were named exactly like the placeholder text, Add would throw
             // ArgumentException because that key is already present.
-            for (int i = 0; i < ListeTemplateOpeBanc.Count; i++)
+            for (int i = 0; i < templatesLus.Count; i++)
             {
                 // On recopie la liste des templates dans la liste 
-                this.ListeTemplateOpeBanc.Add(ListeTemplateOpeBanc.ElementAt(i).Key, ListeTemplateOpeBanc.ElementAt(i).Value);
+                this.ListeTemplateOpeBanc.Add(templatesLus.ElementAt(i).Key, templatesLus.ElementAt(i).Value);
             }
           
             IndexTemplateOperation = 0;
@@ -554,16 +554,16 @@ namespace TallaVo.ViewModel.Profil
             //////////////////////////////////////
             //LES OPE BANCAIRE AUTO
             //////////////////////////////////////
-             Dictionary<string, TemplateOperationBancaireAuto> ListeTemplateOpeBancAuto = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancairesAuto();
+             Dictionary<string, TemplateOperationBancaireAuto> templatesAutoLus = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancairesAuto();
 
              this.ListeTemplateOpeBancAuto = new Dictionary<string, TemplateOperationBancaireAuto>();
 
              this.ListeTemplateOpeBancAuto.Add(CHOIX_TEMPLATE, null);
 
-            for (int i = 0; i < ListeTemplateOpeBancAuto.Count; i++)
+            for (int i = 0; i < templatesAutoLus.Count; i++)
             {
                 // On recopie la liste des templates dans la liste 
-                this.ListeTemplateOpeBancAuto.Add(ListeTemplateOpeBancAuto.ElementAt(i).Key, ListeTemplateOpeBancAuto.ElementAt(i).Value);
+                this.ListeTemplateOpeBancAuto.Add(templatesAutoLus.ElementAt(i).Key, templatesAutoLus.ElementAt(i).Value);
             }
 
             IndexTemplateOperationAuto = 0;
@@ -571,16 +571,16 @@ namespace TallaVo.ViewModel.Profil
              //////////////////////////////////////
              //LES OPERATIONS INTERNES
              //////////////////////////////////////
-            Dictionary<string, OperationBancaireInterne> ListeTemplateOpeBancInterne = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancairesInternes();
+            Dictionary<string, OperationBancaireInterne> templatesInternesLus = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancairesInternes();
 
             this.ListeTemplateOpeBancInterne = new Dictionary<string, OperationBancaireInterne>();
 
             this.ListeTemplateOpeBancInterne.Add(CHOIX_TEMPLATE, null);
 
-            for (int i = 0; i < ListeTemplateOpeBancInterne.Count; i++)
+            for (int i = 0; i < templatesInternesLus.Count; i++)
             {
                 // On recopie la liste des templates dans la liste 
-                this.ListeTemplateOpeBancInterne.Add(ListeTemplateOpeBancInterne.ElementAt(i).Key, ListeTemplateOpeBancInterne.ElementAt(i).Value);
+                this.ListeTemplateOpeBancInterne.Add(templatesInternesLus.ElementAt(i).Key, templatesInternesLus.ElementAt(i).Value);
             }
 
             IndexTemplateOperationInterne = 0;
