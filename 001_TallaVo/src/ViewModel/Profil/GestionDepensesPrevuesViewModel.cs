@@ -428,8 +428,8 @@ namespace TallaVo.ViewModel.Profil
             this.ListeDepensesAffichees = new ObservableCollection<string>();
             this.ListeDepenses = new Dictionary<string, DepensePrevue>();
 
-            Dictionary<string, DepensePrevue> tmp = SpendingManager.ReadAllSpendings();
-            foreach (DepensePrevue d in tmp.Values)
+            Dictionary<string, DepensePrevue> depensesLues = SpendingManager.ReadAllSpendings();
+            foreach (DepensePrevue d in depensesLues.Values)
             {
                 this.ListeDepensesAffichees.Add(d.NomDepense);
                 // Entries are keyed by name, so two stored expenses with the same name make Add

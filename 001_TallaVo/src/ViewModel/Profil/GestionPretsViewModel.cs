@@ -434,9 +434,9 @@ namespace TallaVo.ViewModel.Profil
         private void HandleNewUser()
         {
             listePrets = new Dictionary<String, PretFinancier>();
-            List<PretFinancier> listeTemp = ViewModelLocator.ServiceFileXMLHandler.ReadAllPrets();
+            List<PretFinancier> pretsLus = ViewModelLocator.ServiceFileXMLHandler.ReadAllPrets();
 
-            foreach (PretFinancier p in listeTemp)
+            foreach (PretFinancier p in pretsLus)
             {
                 listePrets.Add(p.NomPret, p);
             }
