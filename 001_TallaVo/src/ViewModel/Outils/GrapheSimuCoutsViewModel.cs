@@ -489,15 +489,14 @@ namespace TallaVo.ViewModel.Outils
             int i =0;
             foreach (double montant in ListeSoldes)
             {
-                double value = montant;
                 if (currentPrevision.DureeMois != 1)
                 {
-                    ValuesGraphique.Add(new KeyValuePair<string, double>(period + (i + 1), value));
+                    ValuesGraphique.Add(new KeyValuePair<string, double>(period + (i + 1), montant));
                 }
                 else
                 {
                     // A 1-month forecast labels its three slots 10, 20 and 30 days.
-                    ValuesGraphique.Add(new KeyValuePair<string, double>(((i+1)*10) + " "+lang.days, value));
+                    ValuesGraphique.Add(new KeyValuePair<string, double>(((i+1)*10) + " "+lang.days, montant));
                 }
                 i += 1;
             }
