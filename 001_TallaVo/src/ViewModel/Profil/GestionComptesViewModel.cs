@@ -196,7 +196,7 @@ namespace TallaVo.ViewModel.Profil
                             value = value.Replace(".", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
                         }
                         // The parsed value is discarded: parsing only validates the text.
-                        double mnt = Double.Parse(value);
+                        Double.Parse(value);
 
                         montant = value;
                     }

@@ -115,7 +115,7 @@ namespace TallaVo.ViewModel.Profil
                         }
                         // Parsed only to check the text; the number is read again when the car is
                         // added.
-                        double km = double.Parse(value);
+                        double.Parse(value);
                         kilometrage = value;
                     }
                     RaisePropertyChanged("Kilometrage");
