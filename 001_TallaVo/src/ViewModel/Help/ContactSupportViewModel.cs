@@ -255,12 +255,12 @@ namespace TallaVo.ViewModel.Help
                     ContentMail = ContentMail.Replace("\n", HtmlBuilder.AddBaliseNewLine(""));
                     String contenuMail = HtmlBuilder.AddBaliseNewLine("From: " + FromMail + " .") +
                                          HtmlBuilder.AddBaliseParagraph(ContentMail);
-                    List<String> recipents = new List<String>();
-                    recipents.Add(MailManager.ADR_MAIL_TALLAVO);
+                    List<String> destinataires = new List<String>();
+                    destinataires.Add(MailManager.ADR_MAIL_TALLAVO);
 
                     Boolean mailSent = MailManager.SendMail(objetMail,
                                                             contenuMail,
-                                                            recipents);
+                                                            destinataires);
 
                     // On success the form and any pending exception are cleared; on failure they
                     // are kept so the user can retry.
@@ -289,12 +289,12 @@ namespace TallaVo.ViewModel.Help
                                             HtmlBuilder.AddBaliseParagraph(exceptionToSend.Message);
                 String contenuMail = HtmlBuilder.AddBaliseNewLine("From: " + FromMail + " .") +
                                      HtmlBuilder.AddBaliseParagraph(ContentMail);
-                List<String> recipents = new List<String>();
-                recipents.Add(MailManager.ADR_MAIL_TALLAVO);
+                List<String> destinataires = new List<String>();
+                destinataires.Add(MailManager.ADR_MAIL_TALLAVO);
 
                 Boolean mailSent = MailManager.SendMail(objetMail,
                                                         contenuMail,
-                                                        recipents);
+                                                        destinataires);
 
                 if(mailSent)
                 {
