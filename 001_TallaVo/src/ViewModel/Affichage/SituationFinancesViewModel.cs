@@ -333,26 +333,26 @@ namespace TallaVo.ViewModel.Affichage
         {
             // Each section builder appends its block to the page string and returns it. The page
             // must be opened here and closed by EndPageHtml after all sections are added.
-            string titlePage = HtmlBuilder.StartPageHtml(string.Empty);
+            string page = HtmlBuilder.StartPageHtml(string.Empty);
             if (dataPrint.Value == ONLY_GRAPH)
             {
-                titlePage = HandleDataGraphForPdfOutput(titlePage);
+                page = HandleDataGraphForPdfOutput(page);
             }
             else if (dataPrint.Value == ONLY_TABLE)
             {
-                titlePage = HandleDataTableForPdfOutput(titlePage);
+                page = HandleDataTableForPdfOutput(page);
             }
             else
             {
                 // When both sections are printed, the account tables come first and the monthly
                 // details follow. Each section ends with its own pagination tag.
-                titlePage = HandleDataTableForPdfOutput(titlePage);
-                titlePage = HandleDataGraphForPdfOutput(titlePage);
+                page = HandleDataTableForPdfOutput(page);
+                page = HandleDataGraphForPdfOutput(page);
             }
-            titlePage = HtmlBuilder.EndPageHtml(titlePage);
+            page = HtmlBuilder.EndPageHtml(page);
             // The file is written to the current user's output folder. The message box shows that
             // folder, not the full file path.
-            ViewModelLocator.ServiceFileHandlerBasique.WriteFilePDF(dataPrint.Key, titlePage, ServiceProvider.GetService<IHostProvider>().CurrentUser().FolderOutput);
+            ViewModelLocator.ServiceFileHandlerBasique.WriteFilePDF(dataPrint.Key, page, ServiceProvider.GetService<IHostProvider>().CurrentUser().FolderOutput);
             ViewModelLocator.ServiceMessageBox.ShowInformation("Le pdf est maintenant disponible au chemin d'accès suivant:\n" + ServiceProvider.GetService<IHostProvider>().CurrentUser().FolderOutput);
         }
         /// <summary>
@@ -362,12 +362,11 @@ namespace TallaVo.ViewModel.Affichage
         /// <returns></returns>
         private string HandleDataTableForPdfOutput(string content)
         {
-            // This is the section title, despite the variable name. The account section has no
-            // year in its title.
-            string selectedYear = HtmlBuilder.AddBaliseFont("Situation financière des comptes", 4, string.Empty, string.Empty);
-            selectedYear = HtmlBuilder.AddBaliseUnderlined(selectedYear);
-            selectedYear = HtmlBuilder.AddBaliseBold(selectedYear);
-            selectedYear = HtmlBuilder.AddBaliseCenter(selectedYear);
+            // The account section has no year in its title.
+            string titre = HtmlBuilder.AddBaliseFont("Situation financière des comptes", 4, string.Empty, string.Empty);
+            titre = HtmlBuilder.AddBaliseUnderlined(titre);
+            titre = HtmlBuilder.AddBaliseBold(titre);
+            titre = HtmlBuilder.AddBaliseCenter(titre);
 
             string tableHtml = HtmlBuilder.StartTable(string.Empty);//<table>
             tableHtml = HtmlBuilder.StartNewLineTable(tableHtml);
@@ -470,13 +469,13 @@ namespace TallaVo.ViewModel.Affichage
             // DateTime.Now is formatted with the current culture, so the timestamp format follows
             // the machine settings.
             string paragraph = HtmlBuilder.AddBaliseParagraph("Fichier créé le " + DateTime.Now);
-            string salt = selectedYear;
-            salt = HtmlBuilder.AddBaliseNewLine(salt);
-            salt += tableHtml;
-            salt = HtmlBuilder.AddBaliseNewLine(salt);
-            salt += paragraph;
-            salt = HtmlBuilder.AddBalisePagination(salt);
-            content += salt;
+            string section = titre;
+            section = HtmlBuilder.AddBaliseNewLine(section);
+            section += tableHtml;
+            section = HtmlBuilder.AddBaliseNewLine(section);
+            section += paragraph;
+            section = HtmlBuilder.AddBalisePagination(section);
+            content += section;
             return content;
         }
         /// <summary>
@@ -487,10 +486,10 @@ namespace TallaVo.ViewModel.Affichage
         {
             // The title uses the chosen year, so it matches the ValuesGraphique content computed
             // for ChoosenDate.
-            string selectedYear = HtmlBuilder.AddBaliseFont("Détails mensuels de la situation financière de l'année " + ChoosenDate.Year, 4, string.Empty, string.Empty);
-            selectedYear = HtmlBuilder.AddBaliseUnderlined(selectedYear);
-            selectedYear = HtmlBuilder.AddBaliseBold(selectedYear);
-            selectedYear = HtmlBuilder.AddBaliseCenter(selectedYear);
+            string titre = HtmlBuilder.AddBaliseFont("Détails mensuels de la situation financière de l'année " + ChoosenDate.Year, 4, string.Empty, string.Empty);
+            titre = HtmlBuilder.AddBaliseUnderlined(titre);
+            titre = HtmlBuilder.AddBaliseBold(titre);
+            titre = HtmlBuilder.AddBaliseCenter(titre);
 
             string tableHtml = HtmlBuilder.StartTable(string.Empty);//<table>
             tableHtml = HtmlBuilder.StartNewLineTable(tableHtml);
@@ -519,13 +518,13 @@ namespace TallaVo.ViewModel.Affichage
             // Only this monthly table is centred. The account tables keep the default alignment.
             tableHtml = HtmlBuilder.AddBaliseCenter(tableHtml);
             string paragraph = HtmlBuilder.AddBaliseParagraph("Fichier créé le " + DateTime.Now);
-            string salt = selectedYear;
-            salt = HtmlBuilder.AddBaliseNewLine(salt);
-            salt += tableHtml;
-            salt = HtmlBuilder.AddBaliseNewLine(salt);
-            salt += paragraph;
-            salt = HtmlBuilder.AddBalisePagination(salt);
-            content += salt;
+            string section = titre;
+            section = HtmlBuilder.AddBaliseNewLine(section);
+            section += tableHtml;
+            section = HtmlBuilder.AddBaliseNewLine(section);
+            section += paragraph;
+            section = HtmlBuilder.AddBalisePagination(section);
+            content += section;
             return content;
         }
         #endregion
