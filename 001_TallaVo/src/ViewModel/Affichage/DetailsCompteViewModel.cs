@@ -576,9 +576,8 @@ namespace TallaVo.ViewModel.Affichage
                             List<OperationBancaireAuto> comptesBancairesAuto = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAuto(DateDeb, DateFin);
 
                             //we select all the datas that must be displayed from the comptabilities without taking into account the vacations
-                            foreach (OperationBancaire op in comptesBancaires)
+                            foreach (OperationBancaire currentOp in comptesBancaires)
                             {
-                                OperationBancaire currentOp = op as OperationBancaire;
                                 // The reader already receives the range, but the dates are checked
                                 // again here with both ends inclusive.
                                 if (currentOp.DateOperation >= DateDeb && currentOp.DateOperation <= DateFin)
@@ -750,8 +749,7 @@ namespace TallaVo.ViewModel.Affichage
                             double totalCompte = 0;
                             foreach (OperationBancaireAffichee op in ListeComptesAffiches)
                             {
-                                OperationBancaire currentOp = op as OperationBancaire;
-                                totalCompte += currentOp.Montant;
+                                totalCompte += op.Montant;
                             }
                             MontantGlobal = "Total: " + Math.Round(totalCompte, 2) + " €";
                         }
@@ -965,9 +963,8 @@ namespace TallaVo.ViewModel.Affichage
                 // Car operations are grouped by vehicle model, one table per model. Within a
                 // model, the search's date order is kept.
                 Dictionary<string, List<OperationBancaireAuto>> orderedDico = new Dictionary<string, List<OperationBancaireAuto>>();
-                foreach (var item in myOpesAuto)
+                foreach (OperationBancaireAuto auto in myOpesAuto)
                 {
-                    OperationBancaireAuto auto = item as OperationBancaireAuto;
                     // A model seen before is appended to its existing list, found by its position
                     // among the keys.
                     if (orderedDico.Keys.Contains(auto.ModeleVoiture))
@@ -1016,9 +1013,8 @@ namespace TallaVo.ViewModel.Affichage
                     toWriteAll = HtmlBuilder.EndNewLineTable(toWriteAll);
 
                     //Building the pdf the lines of the operations. not in vacations
-                    foreach (OperationBancaireAuto op in item)
+                    foreach (OperationBancaireAuto myOpAuto in item)
                     {
-                        OperationBancaireAuto myOpAuto = (OperationBancaireAuto)op;
                         toWriteAll = HtmlBuilder.StartNewLineTable(toWriteAll);
                         toWriteAll = HtmlBuilder.StartNewCellTable(toWriteAll);
                         toWriteAll += myOpAuto.DateOperation.Day + "/" + myOpAuto.DateOperation.Month + "/" + myOpAuto.DateOperation.Year;
@@ -1058,9 +1054,8 @@ namespace TallaVo.ViewModel.Affichage
                 // Holiday car operations are grouped by model in the same way as the car
                 // operations above.
                 Dictionary<string, List<OpeBancaireAutoVacances>> orderedDico = new Dictionary<string, List<OpeBancaireAutoVacances>>();
-                foreach (var item in myOpesAutoVac)
+                foreach (OpeBancaireAutoVacances auto in myOpesAutoVac)
                 {
-                    OpeBancaireAutoVacances auto = item as OpeBancaireAutoVacances;
                     if (orderedDico.Keys.Contains(auto.ModeleVoiture))
                     {
                         orderedDico.Values.ElementAt(orderedDico.Keys.ToList().IndexOf(auto.ModeleVoiture)).Add(auto);
@@ -1110,9 +1105,8 @@ namespace TallaVo.ViewModel.Affichage
                     toWriteAll = HtmlBuilder.EndNewLineTable(toWriteAll);
 
                     //Building the pdf the lines of the operations. in vacations
-                    foreach (OpeBancaireAutoVacances op in item)
+                    foreach (OpeBancaireAutoVacances myOp in item)
                     {
-                        OpeBancaireAutoVacances myOp = op as OpeBancaireAutoVacances;
                         toWriteAll = HtmlBuilder.StartNewLineTable(toWriteAll);
                         toWriteAll = HtmlBuilder.StartNewCellTable(toWriteAll);
                         toWriteAll += myOp.DateOperation.Day + "/" + myOp.DateOperation.Month + "/" + myOp.DateOperation.Year;
