@@ -628,7 +628,7 @@ namespace TallaVo.ViewModel.Affichage
         {
             // Si les vérifs on déjà été faites, les lancer à nouveau est inutile.
             // Car ces message boxes s'affichent 2x.
-            if (DateFin.Second == 0d)
+            if (DateFin.Second == 0)
             {
                 DateFin = DateFin.AddHours(23);
                 DateFin = DateFin.AddMinutes(59);
@@ -669,10 +669,8 @@ namespace TallaVo.ViewModel.Affichage
                             if (!this.IsSelectedCarCategory())
                             {
                                 List<OperationBancaire> records = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancaires(DateDeb, DateFin);
-                                foreach (OperationBancaire operation in records)
+                                foreach (OperationBancaire opBanc in records)
                                 {
-                                    OperationBancaire opBanc = operation;
-
                                     // Vérif des dates une 2ème fois. Utile dans le cas où l'encodage de l'opération manuelle s'est déroulé dans une année, mais concernait une période d'une autre année.
                                     if (opBanc.DateOperation >= DateDeb && opBanc.DateOperation <= DateFin)
                                     {
@@ -716,7 +714,7 @@ namespace TallaVo.ViewModel.Affichage
                                             this.myOpes.Add(opBanc);
                                         } // if (opBanc.Categorie == ).
                                     } // if (opBanc.DateOperation >= DateDeb && opBanc.DateOperation <= DateFin)
-                                } // foreach (OperationBancaire operation in records)
+                                } // foreach (OperationBancaire opBanc in records)
                             } // if (!this.IsSelectedCarCategory())
                             else
                             {
@@ -779,9 +777,8 @@ namespace TallaVo.ViewModel.Affichage
                                 }
 
                                 // Parcourt de toutes les opés.
-                                foreach (OpeBancaireVacances operation in recordsVacances)
+                                foreach (OpeBancaireVacances opBanc in recordsVacances)
                                 {
-                                    OperationBancaire opBanc = operation;
                                     if (opBanc.DateOperation >= DateDeb && opBanc.DateOperation <= DateFin)
                                     {
                                         // Vérif que l'opé correspond a la catégorie sélectionné.
@@ -804,14 +801,14 @@ namespace TallaVo.ViewModel.Affichage
                                             // On insert le résultat
                                             if (i == ListeComptesAffiches.Count)
                                             {
-                                                this.ListeComptesAffiches.Add(new OperationBancaireAffichee(operation));
+                                                this.ListeComptesAffiches.Add(new OperationBancaireAffichee(opBanc));
                                             }
                                             else
                                             {
-                                                this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(operation));
+                                                this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(opBanc));
                                             }
 
-                                            this.myOpesVacs.Add((OpeBancaireVacances)operation);
+                                            this.myOpesVacs.Add(opBanc);
                                         }
                                     }
                                 }
@@ -859,7 +856,7 @@ namespace TallaVo.ViewModel.Affichage
                                                 this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(operationAuto));
                                             }
 
-                                            this.myOpesAutoVac.Insert(this.myOpesAutoVac.Count(o => o.DateOperation < operationAuto.DateOperation), (OpeBancaireAutoVacances)operationAuto);
+                                            this.myOpesAutoVac.Insert(this.myOpesAutoVac.Count(o => o.DateOperation < operationAuto.DateOperation), operationAuto);
                                         }
                                     }
                                 }
@@ -877,8 +874,7 @@ namespace TallaVo.ViewModel.Affichage
                             double total = 0;
                             foreach (OperationBancaireAffichee operation in ListeComptesAffiches)
                             {
-                                OperationBancaireAffichee opBanc = operation;
-                                total += opBanc.Montant;
+                                total += operation.Montant;
                             }
 
                             // The total is a double sum of signed amounts, rounded to 2 decimals
@@ -1125,9 +1121,8 @@ namespace TallaVo.ViewModel.Affichage
             {
                 // Key = véhicule, value = opé en auto liée à ce véhicule
                 Dictionary<string, List<OperationBancaireAuto>> classement = new Dictionary<string, List<OperationBancaireAuto>>();
-                foreach (OperationBancaireAuto tmpAuto in this.myOpesAuto)
+                foreach (OperationBancaireAuto tmp in this.myOpesAuto)
                 {
-                    OperationBancaireAuto tmp = tmpAuto;
                     // This groups the operations by vehicle. A dictionary filled only by Add
                     // enumerates Keys and Values in the same order, so the position of a key in
                     // Keys also gives its list in Values.
@@ -1223,9 +1218,8 @@ namespace TallaVo.ViewModel.Affichage
             {
                 // Key = véhicule, value = opé en auto liée à ce véhicule
                 Dictionary<string, List<OpeBancaireAutoVacances>> classement = new Dictionary<string, List<OpeBancaireAutoVacances>>();
-                foreach (OpeBancaireAutoVacances tmpAutoVac in this.myOpesAutoVac)
+                foreach (OpeBancaireAutoVacances tmp in this.myOpesAutoVac)
                 {
-                    OpeBancaireAutoVacances tmp = tmpAutoVac;
                     // Same grouping by vehicle as for ordinary car operations, applied to the
                     // holiday ones.
                     if (classement.Keys.Contains(tmp.ModeleVoiture))
@@ -1283,36 +1277,34 @@ namespace TallaVo.ViewModel.Affichage
                     htmlOpeBancaires = HtmlBuilder.EndNewLineTable(htmlOpeBancaires);
                     foreach (OpeBancaireAutoVacances ope in list)
                     {
-                        OpeBancaireAutoVacances o = ope;
-
                         htmlOpeBancaires = HtmlBuilder.StartNewLineTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.StartNewCellTable(htmlOpeBancaires);
-                        htmlOpeBancaires += o.DateOperation.Day + "/" + o.DateOperation.Month + "/" + o.DateOperation.Year;
+                        htmlOpeBancaires += ope.DateOperation.Day + "/" + ope.DateOperation.Month + "/" + ope.DateOperation.Year;
                         htmlOpeBancaires = HtmlBuilder.EndNewCellTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.StartNewCellTable(htmlOpeBancaires);
-                        htmlOpeBancaires += o.NomCompteBancaire;
+                        htmlOpeBancaires += ope.NomCompteBancaire;
                         htmlOpeBancaires = HtmlBuilder.EndNewCellTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.StartNewCellTable(htmlOpeBancaires);
-                        htmlOpeBancaires += o.Montant + "€";
+                        htmlOpeBancaires += ope.Montant + "€";
                         htmlOpeBancaires = HtmlBuilder.EndNewCellTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.StartNewCellTable(htmlOpeBancaires);
-                        htmlOpeBancaires += o.Lieu;
+                        htmlOpeBancaires += ope.Lieu;
                         htmlOpeBancaires = HtmlBuilder.EndNewCellTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.StartNewCellTable(htmlOpeBancaires);
-                        htmlOpeBancaires += o.NameUser;
+                        htmlOpeBancaires += ope.NameUser;
                         htmlOpeBancaires = HtmlBuilder.EndNewCellTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.StartNewCellTable(htmlOpeBancaires);
-                        htmlOpeBancaires += o.LitresAchetes;
+                        htmlOpeBancaires += ope.LitresAchetes;
                         htmlOpeBancaires = HtmlBuilder.EndNewCellTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.StartNewCellTable(htmlOpeBancaires);
-                        htmlOpeBancaires += o.KmCompteur;
+                        htmlOpeBancaires += ope.KmCompteur;
                         htmlOpeBancaires = HtmlBuilder.EndNewCellTable(htmlOpeBancaires);
 
                         htmlOpeBancaires = HtmlBuilder.EndNewLineTable(htmlOpeBancaires);
