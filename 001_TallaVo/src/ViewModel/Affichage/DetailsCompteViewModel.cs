@@ -295,8 +295,8 @@ namespace TallaVo.ViewModel.Affichage
             // user", both when resetting the selection and when deciding whether another person's
             // holiday data is read.
             UserList.Add(UserManager.NO_USER, UserManager.NoUser);
-            Dictionary<string, User> transition = ViewModelLocator.ServiceFileXMLHandler.ReadUsers();
-            foreach (User user in transition.Values)
+            Dictionary<string, User> usersEnregistres = ViewModelLocator.ServiceFileXMLHandler.ReadUsers();
+            foreach (User user in usersEnregistres.Values)
             {
                 UserList.Add(user.Name, user);
             }
@@ -521,7 +521,7 @@ namespace TallaVo.ViewModel.Affichage
                     catch (Exception erreur)
                     {
                         string pathOutput = FilesManager.GetPathUser();
-                        TallaVoException compta = new TallaVoException("CGN-005", erreur.Message, "Une erreur est survenue lors du chargement du PDF.", pathOutput);
+                        TallaVoException exception = new TallaVoException("CGN-005", erreur.Message, "Une erreur est survenue lors du chargement du PDF.", pathOutput);
                     }
                 }
             }
@@ -572,11 +572,11 @@ namespace TallaVo.ViewModel.Affichage
                         myOpesVacs = new ObservableCollection<OpeBancaireVacances>();
                         if (this.IsOtherPeriods)
                         {
-                            List<OperationBancaire> comptesBancaires = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancaires(DateDeb, DateFin);
-                            List<OperationBancaireAuto> comptesBancairesAuto = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAuto(DateDeb, DateFin);
+                            List<OperationBancaire> operations = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancaires(DateDeb, DateFin);
+                            List<OperationBancaireAuto> operationsAuto = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAuto(DateDeb, DateFin);
 
                             //we select all the datas that must be displayed from the comptabilities without taking into account the vacations
-                            foreach (OperationBancaire currentOp in comptesBancaires)
+                            foreach (OperationBancaire currentOp in operations)
                             {
                                 // The reader already receives the range, but the dates are checked
                                 // again here with both ends inclusive.
@@ -623,7 +623,7 @@ namespace TallaVo.ViewModel.Affichage
                             // sign rule as for classic operations, but the operation is kept in
                             // myOpesAuto, in the grid's order, for the detail view and the car
                             // section of the report.
-                            foreach (OperationBancaireAuto op in comptesBancairesAuto)
+                            foreach (OperationBancaireAuto op in operationsAuto)
                             {
                                 if (op.DateOperation >= DateDeb && op.DateOperation <= DateFin)
                                 {
@@ -657,23 +657,23 @@ namespace TallaVo.ViewModel.Affichage
 
                         if (IsVacances)
                         {
-                            List<OpeBancaireAutoVacances> comptesBancairesAutoVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(DateDeb, DateFin, userObjectName);
-                            List<OpeBancaireVacances> comptesBancairesVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(DateDeb, DateFin, userObjectName);
+                            List<OpeBancaireAutoVacances> operationsAutoVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(DateDeb, DateFin, userObjectName);
+                            List<OpeBancaireVacances> operationsVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(DateDeb, DateFin, userObjectName);
                             // The first user key is the "no user" entry added by the constructor.
                             // Only a real other user adds that person's holiday operations to the
                             // current user's ones.
                             if (UserSelectedKey != UserList.Keys.ElementAt(0))
                             {
-                                List<OpeBancaireAutoVacances> comptesBancairesAutoVacOth = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(DateDeb, DateFin, UserSelectedKey);
-                                List<OpeBancaireVacances> comptesBancairesVacOth = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(DateDeb, DateFin, UserSelectedKey);
-                                comptesBancairesAutoVac.AddRange(comptesBancairesAutoVacOth);
-                                comptesBancairesVac.AddRange(comptesBancairesVacOth);
+                                List<OpeBancaireAutoVacances> operationsAutoVacLinkedUser = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(DateDeb, DateFin, UserSelectedKey);
+                                List<OpeBancaireVacances> operationsVacLinkedUser = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(DateDeb, DateFin, UserSelectedKey);
+                                operationsAutoVac.AddRange(operationsAutoVacLinkedUser);
+                                operationsVac.AddRange(operationsVacLinkedUser);
                             }
 
 
 
                             //we select all the datas that must be displayed from the comptabilities that are in vacations too
-                            foreach (OpeBancaireVacances op in comptesBancairesVac)
+                            foreach (OpeBancaireVacances op in operationsVac)
                             {
                                 if (op.DateOperation >= DateDeb && op.DateOperation <= DateFin)
                                 {
@@ -705,7 +705,7 @@ namespace TallaVo.ViewModel.Affichage
 
                             // Holiday car operations go to myOpesAutoVac, which GetMoreInfos
                             // merges with myOpesAuto by date.
-                            foreach (OpeBancaireAutoVacances op in comptesBancairesAutoVac)
+                            foreach (OpeBancaireAutoVacances op in operationsAutoVac)
                             {
                                 if (op.DateOperation >= DateDeb && op.DateOperation <= DateFin)
                                 {
@@ -1225,8 +1225,8 @@ namespace TallaVo.ViewModel.Affichage
             }
             // A row has a receipt exactly when PdfLinked is not null. An empty path still passes
             // this check.
-            string category = this.ListeComptesAffiches.ElementAt(SelectedOpeIndex).PdfLinked;
-            if (category != null)
+            string linkedPDF = this.ListeComptesAffiches.ElementAt(SelectedOpeIndex).PdfLinked;
+            if (linkedPDF != null)
             {
                 return true;
             }
