@@ -423,12 +423,12 @@ namespace TallaVo.ViewModel.Affichage
             this.UserList.Add(UserManager.NO_USER, UserManager.NoUser);
 
             // On prend chaque user dans les xmls (sauf l'actuel)
-            Dictionary<string, User> tempo = ViewModelLocator.ServiceFileXMLHandler.ReadUsers();
+            Dictionary<string, User> usersEnregistres = ViewModelLocator.ServiceFileXMLHandler.ReadUsers();
             // ReadUsers must not return a name equal to NO_USER or to another loaded user, or Add
             // throws.
-            foreach (User tmp in tempo.Values)
+            foreach (User user in usersEnregistres.Values)
             {
-                this.UserList.Add(tmp.Name, tmp);
+                this.UserList.Add(user.Name, user);
             }
 
             // On sélectionne par défaut le 1er user de la liste.
@@ -518,7 +518,7 @@ namespace TallaVo.ViewModel.Affichage
 
                     // Boolean permettant de savoir si l'opé actuelle est originaire de myOpesAutoVac.
                     // Si true, l'opé choisie est dans myOpesAutoVac. Sinon, elle est dans myOpesAuto.
-                    bool isLaTenueDesVaches = false;
+                    bool isVac = false;
 
                     // This loop replays the grid's ordering to find which car list the selected
                     // row came from. ListeComptesAffiches is built in ascending date order, so
@@ -537,12 +537,12 @@ namespace TallaVo.ViewModel.Affichage
                             if (myOpesAuto.ElementAt(currentAuto + 1).DateOperation < myOpesAutoVac.ElementAt(currentVac + 1).DateOperation)
                             {
                                 currentAuto += 1;
-                                isLaTenueDesVaches = false;
+                                isVac = false;
                             }
                             else
                             {
                                 currentVac += 1;
-                                isLaTenueDesVaches = true;
+                                isVac = true;
                             }
                         }
                         else
@@ -552,14 +552,14 @@ namespace TallaVo.ViewModel.Affichage
                             if (currentAuto + 1 < myOpesAuto.Count)
                             {
                                 currentAuto += 1;
-                                isLaTenueDesVaches = false;
+                                isVac = false;
                             }
                             else
                             {
                                 if (currentVac + 1 < myOpesAutoVac.Count)
                                 {
                                     currentVac += 1;
-                                    isLaTenueDesVaches = true;
+                                    isVac = true;
                                 }
                             }
                         }
@@ -572,7 +572,7 @@ namespace TallaVo.ViewModel.Affichage
                     if (compteur == SelectedOpeIndex + 1)
                     {
                         // C'est le même indice
-                        if (isLaTenueDesVaches)
+                        if (isVac)
                         {
                             OpeBancaireAutoVacances resultVac = this.myOpesAutoVac.ElementAt(currentVac);
                             // Opé auto vacances.
@@ -614,8 +614,8 @@ namespace TallaVo.ViewModel.Affichage
                     }
                     catch (Exception ex)
                     {
-                        string error = FilesManager.GetPathUser();
-                        TallaVoException cge = new TallaVoException("CGN-004", ex.Message, "Une erreur est survenue lors du chargement du PDF.", error);
+                        string pathOutput = FilesManager.GetPathUser();
+                        TallaVoException exception = new TallaVoException("CGN-004", ex.Message, "Une erreur est survenue lors du chargement du PDF.", pathOutput);
                     }
                 }
             }
@@ -1121,23 +1121,23 @@ namespace TallaVo.ViewModel.Affichage
             {
                 // Key = véhicule, value = opé en auto liée à ce véhicule
                 Dictionary<string, List<OperationBancaireAuto>> classement = new Dictionary<string, List<OperationBancaireAuto>>();
-                foreach (OperationBancaireAuto tmp in this.myOpesAuto)
+                foreach (OperationBancaireAuto opeAuto in this.myOpesAuto)
                 {
                     // This groups the operations by vehicle. A dictionary filled only by Add
                     // enumerates Keys and Values in the same order, so the position of a key in
                     // Keys also gives its list in Values.
-                    if (classement.Keys.Contains(tmp.ModeleVoiture))
+                    if (classement.Keys.Contains(opeAuto.ModeleVoiture))
                     {
                         // Si le véhicule est déjà présent dans le dico, on ajoute simplement l'opé dans la liste
-                        classement.Values.ElementAt(classement.Keys.ToList().IndexOf(tmp.ModeleVoiture)).Add(tmp);
+                        classement.Values.ElementAt(classement.Keys.ToList().IndexOf(opeAuto.ModeleVoiture)).Add(opeAuto);
                     }
                     else
                     {
                         // Sinon, il faut l'y ajouter avant l'ajout de l'opé dans la liste
                         List<OperationBancaireAuto> listTmp = new List<OperationBancaireAuto>();
-                        listTmp.Add(tmp);
+                        listTmp.Add(opeAuto);
                         // Dictionary.Add throws ArgumentNullException if ModeleVoiture is null.
-                        classement.Add(tmp.ModeleVoiture, listTmp);
+                        classement.Add(opeAuto.ModeleVoiture, listTmp);
                     }
                 }
 
@@ -1218,21 +1218,21 @@ namespace TallaVo.ViewModel.Affichage
             {
                 // Key = véhicule, value = opé en auto liée à ce véhicule
                 Dictionary<string, List<OpeBancaireAutoVacances>> classement = new Dictionary<string, List<OpeBancaireAutoVacances>>();
-                foreach (OpeBancaireAutoVacances tmp in this.myOpesAutoVac)
+                foreach (OpeBancaireAutoVacances opeAutoVac in this.myOpesAutoVac)
                 {
                     // Same grouping by vehicle as for ordinary car operations, applied to the
                     // holiday ones.
-                    if (classement.Keys.Contains(tmp.ModeleVoiture))
+                    if (classement.Keys.Contains(opeAutoVac.ModeleVoiture))
                     {
                         // Si le véhicule est déjà présent dans le dico, on ajoute simplement l'opé dans la liste
-                        classement.Values.ElementAt(classement.Keys.ToList().IndexOf(tmp.ModeleVoiture)).Add(tmp);
+                        classement.Values.ElementAt(classement.Keys.ToList().IndexOf(opeAutoVac.ModeleVoiture)).Add(opeAutoVac);
                     }
                     else
                     {
                         // Sinon, il faut l'y ajouter avant l'ajout de l'opé dans la liste
                         List<OpeBancaireAutoVacances> listTmp = new List<OpeBancaireAutoVacances>();
-                        listTmp.Add(tmp);
-                        classement.Add(tmp.ModeleVoiture, listTmp);
+                        listTmp.Add(opeAutoVac);
+                        classement.Add(opeAutoVac.ModeleVoiture, listTmp);
                     }
                 }
 
@@ -1319,32 +1319,32 @@ namespace TallaVo.ViewModel.Affichage
             string htmlDate = HtmlBuilder.AddBaliseParagraph("Fichier créé le " + DateTime.Now);
 
             // Ajout des différents éléments HTML
-            string header = htmlTitle;
+            string contenu = htmlTitle;
 
             // Remarque: ajouter <br/> après le texte.
-            header = HtmlBuilder.AddBaliseNewLine(header);
-            header += htmlParam;
-            header = HtmlBuilder.AddBaliseNewLine(header);
-            header += htmlOpeBancaires;
-            header = HtmlBuilder.AddBaliseNewLine(header);
-            header += htmlDate;
+            contenu = HtmlBuilder.AddBaliseNewLine(contenu);
+            contenu += htmlParam;
+            contenu = HtmlBuilder.AddBaliseNewLine(contenu);
+            contenu += htmlOpeBancaires;
+            contenu = HtmlBuilder.AddBaliseNewLine(contenu);
+            contenu += htmlDate;
 
-            html += header;
+            html += contenu;
 
             html = HtmlBuilder.EndPageHtml(html);
 
             // Nom du fichier choisi par l'utilisateur.
-            string path = string.Empty;
+            string nomFichier = string.Empty;
 
             // The suggested name includes the current date and time, so repeated exports get
             // distinct default names.
-            path = ViewModelLocator.ServiceMessageBox.AskInfosToUser("Nom du fichier: ", "Sauvegarde du détails par catégorie", "DetailsCategorie_" + DateTime.Now);
+            nomFichier = ViewModelLocator.ServiceMessageBox.AskInfosToUser("Nom du fichier: ", "Sauvegarde du détails par catégorie", "DetailsCategorie_" + DateTime.Now);
 
             // A cancelled or empty answer writes nothing.
-            if (!string.IsNullOrEmpty(path))
+            if (!string.IsNullOrEmpty(nomFichier))
             {
                 // Ensuite, on peut créer le pdf.
-                ViewModelLocator.ServiceFileHandlerBasique.WriteFilePDF(path, html, ServiceProvider.GetService<IHostProvider>().CurrentUser().FolderOutput);
+                ViewModelLocator.ServiceFileHandlerBasique.WriteFilePDF(nomFichier, html, ServiceProvider.GetService<IHostProvider>().CurrentUser().FolderOutput);
                 ViewModelLocator.ServiceMessageBox.ShowInformation("Le pdf est maintenant disponible au chemin d'accès suivant:\n" + ServiceProvider.GetService<IHostProvider>().CurrentUser().FolderOutput);
             }
             else
