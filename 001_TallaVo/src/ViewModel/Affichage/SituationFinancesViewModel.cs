@@ -981,10 +981,10 @@ namespace TallaVo.ViewModel.Affichage
 
                 // The holiday operation files are read per user, so a current user must be
                 // available from MainViewModel here.
-                User cu = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>().CurrentUser;
+                User currentUser = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>().CurrentUser;
 
-                List<OpeBancaireAutoVacances> operationsAutoVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(moisAvant, DateTime.Now, cu.Name);
-                List<OpeBancaireVacances> operationsVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(moisAvant, DateTime.Now, cu.Name);
+                List<OpeBancaireAutoVacances> operationsAutoVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(moisAvant, DateTime.Now, currentUser.Name);
+                List<OpeBancaireVacances> operationsVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(moisAvant, DateTime.Now, currentUser.Name);
 
                 // This loop applies the same rules to automatic holiday operations.
                 for (int i = 0; i < operationsAutoVac.Count; i++)
@@ -1287,9 +1287,9 @@ namespace TallaVo.ViewModel.Affichage
             List<OperationBancaire> operations = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancaires(choosenDateDebutAnnee, choosenDateFinAnnee);
             List<OperationBancaireAuto> operationsAuto = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAuto(choosenDateDebutAnnee, choosenDateFinAnnee);
 
-            User cu = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>().CurrentUser;
-            List<OpeBancaireAutoVacances> operationsAutoVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(choosenDateDebutAnnee, choosenDateFinAnnee, cu.Name);
-            List<OpeBancaireVacances> operationsVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(choosenDateDebutAnnee, choosenDateFinAnnee, cu.Name);
+            User currentUser = GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>().CurrentUser;
+            List<OpeBancaireAutoVacances> operationsAutoVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(choosenDateDebutAnnee, choosenDateFinAnnee, currentUser.Name);
+            List<OpeBancaireVacances> operationsVac = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesVacances(choosenDateDebutAnnee, choosenDateFinAnnee, currentUser.Name);
 
             #region Construction du tableau des données des graphiques
             // All four kinds of operation are merged into signed amounts: credits are positive and
