@@ -530,7 +530,7 @@ namespace TallaVo.ViewModel.Affichage
                 if (this.IsOtherPeriods)
                 {
                     //On récupère la liste des opérations bancaires donnée pour ladite période.
-                    List<OperationBancaire> opeBaninDefine = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancaires(DateDeb, DateFin);
+                    List<OperationBancaire> opeBancaire = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancaires(DateDeb, DateFin);
                     List<OperationBancaireAuto> opeBancaireAuto = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAuto(DateDeb, DateFin);
 
                     //On remplit la liste des catégories d'affichage avec les catégories du dictionnaire sur base de la comptabilité journalière de l'utilisateur.
@@ -550,27 +550,27 @@ namespace TallaVo.ViewModel.Affichage
                     }
 
                     //On catégorise les opérations bancaires de la période.
-                    for (int i = 0; i < opeBaninDefine.Count; i++)
+                    for (int i = 0; i < opeBancaire.Count; i++)
                     {
                         //On vérifie que les dates encodées sont comprises dans la période étudiée.
-                        if (opeBaninDefine.ElementAt(i).DateOperation >= this.DateDeb && opeBaninDefine.ElementAt(i).DateOperation <= this.DateFin )
+                        if (opeBancaire.ElementAt(i).DateOperation >= this.DateDeb && opeBancaire.ElementAt(i).DateOperation <= this.DateFin )
                         {
 
                             int index = 0;
                             //On sélectionne le bon index lié à la catégorie de l'opération bancaire, afin de pourvoir accéder à la collection adéquate.
-                            while (index < ListeCategoriesAffichees.Count && opeBaninDefine.ElementAt(i).Categorie != ListeCategoriesAffichees.ElementAt(index).NomCategorie)
+                            while (index < ListeCategoriesAffichees.Count && opeBancaire.ElementAt(i).Categorie != ListeCategoriesAffichees.ElementAt(index).NomCategorie)
                             {
                                 index++;
                             }
 
                             //Si la donnée est un débit, on le rend négatif via une multiplication par (-1).
-                            if (!opeBaninDefine.ElementAt(i).IsCredite)
+                            if (!opeBancaire.ElementAt(i).IsCredite)
                             {
                                 // The sign is changed on the object in the list that was read, so
                                 // debits are held as negatives from here on. TotalDebit therefore
                                 // adds up negative amounts, and credit plus debit gives the
                                 // balance.
-                                opeBaninDefine.ElementAt(i).Montant = opeBaninDefine.ElementAt(i).Montant * (-1);
+                                opeBancaire.ElementAt(i).Montant = opeBancaire.ElementAt(i).Montant * (-1);
                             }
 
                             //Si l'index est à la taille de la liste, alors la catégorie n'a pas encore été créée de base. Donc on la créée puis on y intègre l'opération sélectionnée.
@@ -578,17 +578,17 @@ namespace TallaVo.ViewModel.Affichage
                             {
                                 // A category found in no list gets its own entry built with the
                                 // amount, so the operation still appears in the totals.
-                                this.ListeCategoriesAffichees.Add(new CategorieDepense(opeBaninDefine.ElementAt(i).Categorie, opeBaninDefine.ElementAt(i).Montant));
+                                this.ListeCategoriesAffichees.Add(new CategorieDepense(opeBancaire.ElementAt(i).Categorie, opeBancaire.ElementAt(i).Montant));
                             }
                             else //On incrémente le total crédit ou débit de la catégorie actuelle en fonction de l'opération.
                             {
-                                if (opeBaninDefine.ElementAt(i).IsCredite)
+                                if (opeBancaire.ElementAt(i).IsCredite)
                                 {
-                                    this.ListeCategoriesAffichees.ElementAt(index).TotalCredit = this.ListeCategoriesAffichees.ElementAt(index).TotalCredit + opeBaninDefine.ElementAt(i).Montant;
+                                    this.ListeCategoriesAffichees.ElementAt(index).TotalCredit = this.ListeCategoriesAffichees.ElementAt(index).TotalCredit + opeBancaire.ElementAt(i).Montant;
                                 }
                                 else
                                 {
-                                    this.ListeCategoriesAffichees.ElementAt(index).TotalDebit = this.ListeCategoriesAffichees.ElementAt(index).TotalDebit + opeBaninDefine.ElementAt(i).Montant;
+                                    this.ListeCategoriesAffichees.ElementAt(index).TotalDebit = this.ListeCategoriesAffichees.ElementAt(index).TotalDebit + opeBancaire.ElementAt(i).Montant;
                                 }
                             }
                         }
