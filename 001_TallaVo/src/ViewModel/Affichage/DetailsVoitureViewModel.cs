@@ -612,11 +612,11 @@ namespace TallaVo.ViewModel.Affichage
                 return;
             }
 
-            string userEstValide = SimpleIoc.Default.GetInstance<MainViewModel>().CurrentUser.Name;
+            string currentUserName = SimpleIoc.Default.GetInstance<MainViewModel>().CurrentUser.Name;
             // When holidays are included, the current user's holiday accounts are always read.
             // Choosing that same user as the associated user is rejected so the same operations
             // are not counted twice.
-            if (this.IsVacances && this.UserSelectedKey.Equals(userEstValide))
+            if (this.IsVacances && this.UserSelectedKey.Equals(currentUserName))
             {
                 ViewModelLocator.ServiceMessageBox.ShowError("Votre comptabilité ne peut pas être associée à vous-même une 2ème fois!\nElle l'est déjà de base.");
                 return;
@@ -682,7 +682,7 @@ namespace TallaVo.ViewModel.Affichage
 
                 if (this.IsVacances)
                 {
-                    List<OpeBancaireAutoVacances> opesAutoVacances = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(this.DateDeb, this.DateFin, userEstValide);
+                    List<OpeBancaireAutoVacances> opesAutoVacances = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(this.DateDeb, this.DateFin, currentUserName);
                     // The first key of UserList is the NO_USER entry added first in the
                     // constructor. Another user's holiday operations are only read when a real
                     // user is chosen, and they are added to the current user's own holiday
