@@ -635,46 +635,46 @@ namespace TallaVo.ViewModel.Affichage
                 if (this.IsOtherPeriods)
                 {
                     List<OperationBancaireAuto> opesBancaires = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAuto(this.DateDeb, this.DateFin);
-                    foreach (OperationBancaireAuto debitOpeBanc in opesBancaires)
+                    foreach (OperationBancaireAuto opeBancaire in opesBancaires)
                     {
                         // The reader already receives the date range, and each operation is
                         // filtered on it again here, so only operations inside [DateDeb, DateFin]
                         // reach the list.
-                        if (debitOpeBanc.DateOperation >= this.DateDeb && debitOpeBanc.DateOperation <= this.DateFin)
+                        if (opeBancaire.DateOperation >= this.DateDeb && opeBancaire.DateOperation <= this.DateFin)
                         {
                             // Operations are matched to the car by model name, which is also the
                             // key used in ListeVoitures.
-                            if (debitOpeBanc.ModeleVoiture == this.SelectedCarKey)
+                            if (opeBancaire.ModeleVoiture == this.SelectedCarKey)
                             {
                                 int i = 0;
                                 // This finds the first displayed row that is not earlier than this
                                 // operation, which keeps ListeComptesAffiches sorted by date
                                 // ascending. An operation with the same date as an existing row is
                                 // inserted before that row.
-                                while (i < this.ListeComptesAffiches.Count && this.ListeComptesAffiches.ElementAt(i).DateOperation < debitOpeBanc.DateOperation)
+                                while (i < this.ListeComptesAffiches.Count && this.ListeComptesAffiches.ElementAt(i).DateOperation < opeBancaire.DateOperation)
                                 {
                                     ++i;
                                 }
 
-                                if (debitOpeBanc.IsCredite == false)
+                                if (opeBancaire.IsCredite == false)
                                 {
                                     // The sign is flipped on the object returned by the reader, so
                                     // the stored operation itself becomes negative. That signed
                                     // value is what the total and the PDF table show. Example: a
                                     // debit of 45.30 is counted as -45.30.
-                                    debitOpeBanc.Montant *= -1;
+                                    opeBancaire.Montant *= -1;
                                 }
 
                                 if (i == this.ListeComptesAffiches.Count)
                                 {
-                                    this.ListeComptesAffiches.Add(new OperationBancaireAffichee(debitOpeBanc));
+                                    this.ListeComptesAffiches.Add(new OperationBancaireAffichee(opeBancaire));
                                 }
                                 else
                                 {
-                                    this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(debitOpeBanc));
+                                    this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(opeBancaire));
                                 }
 
-                                this.myOpesAuto.Add(debitOpeBanc);
+                                this.myOpesAuto.Add(opeBancaire);
                             }
                         }
                     }
@@ -693,38 +693,38 @@ namespace TallaVo.ViewModel.Affichage
                         opesAutoVacances.AddRange(opesAutoVacancesAssociees);
                     }
 
-                    foreach (OpeBancaireAutoVacances debitOpeBanc in opesAutoVacances)
+                    foreach (OpeBancaireAutoVacances opeBancaire in opesAutoVacances)
                     {
-                        if (debitOpeBanc.DateOperation >= this.DateDeb && debitOpeBanc.DateOperation <= this.DateFin)
+                        if (opeBancaire.DateOperation >= this.DateDeb && opeBancaire.DateOperation <= this.DateFin)
                         {
-                            if (debitOpeBanc.ModeleVoiture == this.SelectedCarKey)
+                            if (opeBancaire.ModeleVoiture == this.SelectedCarKey)
                             {
                                 int i = 0;
                                 // Holiday operations go into the same date-sorted list as the
                                 // ordinary ones, so both kinds are interleaved by date.
-                                while (i < this.ListeComptesAffiches.Count && this.ListeComptesAffiches.ElementAt(i).DateOperation < debitOpeBanc.DateOperation)
+                                while (i < this.ListeComptesAffiches.Count && this.ListeComptesAffiches.ElementAt(i).DateOperation < opeBancaire.DateOperation)
                                 {
                                     ++i;
                                 }
 
-                                if (debitOpeBanc.IsCredite == false)
+                                if (opeBancaire.IsCredite == false)
                                 {
                                     // This is the same sign flip as for ordinary operations:
                                     // holiday debits are stored negative so the total subtracts
                                     // them.
-                                    debitOpeBanc.Montant *= -1;
+                                    opeBancaire.Montant *= -1;
                                 }
 
                                 if (i == this.ListeComptesAffiches.Count)
                                 {
-                                    this.ListeComptesAffiches.Add(new OperationBancaireAffichee(debitOpeBanc));
+                                    this.ListeComptesAffiches.Add(new OperationBancaireAffichee(opeBancaire));
                                 }
                                 else
                                 {
-                                    this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(debitOpeBanc));
+                                    this.ListeComptesAffiches.Insert(i, new OperationBancaireAffichee(opeBancaire));
                                 }
 
-                                this.myOpesAutoVac.Add(debitOpeBanc);
+                                this.myOpesAutoVac.Add(opeBancaire);
                             }
                         }
                     }
