@@ -285,7 +285,7 @@ namespace TallaVo.ViewModel.Affichage
                     // Months between two occurrences of the expense. For example, CountByYears 4
                     // gives 3. A CountByYears of 0 throws DivideByZeroException, and a value that
                     // does not divide 12 is truncated.
-                    int buttonMatches = 12 / depense.CountByYears;
+                    int intervalleMois = 12 / depense.CountByYears;
                     double current = depense.CurrentAmount;
                     DateTime dateOcc = depense.DateFirstTime;
 
@@ -296,44 +296,44 @@ namespace TallaVo.ViewModel.Affichage
                         int buttonDepense = 0;
 
                         // No saving is proposed for the month in which the expense was last paid.
-                        Boolean iEqualsLastOccurence = (depense.LastSpending.Month == dateCurrent.Month) && (depense.LastSpending.Year == dateCurrent.Year);
+                        Boolean isLastSpendingMonth = (depense.LastSpending.Month == dateCurrent.Month) && (depense.LastSpending.Year == dateCurrent.Year);
                         // True in months that fall a whole number of intervals from the first
                         // occurrence's month. For example, first in February with an interval of 3
                         // makes May and November match. C# % keeps the sign, so January gives -1
                         // and does not match.
-                        Boolean isMonthToApply = ((dateCurrent.Month - depense.DateFirstTime.Month) % buttonMatches) == 0;
+                        Boolean isMonthToApply = ((dateCurrent.Month - depense.DateFirstTime.Month) % intervalleMois) == 0;
 
                         //Montante épargne
-                        Double iEntry = 0;
+                        Double montantEpargne = 0;
 
                         //On ajuste la premiere occurence
                         while (new DateTime(dateOcc.Year, dateOcc.Month, 1) <= dateCurrent)
                         {
                             // Moves the next occurrence forward, one interval at a time, until it
                             // falls after the simulated month.
-                            dateOcc = dateOcc.AddMonths(buttonMatches);
+                            dateOcc = dateOcc.AddMonths(intervalleMois);
                         }
 
                         //Calcul Occurences pour le mois
                         //Nombre de mois restant avant la fin POUR le mois en cours
-                        double buttonMois = Math.Max(Math.Min(buttonMatches, (dateOcc.Year - dateCurrent.Year) * 12 + (dateOcc.Month - dateCurrent.Month) + buttonDepense), 1);
+                        double nbMoisRestants = Math.Max(Math.Min(intervalleMois, (dateOcc.Year - dateCurrent.Year) * 12 + (dateOcc.Month - dateCurrent.Month) + buttonDepense), 1);
 
-                        if (!iEqualsLastOccurence)
+                        if (!isLastSpendingMonth)
                         {
                             if (current < 0)
                             {
                                 //Déjà des débits importants, sans avoir épargné
-                                iEntry = depense.ExpectedAmount / buttonMois;
+                                montantEpargne = depense.ExpectedAmount / nbMoisRestants;
                             }
                             else if (current == 0)
                             {
                                 //Première fois sans dépense perso
-                                iEntry = depense.ExpectedAmount / buttonMois;
+                                montantEpargne = depense.ExpectedAmount / nbMoisRestants;
                             }
                             else if ((current > 0) && (current < depense.ExpectedAmount))
                             {
                                 //Pas assez d'epargne
-                                iEntry = (depense.ExpectedAmount - current) / buttonMois;
+                                montantEpargne = (depense.ExpectedAmount - current) / nbMoisRestants;
                             }
                             else if (isMonthToApply)
                             {
@@ -342,7 +342,7 @@ namespace TallaVo.ViewModel.Affichage
                                 {
                                     // The balance already covers the expense, so only the regular
                                     // share is saved. For example, 600 every 6 months gives 100.
-                                    iEntry = (depense.ExpectedAmount) / buttonMatches;
+                                    montantEpargne = (depense.ExpectedAmount) / intervalleMois;
                                 }
                             }
                         }
@@ -353,7 +353,7 @@ namespace TallaVo.ViewModel.Affichage
                             DepensePrevueAffichee depensePrevueAffichee = new DepensePrevueAffichee(depense);
 
                             // Total needed for the month of current epargne
-                            depensePrevueAffichee.SpendingMonthly = Math.Round(iEntry, 2) + " €";
+                            depensePrevueAffichee.SpendingMonthly = Math.Round(montantEpargne, 2) + " €";
 
                             // Current amount
                             // Seul le texte montre le solde simulé du mois, ramené à 0 : CurrentAmount
@@ -381,7 +381,7 @@ namespace TallaVo.ViewModel.Affichage
                             ListeDepenses.Add(depensePrevueAffichee);
 
                             // Total needed
-                            totalDepenses += Math.Round(iEntry, 2);
+                            totalDepenses += Math.Round(montantEpargne, 2);
                         }
 
                         //On enleve la depense si c'est le bon mois
