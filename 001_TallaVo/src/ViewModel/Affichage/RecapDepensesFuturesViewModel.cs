@@ -293,7 +293,6 @@ namespace TallaVo.ViewModel.Affichage
                     {
                         //Une occurence par mois
                         DateTime dateCurrent = DateTime.Now.AddMonths(i);
-                        int buttonDepense = 0;
 
                         // No saving is proposed for the month in which the expense was last paid.
                         Boolean isLastSpendingMonth = (depense.LastSpending.Month == dateCurrent.Month) && (depense.LastSpending.Year == dateCurrent.Year);
@@ -316,7 +315,7 @@ namespace TallaVo.ViewModel.Affichage
 
                         //Calcul Occurences pour le mois
                         //Nombre de mois restant avant la fin POUR le mois en cours
-                        double nbMoisRestants = Math.Max(Math.Min(intervalleMois, (dateOcc.Year - dateCurrent.Year) * 12 + (dateOcc.Month - dateCurrent.Month) + buttonDepense), 1);
+                        double nbMoisRestants = Math.Max(Math.Min(intervalleMois, (dateOcc.Year - dateCurrent.Year) * 12 + (dateOcc.Month - dateCurrent.Month)), 1);
 
                         if (!isLastSpendingMonth)
                         {
