@@ -224,13 +224,13 @@ namespace TallaVo.ViewModel.Affichage
         private Double CalculTotalDepenses()
         {
             Double totalDepenses = 0;
-            String convertToDouble;
+            String montantMensuel;
             foreach (DepensePrevueAffichee depense in ListeDepenses)
             {
                 // Removes the two characters " €" appended when SpendingMonthly was built.
                 // Double.Parse uses the current culture, the same one that formatted the number.
-                convertToDouble = depense.SpendingMonthly.Remove(depense.SpendingMonthly.Length - 2);
-                totalDepenses += Double.Parse(convertToDouble);
+                montantMensuel = depense.SpendingMonthly.Remove(depense.SpendingMonthly.Length - 2);
+                totalDepenses += Double.Parse(montantMensuel);
             }
 
             return totalDepenses;
