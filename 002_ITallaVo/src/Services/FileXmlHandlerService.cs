@@ -2395,33 +2395,33 @@ namespace ITallaVo.Services
 
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomT = doc.CreateElement("NomDepense");
-                    nomT.InnerText = depense.NomDepense;
-                    XmlNode montantV = doc.CreateElement("DateFirstTime");
-                    montantV.InnerText = depense.DateFirstTime + "";
-                    XmlNode valeurA = doc.CreateElement("ExpectedAmount");
-                    valeurA.InnerText = depense.ExpectedAmount + "";
-                    XmlNode nomCompte = doc.CreateElement("CurrentAmount");
-                    nomCompte.InnerText = depense.CurrentAmount+"";
-                    XmlNode date = doc.CreateElement("CountByYears");
-                    date.InnerText = depense.CountByYears + ""; 
-                    XmlNode date2 = doc.CreateElement("LastSpending");
-                    date2.InnerText = depense.LastSpending + "";
-                    XmlNode pdf = doc.CreateElement("NomCompte");
-                    pdf.InnerText = depense.AccountName;
+                    XmlNode nomDepense = doc.CreateElement("NomDepense");
+                    nomDepense.InnerText = depense.NomDepense;
+                    XmlNode dateFirstTime = doc.CreateElement("DateFirstTime");
+                    dateFirstTime.InnerText = depense.DateFirstTime + "";
+                    XmlNode expectedAmount = doc.CreateElement("ExpectedAmount");
+                    expectedAmount.InnerText = depense.ExpectedAmount + "";
+                    XmlNode currentAmount = doc.CreateElement("CurrentAmount");
+                    currentAmount.InnerText = depense.CurrentAmount+"";
+                    XmlNode countByYears = doc.CreateElement("CountByYears");
+                    countByYears.InnerText = depense.CountByYears + ""; 
+                    XmlNode lastSpending = doc.CreateElement("LastSpending");
+                    lastSpending.InnerText = depense.LastSpending + "";
+                    XmlNode nomCompte = doc.CreateElement("NomCompte");
+                    nomCompte.InnerText = depense.AccountName;
 
                     XmlNode truc = doc.CreateElement("DepensePrevue");
 
                     // The order follows ReadDepensesPrevues: name, first date, expected amount,
-                    // current amount, count, last spending, account. The variable names do not
-                    // match their elements; only the element name and append order count.
-                    truc.AppendChild(nomT);
-                    truc.AppendChild(montantV);
-                    truc.AppendChild(valeurA);
+                    // current amount, count, last spending, account. Only the element name and
+                    // append order count.
+                    truc.AppendChild(nomDepense);
+                    truc.AppendChild(dateFirstTime);
+                    truc.AppendChild(expectedAmount);
+                    truc.AppendChild(currentAmount);
+                    truc.AppendChild(countByYears);
+                    truc.AppendChild(lastSpending);
                     truc.AppendChild(nomCompte);
-                    truc.AppendChild(date);
-                    truc.AppendChild(date2);
-                    truc.AppendChild(pdf);
 
                     XmlNode node = root.AppendChild(truc);
 
@@ -2550,35 +2550,35 @@ namespace ITallaVo.Services
 
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomT = doc.CreateElement("NomPret");
-                    nomT.InnerText = pret.NomPret;
-                    XmlNode montantV = doc.CreateElement("MontantEmprunte");
-                    montantV.InnerText = pret.MontantEmprunt + "";
-                    XmlNode valeurA = doc.CreateElement("Mensualite");
-                    valeurA.InnerText = pret.MensualiteTh + "";
-                    XmlNode nomCompte = doc.CreateElement("DureeNbMois");
-                    nomCompte.InnerText = pret.DureeNbMois + "";
-                    XmlNode date = doc.CreateElement("EnCours");
-                    date.InnerText = pret.IsEnCours + "";
-                    XmlNode date2 = doc.CreateElement("MontantVerse");
-                    date2.InnerText = pret.MontantVerse + "";
-                    XmlNode pdf = doc.CreateElement("NbMensualitesPayees");
-                    pdf.InnerText = pret.NbMensualitesPayees + "";
-                    XmlNode date3 = doc.CreateElement("DatePret");
-                    date3.InnerText = pret.DatePret + "";
+                    XmlNode nomPret = doc.CreateElement("NomPret");
+                    nomPret.InnerText = pret.NomPret;
+                    XmlNode montantEmprunte = doc.CreateElement("MontantEmprunte");
+                    montantEmprunte.InnerText = pret.MontantEmprunt + "";
+                    XmlNode mensualite = doc.CreateElement("Mensualite");
+                    mensualite.InnerText = pret.MensualiteTh + "";
+                    XmlNode dureeNbMois = doc.CreateElement("DureeNbMois");
+                    dureeNbMois.InnerText = pret.DureeNbMois + "";
+                    XmlNode enCours = doc.CreateElement("EnCours");
+                    enCours.InnerText = pret.IsEnCours + "";
+                    XmlNode montantVerse = doc.CreateElement("MontantVerse");
+                    montantVerse.InnerText = pret.MontantVerse + "";
+                    XmlNode nbMensualitesPayees = doc.CreateElement("NbMensualitesPayees");
+                    nbMensualitesPayees.InnerText = pret.NbMensualitesPayees + "";
+                    XmlNode datePret = doc.CreateElement("DatePret");
+                    datePret.InnerText = pret.DatePret + "";
 
                     XmlNode truc = doc.CreateElement("Pret");
 
                     // Append order matches the read indexes in ReadAllPrets, with DatePret last at
                     // index 7.
-                    truc.AppendChild(nomT);
-                    truc.AppendChild(montantV);
-                    truc.AppendChild(valeurA);
-                    truc.AppendChild(nomCompte);
-                    truc.AppendChild(date);
-                    truc.AppendChild(date2);
-                    truc.AppendChild(pdf);
-                    truc.AppendChild(date3);
+                    truc.AppendChild(nomPret);
+                    truc.AppendChild(montantEmprunte);
+                    truc.AppendChild(mensualite);
+                    truc.AppendChild(dureeNbMois);
+                    truc.AppendChild(enCours);
+                    truc.AppendChild(montantVerse);
+                    truc.AppendChild(nbMensualitesPayees);
+                    truc.AppendChild(datePret);
 
                     XmlNode node = root.AppendChild(truc);
 
