@@ -1148,8 +1148,8 @@ namespace ITallaVo.Services
                     // are not used when reading.
                     foreach (CompteBancaire compte in listeComptes)
                     {
-                        XmlNode nomTruc = doc.CreateElement("Name");
-                        nomTruc.InnerText = compte.Name;
+                        XmlNode nom = doc.CreateElement("Name");
+                        nom.InnerText = compte.Name;
                         XmlNode solde = doc.CreateElement("Solde");
                         solde.InnerText = compte.SoldeActu + "";
                         XmlNode num = doc.CreateElement("NumeroCompte");
@@ -1160,7 +1160,7 @@ namespace ITallaVo.Services
                         credit.InnerText = compte.IsCredit + "";
                         XmlNode truc = doc.CreateElement("Compte");
 
-                        truc.AppendChild(nomTruc);
+                        truc.AppendChild(nom);
                         truc.AppendChild(solde);
                         truc.AppendChild(num);
                         // CompteCredit is written before ComptePlacement, matching the read order
@@ -1445,8 +1445,8 @@ namespace ITallaVo.Services
                     // Append-only history of deleted accounts.
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomTruc = doc.CreateElement("Name");
-                    nomTruc.InnerText = compte.Name;
+                    XmlNode nom = doc.CreateElement("Name");
+                    nom.InnerText = compte.Name;
                     XmlNode solde = doc.CreateElement("Solde");
                     solde.InnerText = compte.SoldeActu + "";
                     XmlNode num = doc.CreateElement("NumeroCompte");
@@ -1462,7 +1462,7 @@ namespace ITallaVo.Services
 
                     // Same child order as the live accounts, plus DateSuppression at index 5 for
                     // ReadComptesBancairesSupprimes.
-                    truc.AppendChild(nomTruc);
+                    truc.AppendChild(nom);
                     truc.AppendChild(solde);
                     truc.AppendChild(num);
                     truc.AppendChild(credit);
@@ -1505,18 +1505,18 @@ namespace ITallaVo.Services
                     // existing ones.
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomT = doc.CreateElement("Name");
-                    nomT.InnerText = placement.NomPlacement;
-                    XmlNode montantV = doc.CreateElement("MontantInvesti");
-                    montantV.InnerText = placement.Montant + "";
-                    XmlNode valeurA = doc.CreateElement("ValeurActuelle");
-                    valeurA.InnerText = placement.ValeurActu + "";
+                    XmlNode nom = doc.CreateElement("Name");
+                    nom.InnerText = placement.NomPlacement;
+                    XmlNode montantInvesti = doc.CreateElement("MontantInvesti");
+                    montantInvesti.InnerText = placement.Montant + "";
+                    XmlNode valeurActuelle = doc.CreateElement("ValeurActuelle");
+                    valeurActuelle.InnerText = placement.ValeurActu + "";
                     XmlNode nomCompte = doc.CreateElement("NomCompte");
                     nomCompte.InnerText = placement.NomCompte;
-                    XmlNode date = doc.CreateElement("DateOperation");
-                    date.InnerText = placement.DateOperation + "";
-                    XmlNode date2 = doc.CreateElement("DateEcheance");
-                    date2.InnerText = placement.DateEcheance + "";
+                    XmlNode dateOperation = doc.CreateElement("DateOperation");
+                    dateOperation.InnerText = placement.DateOperation + "";
+                    XmlNode dateEcheance = doc.CreateElement("DateEcheance");
+                    dateEcheance.InnerText = placement.DateEcheance + "";
                     XmlNode pdf = doc.CreateElement("Pdf");
                     pdf.InnerText = placement.PdfLinked;
 
@@ -1524,12 +1524,12 @@ namespace ITallaVo.Services
 
                     // DateOperation goes before NomCompte to match ReadPlacementsBancaires indexes
                     // 3 and 4. Pdf is always written, so new entries always have seven children.
-                    truc.AppendChild(nomT);
-                    truc.AppendChild(montantV);
-                    truc.AppendChild(valeurA);
-                    truc.AppendChild(date);
+                    truc.AppendChild(nom);
+                    truc.AppendChild(montantInvesti);
+                    truc.AppendChild(valeurActuelle);
+                    truc.AppendChild(dateOperation);
                     truc.AppendChild(nomCompte);
-                    truc.AppendChild(date2);
+                    truc.AppendChild(dateEcheance);
                     truc.AppendChild(pdf);
 
                     XmlNode node = root.AppendChild(truc);
@@ -1641,16 +1641,16 @@ namespace ITallaVo.Services
                         }
                         else
                         {
-                            XmlNode nbKg = doc.CreateElement("TaxeCommunale");
-                            nbKg.InnerText = taxe + "";
-                            root.PrependChild(nbKg);
+                            XmlNode taxeCommunale = doc.CreateElement("TaxeCommunale");
+                            taxeCommunale.InnerText = taxe + "";
+                            root.PrependChild(taxeCommunale);
                         }
                     }
                     else
                     {
-                        XmlNode nbKg = doc.CreateElement("TaxeCommunale");
-                        nbKg.InnerText = taxe + "";
-                        root.PrependChild(nbKg);
+                        XmlNode taxeCommunale = doc.CreateElement("TaxeCommunale");
+                        taxeCommunale.InnerText = taxe + "";
+                        root.PrependChild(taxeCommunale);
                     }
 
                     // sauvegarde le tout
@@ -2102,8 +2102,8 @@ namespace ITallaVo.Services
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaireDebit");
                         solde.InnerText = opeBanc.SoldeCompteBancaire + "";
-                        XmlNode banc2 = doc.CreateElement("NomCompteBancaireCredit");
-                        banc2.InnerText = opeBanc.NomCompteCredite;
+                        XmlNode bancCredit = doc.CreateElement("NomCompteBancaireCredit");
+                        bancCredit.InnerText = opeBanc.NomCompteCredite;
                         XmlNode nom = doc.CreateElement("NomTemplate");
                         nom.InnerText = opeBanc.NomTemplate;
                         XmlNode dp = doc.CreateElement("NomDepensePrevue");
@@ -2121,7 +2121,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(solde);
                         // The destination account goes at index 8, before NomTemplate at index 9,
                         // matching ReadTemplatesOperationsBancairesInternes.
-                        truc.AppendChild(banc2);
+                        truc.AppendChild(bancCredit);
                         truc.AppendChild(nom);
                         truc.AppendChild(dp);
 
