@@ -240,14 +240,14 @@ namespace ITallaVo.Services
             List<int> listeYears = new List<int>();
             try
             {
-                string[] filesLevehee = null;
-                string symbolTallaVoLevee = GetPathUserParametres();
-                if (Directory.Exists(symbolTallaVoLevee))
+                string[] filesLevees = null;
+                string pathParametres = GetPathUserParametres();
+                if (Directory.Exists(pathParametres))
                 {
-                    filesLevehee = Directory.GetFiles(symbolTallaVoLevee, FILELEVEEPOUBELLE + "*" + XML_CODE);
-                    if (filesLevehee.Count() > 0)
+                    filesLevees = Directory.GetFiles(pathParametres, FILELEVEEPOUBELLE + "*" + XML_CODE);
+                    if (filesLevees.Count() > 0)
                     {
-                        for (int i = 0; i < filesLevehee.Count(); i++)
+                        for (int i = 0; i < filesLevees.Count(); i++)
                         {
                             // Strips the folder path plus a fixed 16 characters from each full
                             // file name, so the year must start exactly there. The fixed count
@@ -255,7 +255,7 @@ namespace ITallaVo.Services
                             // CreateNameFileWithDate puts in front of the year. A folder path that
                             // does not end the way GetPathUserParametres returns it shifts the cut
                             // and makes int.Parse fail.
-                            string year = filesLevehee[i].Remove(0, symbolTallaVoLevee.Count() + 16);
+                            string year = filesLevees[i].Remove(0, pathParametres.Count() + 16);
                             // Keeps the first four characters as the year and drops the four that
                             // follow. For example, a remainder of "2023.xml" becomes "2023". A
                             // year that is not four digits, or an extension of a different length,
@@ -322,7 +322,7 @@ namespace ITallaVo.Services
                 string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
                 string path = GetPathUserParametres() + getName + XML_CODE;
 
-                List<LeveePoubelle> listePoubelies = new List<LeveePoubelle>();
+                List<LeveePoubelle> listePoubelles = new List<LeveePoubelle>();
                 if (ExistsFile(GetPathUserParametres(), path))
                 {
                     XmlDocument doc = new XmlDocument();
@@ -337,11 +337,11 @@ namespace ITallaVo.Services
                         levee.NbKg = double.Parse(node.ChildNodes.Item(0).InnerText);
                         levee.CoutLevee = double.Parse(node.ChildNodes.Item(1).InnerText);
                         levee.DateLevee = DateTime.Parse(node.ChildNodes.Item(2).InnerText);
-                        listePoubelies.Add(levee);
+                        listePoubelles.Add(levee);
                     }
                 }
 
-                return listePoubelies;
+                return listePoubelles;
             }
             catch (Exception ex)
             {
@@ -945,14 +945,14 @@ namespace ITallaVo.Services
                         string nom = node.ChildNodes.Item(0).InnerText;
                         DateTime firstTime = DateTime.Parse(node.ChildNodes.Item(1).InnerText);
                         double expectedAmount = double.Parse(node.ChildNodes.Item(2).InnerText);
-                        double amount = double.Parse(node.ChildNodes.Item(3).InnerText);
-                        int nbYears = int.Parse(node.ChildNodes.Item(4).InnerText);
+                        double currentAmount = double.Parse(node.ChildNodes.Item(3).InnerText);
+                        int countByYears = int.Parse(node.ChildNodes.Item(4).InnerText);
                         DateTime lastSpending = DateTime.Parse(node.ChildNodes.Item(5).InnerText);
                         string nameAccount = node.ChildNodes.Item(6).InnerText;
 
                         // LastSpending is set after construction because the constructor does not
                         // take it.
-                        DepensePrevue dp = new DepensePrevue(nom, firstTime, expectedAmount, amount, nbYears, nameAccount);
+                        DepensePrevue dp = new DepensePrevue(nom, firstTime, expectedAmount, currentAmount, countByYears, nameAccount);
                         dp.LastSpending = lastSpending;
                         listeDP.Add(dp);
                     }
@@ -975,7 +975,7 @@ namespace ITallaVo.Services
             try
             {
                 string path = GetPathUserParametres() + FILEPRETSBANCAIRES + XML_CODE;
-                List<PretFinancier> listeDP = new List<PretFinancier>();
+                List<PretFinancier> listePrets = new List<PretFinancier>();
                 if (ExistsFile(GetPathUserParametres(), path))
                 {
 
@@ -996,11 +996,11 @@ namespace ITallaVo.Services
 
                         // The values are passed to the constructor in stored order, and the same
                         // order as WriteInFilePrets appends them.
-                        PretFinancier dp = new PretFinancier(nom, montantEmprunte, mensualite, durée, isEnCours, montantVerse, nbMensuVerses, dateDebut);
-                        listeDP.Add(dp);
+                        PretFinancier pret = new PretFinancier(nom, montantEmprunte, mensualite, durée, isEnCours, montantVerse, nbMensuVerses, dateDebut);
+                        listePrets.Add(pret);
                     }
                 }
-                return listeDP;
+                return listePrets;
             }
             catch (Exception ex)
             {
