@@ -74,8 +74,7 @@ namespace ITallaVo.Services
             Version appVersion = new Version(0, 0, 0);
             try
             {
-                string nameFile = FILEPARAMAPP;
-                string path = GetPathFichiers() + nameFile + XML_CODE;
+                string path = GetPathFichiers() + FILEPARAMAPP + XML_CODE;
 
                 if (ExistsFile(GetPathFichiers(), path))
                 {
@@ -482,8 +481,7 @@ namespace ITallaVo.Services
 
                     foreach (XmlNode node in doc.SelectNodes("/Categories/Categorie"))
                     {
-                        string catNames = node.InnerText;
-                        listeCategories.Add(catNames);
+                        listeCategories.Add(node.InnerText);
                     }
                 }
                 return listeCategories;
@@ -1071,8 +1069,7 @@ namespace ITallaVo.Services
         {
             if (ver != null)
             {
-                string nomFichier = FILEPARAMAPP;
-                string path = GetPathFichiers() + nomFichier + XML_CODE;
+                string path = GetPathFichiers() + FILEPARAMAPP + XML_CODE;
                 try
                 {
                     string nodeCrea = "Version";
@@ -1101,9 +1098,9 @@ namespace ITallaVo.Services
                     // has Build -1, and -1 is written here.
                     debugVer.InnerText = ver.Build + "";
 
-                    XmlNode node = root.AppendChild(majVer);
-                    node = root.AppendChild(minVer);
-                    node = root.AppendChild(debugVer);
+                    root.AppendChild(majVer);
+                    root.AppendChild(minVer);
+                    root.AppendChild(debugVer);
                     // sauvegarde le tout
                     doc.Save(path);
                 }
@@ -1169,7 +1166,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(credit);
                         truc.AppendChild(placement);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
@@ -1225,7 +1222,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(plaque);
                         truc.AppendChild(km);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
@@ -1268,7 +1265,7 @@ namespace ITallaVo.Services
                     {
                         XmlNode truc = doc.CreateElement("Categorie");
                         truc.InnerText = catName;
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
@@ -1357,7 +1354,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(isRegisteredToNews);
                         truc.AppendChild(adrMail);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
@@ -1410,7 +1407,7 @@ namespace ITallaVo.Services
                     truc.AppendChild(km);
                     truc.AppendChild(date);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1469,7 +1466,7 @@ namespace ITallaVo.Services
                     truc.AppendChild(placement);
                     truc.AppendChild(date);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1532,7 +1529,7 @@ namespace ITallaVo.Services
                     truc.AppendChild(dateEcheance);
                     truc.AppendChild(pdf);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1587,11 +1584,11 @@ namespace ITallaVo.Services
                     XmlNode cotisation = doc.CreateElement("TaxeCommunale");
                     cotisation.InnerText = levee.TaxeCommunale + "";
                     // The five values are read back by position, NbPassages through TaxeCommunale.
-                    XmlNode node = root.AppendChild(nbPassage);
-                    node = root.AppendChild(nbKg);
-                    node = root.AppendChild(prixComplKg);
-                    node = root.AppendChild(prixComplPassage);
-                    node = root.AppendChild(cotisation);
+                    root.AppendChild(nbPassage);
+                    root.AppendChild(nbKg);
+                    root.AppendChild(prixComplKg);
+                    root.AppendChild(prixComplPassage);
+                    root.AppendChild(cotisation);
                     // sauvegarde le tout
                     doc.Save(path);
                 }
@@ -1811,7 +1808,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -1892,7 +1889,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -1967,7 +1964,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(dp);
                         truc.AppendChild(pr);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2049,7 +2046,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(dp);
                         truc.AppendChild(pr);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2125,7 +2122,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(nom);
                         truc.AppendChild(dp);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2201,7 +2198,7 @@ namespace ITallaVo.Services
                 truc.AppendChild(isRegisteredToNews);
                 truc.AppendChild(adrMail);
 
-                XmlNode node = root.AppendChild(truc);
+                root.AppendChild(truc);
 
                 // sauvegarde le tout
                 doc.Save(searchName);
@@ -2279,7 +2276,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2362,7 +2359,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2423,7 +2420,7 @@ namespace ITallaVo.Services
                     truc.AppendChild(lastSpending);
                     truc.AppendChild(nomCompte);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -2580,7 +2577,7 @@ namespace ITallaVo.Services
                     truc.AppendChild(nbMensualitesPayees);
                     truc.AppendChild(datePret);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
