@@ -285,8 +285,8 @@ namespace ITallaVo.Services
         {
             try
             {
-                string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
-                string path = GetPathUserParametres() + getName + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
+                string path = GetPathUserParametres() + nomFichier + XML_CODE;
 
                 double tax = 0;
                 if (ExistsFile(GetPathUserParametres(), path))
@@ -318,8 +318,8 @@ namespace ITallaVo.Services
         {
             try
             {
-                string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
-                string path = GetPathUserParametres() + getName + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
+                string path = GetPathUserParametres() + nomFichier + XML_CODE;
 
                 List<LeveePoubelle> listePoubelles = new List<LeveePoubelle>();
                 if (ExistsFile(GetPathUserParametres(), path))
@@ -558,14 +558,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESBANCAIRES, year);
-                    string searchNameForRead = GetPathUserParametres() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathUserParametres(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRES, year);
+                    string path = GetPathUserParametres() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathUserParametres(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancaires/OpeBancaire"))
                         {
@@ -609,14 +609,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESAUTO, year);
-                    string searchNameForRead = GetPathUserParametres() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathUserParametres(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESAUTO, year);
+                    string path = GetPathUserParametres() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathUserParametres(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancairesAuto/OpeBancaireAuto"))
                         {
@@ -817,14 +817,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, year);
-                    string searchNameForRead = GetPathHolidays() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathHolidays(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, year);
+                    string path = GetPathHolidays() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathHolidays(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancairesVac/OpeBancaireVac"))
                         {
@@ -872,14 +872,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESAUTOVACANCES, year);
-                    string searchNameForRead = GetPathHolidays() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathHolidays(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESAUTOVACANCES, year);
+                    string path = GetPathHolidays() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathHolidays(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancairesAutoVac/OpeBancaireAutoVac"))
                         {
@@ -1286,17 +1286,17 @@ namespace ITallaVo.Services
         {
             if (listUsers != null)
             {
-                string searchName = GetPathFichiers() + FILEUSERS + XML_CODE;
+                string path = GetPathFichiers() + FILEUSERS + XML_CODE;
                 try
                 {
                     string nodeCrea = "Users";
 
-                    CreateXmlFile(GetPathFichiers(), searchName, nodeCrea);
+                    CreateXmlFile(GetPathFichiers(), path, nodeCrea);
 
                     // je crée un document XML
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.Load(searchName);// charge le document XML depuis le disque dur.
+                    doc.Load(path);// charge le document XML depuis le disque dur.
 
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
                     // The root is emptied only in memory. The file on disk changes only when Save
@@ -1358,7 +1358,7 @@ namespace ITallaVo.Services
                     }
 
                     // sauvegarde le tout
-                    doc.Save(searchName);
+                    doc.Save(path);
                 }
                 catch (Exception ex)
                 {
@@ -1607,12 +1607,12 @@ namespace ITallaVo.Services
         public void WriteTaxeCommunaleInFileLeveesPoubelles(double taxe, int year)
         {
             string path = GetPathUserParametres();
-            string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, year) + XML_CODE;
+            string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, year) + XML_CODE;
             if (Directory.Exists(path))
             {
                 try
                 {
-                    path += getName;
+                    path += nomFichier;
                     string nodeCrea = "Infos";
 
                     CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -1670,12 +1670,12 @@ namespace ITallaVo.Services
             // The target file is chosen by the year of the collection date. Collections from
             // different years never share a file, and ReadLeveesPoubelles(year) finds each one
             // under its own year.
-            string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, levee.DateLevee.Year) + XML_CODE;
+            string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, levee.DateLevee.Year) + XML_CODE;
             if (Directory.Exists(path))
             {
                 try
                 {
-                    path += getName;
+                    path += nomFichier;
                     string nodeCrea = "Infos";
 
                     CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -1753,12 +1753,12 @@ namespace ITallaVo.Services
                 string path = GetPathUserParametres();
                 // Each operation goes to the file for its own year, so ReadOperationsBancaires
                 // must scan every year of its range.
-                string getName = CreateNameFileWithDate(FILEOPESBANCAIRES, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRES, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancaires";
 
                         CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -1827,12 +1827,12 @@ namespace ITallaVo.Services
             {
                 string path = GetPathUserParametres();
                 // Vehicle operations are also split by the year of DateOperation.
-                string getName = CreateNameFileWithDate(FILEOPESAUTO, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESAUTO, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancairesAuto";
 
                         CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -2144,17 +2144,17 @@ namespace ITallaVo.Services
             // Appends one user without checking for an existing name. A duplicate makes ReadUsers
             // return an empty dictionary. No null check is made here: a null newUser throws and is
             // caught.
-            string searchName = GetPathFichiers() + FILEUSERS + XML_CODE;
+            string path = GetPathFichiers() + FILEUSERS + XML_CODE;
             try
             {
                 string nodeCrea = "Users";
 
-                CreateXmlFile(GetPathFichiers(), searchName, nodeCrea);
+                CreateXmlFile(GetPathFichiers(), path, nodeCrea);
 
                 // je crée un document XML
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.Load(searchName);// charge le document XML depuis le disque dur.
+                doc.Load(path);// charge le document XML depuis le disque dur.
 
                 XmlNode root = doc.SelectSingleNode(nodeCrea);
                 XmlNode back = doc.CreateElement("BackgroundColor");
@@ -2201,7 +2201,7 @@ namespace ITallaVo.Services
                 root.AppendChild(truc);
 
                 // sauvegarde le tout
-                doc.Save(searchName);
+                doc.Save(path);
             }
             catch (Exception ex)
             {
@@ -2220,12 +2220,12 @@ namespace ITallaVo.Services
                 string path = GetPathHolidays();
                 // Holiday operations go to the holidays folder, one file per year of
                 // DateOperation, shared by all users.
-                string getName = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancairesVac";
 
                         CreateXmlFile(GetPathHolidays(), path, nodeCrea);
@@ -2294,12 +2294,12 @@ namespace ITallaVo.Services
             if (opeBanc != null)
             {
                 string path = GetPathHolidays();
-                string getName = CreateNameFileWithDate(FILEOPESAUTOVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESAUTOVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancairesAutoVac";
 
                         CreateXmlFile(GetPathHolidays(), path, nodeCrea);
