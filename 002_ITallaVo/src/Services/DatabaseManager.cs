@@ -255,7 +255,7 @@ namespace ITallaVo.Services
             try
             {
                 ConnexionDB.Open();
-                List<PlacementBancaire> listeBanc = new List<PlacementBancaire>();
+                List<PlacementBancaire> listePlacements = new List<PlacementBancaire>();
                 OleDbDataReader reader = CreerCommande("SELECT PLA.NOM_PLACEMENT, PLA.MONTANT_INVESTI, PLA.VALEUR_ACTUELLE, PLA.DATE_OPERATION, CPTE.NOM_COMPTE, PLA.DATE_ECHEANCE, PLA.PATH_PDF FROM PLACEMENT_BANCAIRE PLA LEFT JOIN COMPTE_BANCAIRE CPTE ON PLA.COMPTE_BANCAIRE_ID = CPTE.COMPTE_BANCAIRE_ID WHERE PLA.USER_ID = ? ORDER BY PLA.PLACEMENT_BANCAIRE_ID", LireIdUserConnecte()).ExecuteReader();
                 while (reader.Read())
                 {
@@ -272,10 +272,10 @@ namespace ITallaVo.Services
                         placement.DateEcheance = placement.DateEcheance.AddYears(100);
                     }
                     placement.PdfLinked = reader["PATH_PDF"] as string;
-                    listeBanc.Add(placement);
+                    listePlacements.Add(placement);
                 }
                 reader.Close();
-                return listeBanc;
+                return listePlacements;
             }
             catch (Exception ex)
             {

@@ -187,7 +187,7 @@ namespace ITallaVo.Services
             try
             {
                 string path = GetPathUserParametres() + FILEPLACEMENTS + XML_CODE;
-                List<PlacementBancaire> listeBanc = new List<PlacementBancaire>();
+                List<PlacementBancaire> listePlacements = new List<PlacementBancaire>();
                 if (ExistsFile(GetPathUserParametres(), path))
                 {
 
@@ -221,11 +221,11 @@ namespace ITallaVo.Services
                         {
                             placement.PdfLinked = node.ChildNodes.Item(6).InnerText;
                         }
-                        listeBanc.Add(placement);
+                        listePlacements.Add(placement);
                     }
                 }
 
-                return listeBanc;
+                return listePlacements;
             }
             catch (Exception ex)
             {
@@ -1771,16 +1771,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -1790,11 +1790,11 @@ namespace ITallaVo.Services
 
                         // The account name is created first but appended at index 6. The append
                         // order is what ReadOperationsBancaires relies on.
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -1845,16 +1845,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -1868,11 +1868,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("OpeBancaireAuto");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -1926,16 +1926,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -1949,11 +1949,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -2000,16 +2000,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -2029,11 +2029,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -2085,16 +2085,16 @@ namespace ITallaVo.Services
                         // is read back.
                         XmlNode banc = doc.CreateElement("NomCompteBancaireDebit");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaireDebit");
@@ -2108,11 +2108,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -2238,16 +2238,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -2257,11 +2257,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("OpeBancaireVac");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -2312,16 +2312,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -2337,11 +2337,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("OpeBancaireAutoVac");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
