@@ -74,8 +74,7 @@ namespace ITallaVo.Services
             Version appVersion = new Version(0, 0, 0);
             try
             {
-                string nameFile = FILEPARAMAPP;
-                string path = GetPathFichiers() + nameFile + XML_CODE;
+                string path = GetPathFichiers() + FILEPARAMAPP + XML_CODE;
 
                 if (ExistsFile(GetPathFichiers(), path))
                 {
@@ -188,7 +187,7 @@ namespace ITallaVo.Services
             try
             {
                 string path = GetPathUserParametres() + FILEPLACEMENTS + XML_CODE;
-                List<PlacementBancaire> listeBanc = new List<PlacementBancaire>();
+                List<PlacementBancaire> listePlacements = new List<PlacementBancaire>();
                 if (ExistsFile(GetPathUserParametres(), path))
                 {
 
@@ -222,11 +221,11 @@ namespace ITallaVo.Services
                         {
                             placement.PdfLinked = node.ChildNodes.Item(6).InnerText;
                         }
-                        listeBanc.Add(placement);
+                        listePlacements.Add(placement);
                     }
                 }
 
-                return listeBanc;
+                return listePlacements;
             }
             catch (Exception ex)
             {
@@ -240,14 +239,14 @@ namespace ITallaVo.Services
             List<int> listeYears = new List<int>();
             try
             {
-                string[] filesLevehee = null;
-                string symbolTallaVoLevee = GetPathUserParametres();
-                if (Directory.Exists(symbolTallaVoLevee))
+                string[] filesLevees = null;
+                string pathParametres = GetPathUserParametres();
+                if (Directory.Exists(pathParametres))
                 {
-                    filesLevehee = Directory.GetFiles(symbolTallaVoLevee, FILELEVEEPOUBELLE + "*" + XML_CODE);
-                    if (filesLevehee.Count() > 0)
+                    filesLevees = Directory.GetFiles(pathParametres, FILELEVEEPOUBELLE + "*" + XML_CODE);
+                    if (filesLevees.Count() > 0)
                     {
-                        for (int i = 0; i < filesLevehee.Count(); i++)
+                        for (int i = 0; i < filesLevees.Count(); i++)
                         {
                             // Strips the folder path plus a fixed 16 characters from each full
                             // file name, so the year must start exactly there. The fixed count
@@ -255,7 +254,7 @@ namespace ITallaVo.Services
                             // CreateNameFileWithDate puts in front of the year. A folder path that
                             // does not end the way GetPathUserParametres returns it shifts the cut
                             // and makes int.Parse fail.
-                            string year = filesLevehee[i].Remove(0, symbolTallaVoLevee.Count() + 16);
+                            string year = filesLevees[i].Remove(0, pathParametres.Count() + 16);
                             // Keeps the first four characters as the year and drops the four that
                             // follow. For example, a remainder of "2023.xml" becomes "2023". A
                             // year that is not four digits, or an extension of a different length,
@@ -286,8 +285,8 @@ namespace ITallaVo.Services
         {
             try
             {
-                string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
-                string path = GetPathUserParametres() + getName + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
+                string path = GetPathUserParametres() + nomFichier + XML_CODE;
 
                 double tax = 0;
                 if (ExistsFile(GetPathUserParametres(), path))
@@ -319,10 +318,10 @@ namespace ITallaVo.Services
         {
             try
             {
-                string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
-                string path = GetPathUserParametres() + getName + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, year);
+                string path = GetPathUserParametres() + nomFichier + XML_CODE;
 
-                List<LeveePoubelle> listePoubelies = new List<LeveePoubelle>();
+                List<LeveePoubelle> listePoubelles = new List<LeveePoubelle>();
                 if (ExistsFile(GetPathUserParametres(), path))
                 {
                     XmlDocument doc = new XmlDocument();
@@ -337,11 +336,11 @@ namespace ITallaVo.Services
                         levee.NbKg = double.Parse(node.ChildNodes.Item(0).InnerText);
                         levee.CoutLevee = double.Parse(node.ChildNodes.Item(1).InnerText);
                         levee.DateLevee = DateTime.Parse(node.ChildNodes.Item(2).InnerText);
-                        listePoubelies.Add(levee);
+                        listePoubelles.Add(levee);
                     }
                 }
 
-                return listePoubelies;
+                return listePoubelles;
             }
             catch (Exception ex)
             {
@@ -482,8 +481,7 @@ namespace ITallaVo.Services
 
                     foreach (XmlNode node in doc.SelectNodes("/Categories/Categorie"))
                     {
-                        string catNames = node.InnerText;
-                        listeCategories.Add(catNames);
+                        listeCategories.Add(node.InnerText);
                     }
                 }
                 return listeCategories;
@@ -560,14 +558,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESBANCAIRES, year);
-                    string searchNameForRead = GetPathUserParametres() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathUserParametres(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRES, year);
+                    string path = GetPathUserParametres() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathUserParametres(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancaires/OpeBancaire"))
                         {
@@ -611,14 +609,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESAUTO, year);
-                    string searchNameForRead = GetPathUserParametres() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathUserParametres(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESAUTO, year);
+                    string path = GetPathUserParametres() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathUserParametres(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancairesAuto/OpeBancaireAuto"))
                         {
@@ -819,14 +817,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, year);
-                    string searchNameForRead = GetPathHolidays() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathHolidays(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, year);
+                    string path = GetPathHolidays() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathHolidays(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancairesVac/OpeBancaireVac"))
                         {
@@ -874,14 +872,14 @@ namespace ITallaVo.Services
                 int year = dateDeb.Year;
                 while (year <= dateFin.Year)
                 {
-                    string getNameFile = CreateNameFileWithDate(FILEOPESAUTOVACANCES, year);
-                    string searchNameForRead = GetPathHolidays() + getNameFile + XML_CODE;
-                    if (ExistsFile(GetPathHolidays(), searchNameForRead))
+                    string nomFichier = CreateNameFileWithDate(FILEOPESAUTOVACANCES, year);
+                    string path = GetPathHolidays() + nomFichier + XML_CODE;
+                    if (ExistsFile(GetPathHolidays(), path))
                     {
 
                         XmlDocument doc = new XmlDocument();
                         doc.XmlResolver = null;
-                        doc.Load(searchNameForRead);
+                        doc.Load(path);
 
                         foreach (XmlNode node in doc.SelectNodes("/OperationsBancairesAutoVac/OpeBancaireAutoVac"))
                         {
@@ -945,14 +943,14 @@ namespace ITallaVo.Services
                         string nom = node.ChildNodes.Item(0).InnerText;
                         DateTime firstTime = DateTime.Parse(node.ChildNodes.Item(1).InnerText);
                         double expectedAmount = double.Parse(node.ChildNodes.Item(2).InnerText);
-                        double amount = double.Parse(node.ChildNodes.Item(3).InnerText);
-                        int nbYears = int.Parse(node.ChildNodes.Item(4).InnerText);
+                        double currentAmount = double.Parse(node.ChildNodes.Item(3).InnerText);
+                        int countByYears = int.Parse(node.ChildNodes.Item(4).InnerText);
                         DateTime lastSpending = DateTime.Parse(node.ChildNodes.Item(5).InnerText);
                         string nameAccount = node.ChildNodes.Item(6).InnerText;
 
                         // LastSpending is set after construction because the constructor does not
                         // take it.
-                        DepensePrevue dp = new DepensePrevue(nom, firstTime, expectedAmount, amount, nbYears, nameAccount);
+                        DepensePrevue dp = new DepensePrevue(nom, firstTime, expectedAmount, currentAmount, countByYears, nameAccount);
                         dp.LastSpending = lastSpending;
                         listeDP.Add(dp);
                     }
@@ -975,7 +973,7 @@ namespace ITallaVo.Services
             try
             {
                 string path = GetPathUserParametres() + FILEPRETSBANCAIRES + XML_CODE;
-                List<PretFinancier> listeDP = new List<PretFinancier>();
+                List<PretFinancier> listePrets = new List<PretFinancier>();
                 if (ExistsFile(GetPathUserParametres(), path))
                 {
 
@@ -996,11 +994,11 @@ namespace ITallaVo.Services
 
                         // The values are passed to the constructor in stored order, and the same
                         // order as WriteInFilePrets appends them.
-                        PretFinancier dp = new PretFinancier(nom, montantEmprunte, mensualite, durée, isEnCours, montantVerse, nbMensuVerses, dateDebut);
-                        listeDP.Add(dp);
+                        PretFinancier pret = new PretFinancier(nom, montantEmprunte, mensualite, durée, isEnCours, montantVerse, nbMensuVerses, dateDebut);
+                        listePrets.Add(pret);
                     }
                 }
-                return listeDP;
+                return listePrets;
             }
             catch (Exception ex)
             {
@@ -1071,8 +1069,7 @@ namespace ITallaVo.Services
         {
             if (ver != null)
             {
-                string nomFichier = FILEPARAMAPP;
-                string path = GetPathFichiers() + nomFichier + XML_CODE;
+                string path = GetPathFichiers() + FILEPARAMAPP + XML_CODE;
                 try
                 {
                     string nodeCrea = "Version";
@@ -1101,9 +1098,9 @@ namespace ITallaVo.Services
                     // has Build -1, and -1 is written here.
                     debugVer.InnerText = ver.Build + "";
 
-                    XmlNode node = root.AppendChild(majVer);
-                    node = root.AppendChild(minVer);
-                    node = root.AppendChild(debugVer);
+                    root.AppendChild(majVer);
+                    root.AppendChild(minVer);
+                    root.AppendChild(debugVer);
                     // sauvegarde le tout
                     doc.Save(path);
                 }
@@ -1148,8 +1145,8 @@ namespace ITallaVo.Services
                     // are not used when reading.
                     foreach (CompteBancaire compte in listeComptes)
                     {
-                        XmlNode nomTruc = doc.CreateElement("Name");
-                        nomTruc.InnerText = compte.Name;
+                        XmlNode nom = doc.CreateElement("Name");
+                        nom.InnerText = compte.Name;
                         XmlNode solde = doc.CreateElement("Solde");
                         solde.InnerText = compte.SoldeActu + "";
                         XmlNode num = doc.CreateElement("NumeroCompte");
@@ -1160,7 +1157,7 @@ namespace ITallaVo.Services
                         credit.InnerText = compte.IsCredit + "";
                         XmlNode truc = doc.CreateElement("Compte");
 
-                        truc.AppendChild(nomTruc);
+                        truc.AppendChild(nom);
                         truc.AppendChild(solde);
                         truc.AppendChild(num);
                         // CompteCredit is written before ComptePlacement, matching the read order
@@ -1169,7 +1166,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(credit);
                         truc.AppendChild(placement);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
@@ -1225,7 +1222,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(plaque);
                         truc.AppendChild(km);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
@@ -1268,7 +1265,7 @@ namespace ITallaVo.Services
                     {
                         XmlNode truc = doc.CreateElement("Categorie");
                         truc.InnerText = catName;
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
@@ -1289,17 +1286,17 @@ namespace ITallaVo.Services
         {
             if (listUsers != null)
             {
-                string searchName = GetPathFichiers() + FILEUSERS + XML_CODE;
+                string path = GetPathFichiers() + FILEUSERS + XML_CODE;
                 try
                 {
                     string nodeCrea = "Users";
 
-                    CreateXmlFile(GetPathFichiers(), searchName, nodeCrea);
+                    CreateXmlFile(GetPathFichiers(), path, nodeCrea);
 
                     // je crée un document XML
                     XmlDocument doc = new XmlDocument();
                     doc.XmlResolver = null;
-                    doc.Load(searchName);// charge le document XML depuis le disque dur.
+                    doc.Load(path);// charge le document XML depuis le disque dur.
 
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
                     // The root is emptied only in memory. The file on disk changes only when Save
@@ -1357,11 +1354,11 @@ namespace ITallaVo.Services
                         truc.AppendChild(isRegisteredToNews);
                         truc.AppendChild(adrMail);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
                     }
 
                     // sauvegarde le tout
-                    doc.Save(searchName);
+                    doc.Save(path);
                 }
                 catch (Exception ex)
                 {
@@ -1410,7 +1407,7 @@ namespace ITallaVo.Services
                     truc.AppendChild(km);
                     truc.AppendChild(date);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1445,8 +1442,8 @@ namespace ITallaVo.Services
                     // Append-only history of deleted accounts.
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomTruc = doc.CreateElement("Name");
-                    nomTruc.InnerText = compte.Name;
+                    XmlNode nom = doc.CreateElement("Name");
+                    nom.InnerText = compte.Name;
                     XmlNode solde = doc.CreateElement("Solde");
                     solde.InnerText = compte.SoldeActu + "";
                     XmlNode num = doc.CreateElement("NumeroCompte");
@@ -1462,14 +1459,14 @@ namespace ITallaVo.Services
 
                     // Same child order as the live accounts, plus DateSuppression at index 5 for
                     // ReadComptesBancairesSupprimes.
-                    truc.AppendChild(nomTruc);
+                    truc.AppendChild(nom);
                     truc.AppendChild(solde);
                     truc.AppendChild(num);
                     truc.AppendChild(credit);
                     truc.AppendChild(placement);
                     truc.AppendChild(date);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1505,18 +1502,18 @@ namespace ITallaVo.Services
                     // existing ones.
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomT = doc.CreateElement("Name");
-                    nomT.InnerText = placement.NomPlacement;
-                    XmlNode montantV = doc.CreateElement("MontantInvesti");
-                    montantV.InnerText = placement.Montant + "";
-                    XmlNode valeurA = doc.CreateElement("ValeurActuelle");
-                    valeurA.InnerText = placement.ValeurActu + "";
+                    XmlNode nom = doc.CreateElement("Name");
+                    nom.InnerText = placement.NomPlacement;
+                    XmlNode montantInvesti = doc.CreateElement("MontantInvesti");
+                    montantInvesti.InnerText = placement.Montant + "";
+                    XmlNode valeurActuelle = doc.CreateElement("ValeurActuelle");
+                    valeurActuelle.InnerText = placement.ValeurActu + "";
                     XmlNode nomCompte = doc.CreateElement("NomCompte");
                     nomCompte.InnerText = placement.NomCompte;
-                    XmlNode date = doc.CreateElement("DateOperation");
-                    date.InnerText = placement.DateOperation + "";
-                    XmlNode date2 = doc.CreateElement("DateEcheance");
-                    date2.InnerText = placement.DateEcheance + "";
+                    XmlNode dateOperation = doc.CreateElement("DateOperation");
+                    dateOperation.InnerText = placement.DateOperation + "";
+                    XmlNode dateEcheance = doc.CreateElement("DateEcheance");
+                    dateEcheance.InnerText = placement.DateEcheance + "";
                     XmlNode pdf = doc.CreateElement("Pdf");
                     pdf.InnerText = placement.PdfLinked;
 
@@ -1524,15 +1521,15 @@ namespace ITallaVo.Services
 
                     // DateOperation goes before NomCompte to match ReadPlacementsBancaires indexes
                     // 3 and 4. Pdf is always written, so new entries always have seven children.
-                    truc.AppendChild(nomT);
-                    truc.AppendChild(montantV);
-                    truc.AppendChild(valeurA);
-                    truc.AppendChild(date);
+                    truc.AppendChild(nom);
+                    truc.AppendChild(montantInvesti);
+                    truc.AppendChild(valeurActuelle);
+                    truc.AppendChild(dateOperation);
                     truc.AppendChild(nomCompte);
-                    truc.AppendChild(date2);
+                    truc.AppendChild(dateEcheance);
                     truc.AppendChild(pdf);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1587,11 +1584,11 @@ namespace ITallaVo.Services
                     XmlNode cotisation = doc.CreateElement("TaxeCommunale");
                     cotisation.InnerText = levee.TaxeCommunale + "";
                     // The five values are read back by position, NbPassages through TaxeCommunale.
-                    XmlNode node = root.AppendChild(nbPassage);
-                    node = root.AppendChild(nbKg);
-                    node = root.AppendChild(prixComplKg);
-                    node = root.AppendChild(prixComplPassage);
-                    node = root.AppendChild(cotisation);
+                    root.AppendChild(nbPassage);
+                    root.AppendChild(nbKg);
+                    root.AppendChild(prixComplKg);
+                    root.AppendChild(prixComplPassage);
+                    root.AppendChild(cotisation);
                     // sauvegarde le tout
                     doc.Save(path);
                 }
@@ -1610,12 +1607,12 @@ namespace ITallaVo.Services
         public void WriteTaxeCommunaleInFileLeveesPoubelles(double taxe, int year)
         {
             string path = GetPathUserParametres();
-            string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, year) + XML_CODE;
+            string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, year) + XML_CODE;
             if (Directory.Exists(path))
             {
                 try
                 {
-                    path += getName;
+                    path += nomFichier;
                     string nodeCrea = "Infos";
 
                     CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -1641,16 +1638,16 @@ namespace ITallaVo.Services
                         }
                         else
                         {
-                            XmlNode nbKg = doc.CreateElement("TaxeCommunale");
-                            nbKg.InnerText = taxe + "";
-                            root.PrependChild(nbKg);
+                            XmlNode taxeCommunale = doc.CreateElement("TaxeCommunale");
+                            taxeCommunale.InnerText = taxe + "";
+                            root.PrependChild(taxeCommunale);
                         }
                     }
                     else
                     {
-                        XmlNode nbKg = doc.CreateElement("TaxeCommunale");
-                        nbKg.InnerText = taxe + "";
-                        root.PrependChild(nbKg);
+                        XmlNode taxeCommunale = doc.CreateElement("TaxeCommunale");
+                        taxeCommunale.InnerText = taxe + "";
+                        root.PrependChild(taxeCommunale);
                     }
 
                     // sauvegarde le tout
@@ -1673,12 +1670,12 @@ namespace ITallaVo.Services
             // The target file is chosen by the year of the collection date. Collections from
             // different years never share a file, and ReadLeveesPoubelles(year) finds each one
             // under its own year.
-            string getName = CreateNameFileWithDate(FILELEVEEPOUBELLE, levee.DateLevee.Year) + XML_CODE;
+            string nomFichier = CreateNameFileWithDate(FILELEVEEPOUBELLE, levee.DateLevee.Year) + XML_CODE;
             if (Directory.Exists(path))
             {
                 try
                 {
-                    path += getName;
+                    path += nomFichier;
                     string nodeCrea = "Infos";
 
                     CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -1756,12 +1753,12 @@ namespace ITallaVo.Services
                 string path = GetPathUserParametres();
                 // Each operation goes to the file for its own year, so ReadOperationsBancaires
                 // must scan every year of its range.
-                string getName = CreateNameFileWithDate(FILEOPESBANCAIRES, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRES, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancaires";
 
                         CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -1774,16 +1771,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -1793,11 +1790,11 @@ namespace ITallaVo.Services
 
                         // The account name is created first but appended at index 6. The append
                         // order is what ReadOperationsBancaires relies on.
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -1811,7 +1808,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -1830,12 +1827,12 @@ namespace ITallaVo.Services
             {
                 string path = GetPathUserParametres();
                 // Vehicle operations are also split by the year of DateOperation.
-                string getName = CreateNameFileWithDate(FILEOPESAUTO, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESAUTO, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancairesAuto";
 
                         CreateXmlFile(GetPathUserParametres(), path, nodeCrea);
@@ -1848,16 +1845,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -1871,11 +1868,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("OpeBancaireAuto");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -1892,7 +1889,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -1929,16 +1926,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -1952,11 +1949,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -1967,7 +1964,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(dp);
                         truc.AppendChild(pr);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2003,16 +2000,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -2032,11 +2029,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -2049,7 +2046,7 @@ namespace ITallaVo.Services
                         truc.AppendChild(dp);
                         truc.AppendChild(pr);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2088,22 +2085,22 @@ namespace ITallaVo.Services
                         // is read back.
                         XmlNode banc = doc.CreateElement("NomCompteBancaireDebit");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaireDebit");
                         solde.InnerText = opeBanc.SoldeCompteBancaire + "";
-                        XmlNode banc2 = doc.CreateElement("NomCompteBancaireCredit");
-                        banc2.InnerText = opeBanc.NomCompteCredite;
+                        XmlNode bancCredit = doc.CreateElement("NomCompteBancaireCredit");
+                        bancCredit.InnerText = opeBanc.NomCompteCredite;
                         XmlNode nom = doc.CreateElement("NomTemplate");
                         nom.InnerText = opeBanc.NomTemplate;
                         XmlNode dp = doc.CreateElement("NomDepensePrevue");
@@ -2111,21 +2108,21 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
                         // The destination account goes at index 8, before NomTemplate at index 9,
                         // matching ReadTemplatesOperationsBancairesInternes.
-                        truc.AppendChild(banc2);
+                        truc.AppendChild(bancCredit);
                         truc.AppendChild(nom);
                         truc.AppendChild(dp);
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2147,17 +2144,17 @@ namespace ITallaVo.Services
             // Appends one user without checking for an existing name. A duplicate makes ReadUsers
             // return an empty dictionary. No null check is made here: a null newUser throws and is
             // caught.
-            string searchName = GetPathFichiers() + FILEUSERS + XML_CODE;
+            string path = GetPathFichiers() + FILEUSERS + XML_CODE;
             try
             {
                 string nodeCrea = "Users";
 
-                CreateXmlFile(GetPathFichiers(), searchName, nodeCrea);
+                CreateXmlFile(GetPathFichiers(), path, nodeCrea);
 
                 // je crée un document XML
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                doc.Load(searchName);// charge le document XML depuis le disque dur.
+                doc.Load(path);// charge le document XML depuis le disque dur.
 
                 XmlNode root = doc.SelectSingleNode(nodeCrea);
                 XmlNode back = doc.CreateElement("BackgroundColor");
@@ -2201,10 +2198,10 @@ namespace ITallaVo.Services
                 truc.AppendChild(isRegisteredToNews);
                 truc.AppendChild(adrMail);
 
-                XmlNode node = root.AppendChild(truc);
+                root.AppendChild(truc);
 
                 // sauvegarde le tout
-                doc.Save(searchName);
+                doc.Save(path);
             }
             catch (Exception ex)
             {
@@ -2223,12 +2220,12 @@ namespace ITallaVo.Services
                 string path = GetPathHolidays();
                 // Holiday operations go to the holidays folder, one file per year of
                 // DateOperation, shared by all users.
-                string getName = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESBANCAIRESVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancairesVac";
 
                         CreateXmlFile(GetPathHolidays(), path, nodeCrea);
@@ -2241,16 +2238,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -2260,11 +2257,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("OpeBancaireVac");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -2279,7 +2276,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2297,12 +2294,12 @@ namespace ITallaVo.Services
             if (opeBanc != null)
             {
                 string path = GetPathHolidays();
-                string getName = CreateNameFileWithDate(FILEOPESAUTOVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
+                string nomFichier = CreateNameFileWithDate(FILEOPESAUTOVACANCES, opeBanc.DateOperation.Year) + XML_CODE;
                 if (Directory.Exists(path))
                 {
                     try
                     {
-                        path += getName;
+                        path += nomFichier;
                         string nodeCrea = "OperationsBancairesAutoVac";
 
                         CreateXmlFile(GetPathHolidays(), path, nodeCrea);
@@ -2315,16 +2312,16 @@ namespace ITallaVo.Services
 
                         XmlNode banc = doc.CreateElement("NomCompteBancaire");
                         banc.InnerText = opeBanc.NomCompteBancaire;
-                        XmlNode montan = doc.CreateElement("Montant");
-                        montan.InnerText = opeBanc.Montant + "";
+                        XmlNode montant = doc.CreateElement("Montant");
+                        montant.InnerText = opeBanc.Montant + "";
                         XmlNode date = doc.CreateElement("DateOperation");
                         date.InnerText = opeBanc.DateOperation + "";
                         XmlNode credite = doc.CreateElement("IsCredite");
                         credite.InnerText = opeBanc.IsCredite + "";
                         XmlNode cat = doc.CreateElement("Categorie");
                         cat.InnerText = opeBanc.Categorie;
-                        XmlNode lie = doc.CreateElement("Lieu");
-                        lie.InnerText = opeBanc.Lieu;
+                        XmlNode lieu = doc.CreateElement("Lieu");
+                        lieu.InnerText = opeBanc.Lieu;
                         XmlNode comment = doc.CreateElement("Commentaire");
                         comment.InnerText = opeBanc.Commentaire;
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
@@ -2340,11 +2337,11 @@ namespace ITallaVo.Services
 
                         XmlNode truc = doc.CreateElement("OpeBancaireAutoVac");
 
-                        truc.AppendChild(montan);
+                        truc.AppendChild(montant);
                         truc.AppendChild(date);
                         truc.AppendChild(credite);
                         truc.AppendChild(cat);
-                        truc.AppendChild(lie);
+                        truc.AppendChild(lieu);
                         truc.AppendChild(comment);
                         truc.AppendChild(banc);
                         truc.AppendChild(solde);
@@ -2362,7 +2359,7 @@ namespace ITallaVo.Services
                             truc.AppendChild(pdf);
                         }
 
-                        XmlNode node = root.AppendChild(truc);
+                        root.AppendChild(truc);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2395,35 +2392,35 @@ namespace ITallaVo.Services
 
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomT = doc.CreateElement("NomDepense");
-                    nomT.InnerText = depense.NomDepense;
-                    XmlNode montantV = doc.CreateElement("DateFirstTime");
-                    montantV.InnerText = depense.DateFirstTime + "";
-                    XmlNode valeurA = doc.CreateElement("ExpectedAmount");
-                    valeurA.InnerText = depense.ExpectedAmount + "";
-                    XmlNode nomCompte = doc.CreateElement("CurrentAmount");
-                    nomCompte.InnerText = depense.CurrentAmount+"";
-                    XmlNode date = doc.CreateElement("CountByYears");
-                    date.InnerText = depense.CountByYears + ""; 
-                    XmlNode date2 = doc.CreateElement("LastSpending");
-                    date2.InnerText = depense.LastSpending + "";
-                    XmlNode pdf = doc.CreateElement("NomCompte");
-                    pdf.InnerText = depense.AccountName;
+                    XmlNode nomDepense = doc.CreateElement("NomDepense");
+                    nomDepense.InnerText = depense.NomDepense;
+                    XmlNode dateFirstTime = doc.CreateElement("DateFirstTime");
+                    dateFirstTime.InnerText = depense.DateFirstTime + "";
+                    XmlNode expectedAmount = doc.CreateElement("ExpectedAmount");
+                    expectedAmount.InnerText = depense.ExpectedAmount + "";
+                    XmlNode currentAmount = doc.CreateElement("CurrentAmount");
+                    currentAmount.InnerText = depense.CurrentAmount+"";
+                    XmlNode countByYears = doc.CreateElement("CountByYears");
+                    countByYears.InnerText = depense.CountByYears + ""; 
+                    XmlNode lastSpending = doc.CreateElement("LastSpending");
+                    lastSpending.InnerText = depense.LastSpending + "";
+                    XmlNode nomCompte = doc.CreateElement("NomCompte");
+                    nomCompte.InnerText = depense.AccountName;
 
                     XmlNode truc = doc.CreateElement("DepensePrevue");
 
                     // The order follows ReadDepensesPrevues: name, first date, expected amount,
-                    // current amount, count, last spending, account. The variable names do not
-                    // match their elements; only the element name and append order count.
-                    truc.AppendChild(nomT);
-                    truc.AppendChild(montantV);
-                    truc.AppendChild(valeurA);
+                    // current amount, count, last spending, account. Only the element name and
+                    // append order count.
+                    truc.AppendChild(nomDepense);
+                    truc.AppendChild(dateFirstTime);
+                    truc.AppendChild(expectedAmount);
+                    truc.AppendChild(currentAmount);
+                    truc.AppendChild(countByYears);
+                    truc.AppendChild(lastSpending);
                     truc.AppendChild(nomCompte);
-                    truc.AppendChild(date);
-                    truc.AppendChild(date2);
-                    truc.AppendChild(pdf);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -2550,37 +2547,37 @@ namespace ITallaVo.Services
 
                     XmlNode root = doc.SelectSingleNode(nodeCrea);
 
-                    XmlNode nomT = doc.CreateElement("NomPret");
-                    nomT.InnerText = pret.NomPret;
-                    XmlNode montantV = doc.CreateElement("MontantEmprunte");
-                    montantV.InnerText = pret.MontantEmprunt + "";
-                    XmlNode valeurA = doc.CreateElement("Mensualite");
-                    valeurA.InnerText = pret.MensualiteTh + "";
-                    XmlNode nomCompte = doc.CreateElement("DureeNbMois");
-                    nomCompte.InnerText = pret.DureeNbMois + "";
-                    XmlNode date = doc.CreateElement("EnCours");
-                    date.InnerText = pret.IsEnCours + "";
-                    XmlNode date2 = doc.CreateElement("MontantVerse");
-                    date2.InnerText = pret.MontantVerse + "";
-                    XmlNode pdf = doc.CreateElement("NbMensualitesPayees");
-                    pdf.InnerText = pret.NbMensualitesPayees + "";
-                    XmlNode date3 = doc.CreateElement("DatePret");
-                    date3.InnerText = pret.DatePret + "";
+                    XmlNode nomPret = doc.CreateElement("NomPret");
+                    nomPret.InnerText = pret.NomPret;
+                    XmlNode montantEmprunte = doc.CreateElement("MontantEmprunte");
+                    montantEmprunte.InnerText = pret.MontantEmprunt + "";
+                    XmlNode mensualite = doc.CreateElement("Mensualite");
+                    mensualite.InnerText = pret.MensualiteTh + "";
+                    XmlNode dureeNbMois = doc.CreateElement("DureeNbMois");
+                    dureeNbMois.InnerText = pret.DureeNbMois + "";
+                    XmlNode enCours = doc.CreateElement("EnCours");
+                    enCours.InnerText = pret.IsEnCours + "";
+                    XmlNode montantVerse = doc.CreateElement("MontantVerse");
+                    montantVerse.InnerText = pret.MontantVerse + "";
+                    XmlNode nbMensualitesPayees = doc.CreateElement("NbMensualitesPayees");
+                    nbMensualitesPayees.InnerText = pret.NbMensualitesPayees + "";
+                    XmlNode datePret = doc.CreateElement("DatePret");
+                    datePret.InnerText = pret.DatePret + "";
 
                     XmlNode truc = doc.CreateElement("Pret");
 
                     // Append order matches the read indexes in ReadAllPrets, with DatePret last at
                     // index 7.
-                    truc.AppendChild(nomT);
-                    truc.AppendChild(montantV);
-                    truc.AppendChild(valeurA);
-                    truc.AppendChild(nomCompte);
-                    truc.AppendChild(date);
-                    truc.AppendChild(date2);
-                    truc.AppendChild(pdf);
-                    truc.AppendChild(date3);
+                    truc.AppendChild(nomPret);
+                    truc.AppendChild(montantEmprunte);
+                    truc.AppendChild(mensualite);
+                    truc.AppendChild(dureeNbMois);
+                    truc.AppendChild(enCours);
+                    truc.AppendChild(montantVerse);
+                    truc.AppendChild(nbMensualitesPayees);
+                    truc.AppendChild(datePret);
 
-                    XmlNode node = root.AppendChild(truc);
+                    root.AppendChild(truc);
 
                     // sauvegarde le tout
                     doc.Save(path);
