@@ -1155,18 +1155,18 @@ namespace ITallaVo.Services
                         placement.InnerText = compte.IsPlacement + "";
                         XmlNode credit = doc.CreateElement("CompteCredit");
                         credit.InnerText = compte.IsCredit + "";
-                        XmlNode truc = doc.CreateElement("Compte");
+                        XmlNode element = doc.CreateElement("Compte");
 
-                        truc.AppendChild(nom);
-                        truc.AppendChild(solde);
-                        truc.AppendChild(num);
+                        element.AppendChild(nom);
+                        element.AppendChild(solde);
+                        element.AppendChild(num);
                         // CompteCredit is written before ComptePlacement, matching the read order
                         // IsCredit at index 3, IsPlacement at index 4. Swapping these appends
                         // would swap the two flags on the next read.
-                        truc.AppendChild(credit);
-                        truc.AppendChild(placement);
+                        element.AppendChild(credit);
+                        element.AppendChild(placement);
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
                     }
 
                     // sauvegarde le tout
@@ -1216,13 +1216,13 @@ namespace ITallaVo.Services
                         XmlNode km = doc.CreateElement("KmParcourus");
                         km.InnerText = voiture.KmParcourus + "";
 
-                        XmlNode truc = doc.CreateElement("Voiture");
+                        XmlNode element = doc.CreateElement("Voiture");
 
-                        truc.AppendChild(modele);
-                        truc.AppendChild(plaque);
-                        truc.AppendChild(km);
+                        element.AppendChild(modele);
+                        element.AppendChild(plaque);
+                        element.AppendChild(km);
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
                     }
 
                     // sauvegarde le tout
@@ -1263,9 +1263,9 @@ namespace ITallaVo.Services
 
                     foreach (string catName in listeCategories)
                     {
-                        XmlNode truc = doc.CreateElement("Categorie");
-                        truc.InnerText = catName;
-                        root.AppendChild(truc);
+                        XmlNode element = doc.CreateElement("Categorie");
+                        element.InnerText = catName;
+                        root.AppendChild(element);
                     }
 
                     // sauvegarde le tout
@@ -1339,22 +1339,22 @@ namespace ITallaVo.Services
                         XmlNode adrMail = doc.CreateElement("Mail");
                         adrMail.InnerText = u.AdrMail;
 
-                        XmlNode truc = doc.CreateElement("User");
+                        XmlNode element = doc.CreateElement("User");
 
                         // Name, Folder, PathImg, PoliceColor, BackgroundColor follow the read
                         // indexes in ReadUsers. The declaration order above differs and does not
                         // matter; only the append order does.
-                        truc.AppendChild(nom);
-                        truc.AppendChild(folderName);
-                        truc.AppendChild(pathImage);
-                        truc.AppendChild(police);
-                        truc.AppendChild(back);
-                        truc.AppendChild(isBandeauUsed);
-                        truc.AppendChild(folderOutput);
-                        truc.AppendChild(isRegisteredToNews);
-                        truc.AppendChild(adrMail);
+                        element.AppendChild(nom);
+                        element.AppendChild(folderName);
+                        element.AppendChild(pathImage);
+                        element.AppendChild(police);
+                        element.AppendChild(back);
+                        element.AppendChild(isBandeauUsed);
+                        element.AppendChild(folderOutput);
+                        element.AppendChild(isRegisteredToNews);
+                        element.AppendChild(adrMail);
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
                     }
 
                     // sauvegarde le tout
@@ -1400,14 +1400,14 @@ namespace ITallaVo.Services
                     XmlNode date = doc.CreateElement("DateSuppression");
                     date.InnerText = car.DateSuppression + "";
 
-                    XmlNode truc = doc.CreateElement("VoitureSupprimee");
+                    XmlNode element = doc.CreateElement("VoitureSupprimee");
 
-                    truc.AppendChild(modele);
-                    truc.AppendChild(plaque);
-                    truc.AppendChild(km);
-                    truc.AppendChild(date);
+                    element.AppendChild(modele);
+                    element.AppendChild(plaque);
+                    element.AppendChild(km);
+                    element.AppendChild(date);
 
-                    root.AppendChild(truc);
+                    root.AppendChild(element);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1455,18 +1455,18 @@ namespace ITallaVo.Services
                     XmlNode date = doc.CreateElement("DateSuppression");
                     date.InnerText = compte.DateSuppression + "";
 
-                    XmlNode truc = doc.CreateElement("Compte");
+                    XmlNode element = doc.CreateElement("Compte");
 
                     // Same child order as the live accounts, plus DateSuppression at index 5 for
                     // ReadComptesBancairesSupprimes.
-                    truc.AppendChild(nom);
-                    truc.AppendChild(solde);
-                    truc.AppendChild(num);
-                    truc.AppendChild(credit);
-                    truc.AppendChild(placement);
-                    truc.AppendChild(date);
+                    element.AppendChild(nom);
+                    element.AppendChild(solde);
+                    element.AppendChild(num);
+                    element.AppendChild(credit);
+                    element.AppendChild(placement);
+                    element.AppendChild(date);
 
-                    root.AppendChild(truc);
+                    root.AppendChild(element);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1517,19 +1517,19 @@ namespace ITallaVo.Services
                     XmlNode pdf = doc.CreateElement("Pdf");
                     pdf.InnerText = placement.PdfLinked;
 
-                    XmlNode truc = doc.CreateElement("PlacementBancaire");
+                    XmlNode element = doc.CreateElement("PlacementBancaire");
 
                     // DateOperation goes before NomCompte to match ReadPlacementsBancaires indexes
                     // 3 and 4. Pdf is always written, so new entries always have seven children.
-                    truc.AppendChild(nom);
-                    truc.AppendChild(montantInvesti);
-                    truc.AppendChild(valeurActuelle);
-                    truc.AppendChild(dateOperation);
-                    truc.AppendChild(nomCompte);
-                    truc.AppendChild(dateEcheance);
-                    truc.AppendChild(pdf);
+                    element.AppendChild(nom);
+                    element.AppendChild(montantInvesti);
+                    element.AppendChild(valeurActuelle);
+                    element.AppendChild(dateOperation);
+                    element.AppendChild(nomCompte);
+                    element.AppendChild(dateEcheance);
+                    element.AppendChild(pdf);
 
-                    root.AppendChild(truc);
+                    root.AppendChild(element);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1726,11 +1726,11 @@ namespace ITallaVo.Services
                     XmlNode date = doc.CreateElement("DateLevee");
                     date.InnerText = levee.DateLevee + "";
 
-                    XmlNode truc = doc.CreateElement("Levee");
-                    truc.AppendChild(kg);
-                    truc.AppendChild(cout);
-                    truc.AppendChild(date);
-                    nodeLevee.AppendChild(truc);
+                    XmlNode element = doc.CreateElement("Levee");
+                    element.AppendChild(kg);
+                    element.AppendChild(cout);
+                    element.AppendChild(date);
+                    nodeLevee.AppendChild(element);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -1786,18 +1786,18 @@ namespace ITallaVo.Services
                         XmlNode solde = doc.CreateElement("SoldeCompteBancaire");
                         solde.InnerText = opeBanc.SoldeCompteBancaire + "";
 
-                        XmlNode truc = doc.CreateElement("OpeBancaire");
+                        XmlNode element = doc.CreateElement("OpeBancaire");
 
                         // The account name is created first but appended at index 6. The append
                         // order is what ReadOperationsBancaires relies on.
-                        truc.AppendChild(montant);
-                        truc.AppendChild(date);
-                        truc.AppendChild(credite);
-                        truc.AppendChild(cat);
-                        truc.AppendChild(lieu);
-                        truc.AppendChild(comment);
-                        truc.AppendChild(banc);
-                        truc.AppendChild(solde);
+                        element.AppendChild(montant);
+                        element.AppendChild(date);
+                        element.AppendChild(credite);
+                        element.AppendChild(cat);
+                        element.AppendChild(lieu);
+                        element.AppendChild(comment);
+                        element.AppendChild(banc);
+                        element.AppendChild(solde);
 
                         // The Pdf element is added only for a linked document. The reader relies
                         // on the child count, nine with a link, to detect it.
@@ -1805,10 +1805,10 @@ namespace ITallaVo.Services
                         {
                             XmlNode pdf = doc.CreateElement("Pdf");
                             pdf.InnerText = opeBanc.PdfLinked;
-                            truc.AppendChild(pdf);
+                            element.AppendChild(pdf);
                         }
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -1866,19 +1866,19 @@ namespace ITallaVo.Services
                         XmlNode km = doc.CreateElement("KmCompteur");
                         km.InnerText = opeBanc.KmCompteur + "";
 
-                        XmlNode truc = doc.CreateElement("OpeBancaireAuto");
+                        XmlNode element = doc.CreateElement("OpeBancaireAuto");
 
-                        truc.AppendChild(montant);
-                        truc.AppendChild(date);
-                        truc.AppendChild(credite);
-                        truc.AppendChild(cat);
-                        truc.AppendChild(lieu);
-                        truc.AppendChild(comment);
-                        truc.AppendChild(banc);
-                        truc.AppendChild(solde);
-                        truc.AppendChild(modele);
-                        truc.AppendChild(lts);
-                        truc.AppendChild(km);
+                        element.AppendChild(montant);
+                        element.AppendChild(date);
+                        element.AppendChild(credite);
+                        element.AppendChild(cat);
+                        element.AppendChild(lieu);
+                        element.AppendChild(comment);
+                        element.AppendChild(banc);
+                        element.AppendChild(solde);
+                        element.AppendChild(modele);
+                        element.AppendChild(lts);
+                        element.AppendChild(km);
 
                         // Pdf is optional and goes last, index 11, as ReadOperationsBancairesAuto
                         // expects.
@@ -1886,10 +1886,10 @@ namespace ITallaVo.Services
                         {
                             XmlNode pdf = doc.CreateElement("Pdf");
                             pdf.InnerText = opeBanc.PdfLinked;
-                            truc.AppendChild(pdf);
+                            element.AppendChild(pdf);
                         }
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -1947,24 +1947,24 @@ namespace ITallaVo.Services
                         XmlNode pr = doc.CreateElement("NomPret");
                         pr.InnerText = opeBanc.NomPret;
 
-                        XmlNode truc = doc.CreateElement("DataTemplate");
+                        XmlNode element = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montant);
-                        truc.AppendChild(date);
-                        truc.AppendChild(credite);
-                        truc.AppendChild(cat);
-                        truc.AppendChild(lieu);
-                        truc.AppendChild(comment);
-                        truc.AppendChild(banc);
-                        truc.AppendChild(solde);
+                        element.AppendChild(montant);
+                        element.AppendChild(date);
+                        element.AppendChild(credite);
+                        element.AppendChild(cat);
+                        element.AppendChild(lieu);
+                        element.AppendChild(comment);
+                        element.AppendChild(banc);
+                        element.AppendChild(solde);
                         // NomDepensePrevue and NomPret are always written after NomTemplate. New
                         // templates therefore have eleven children and both optional fields are
                         // read.
-                        truc.AppendChild(nom);
-                        truc.AppendChild(dp);
-                        truc.AppendChild(pr);
+                        element.AppendChild(nom);
+                        element.AppendChild(dp);
+                        element.AppendChild(pr);
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2027,26 +2027,26 @@ namespace ITallaVo.Services
                         XmlNode pr = doc.CreateElement("NomPret");
                         pr.InnerText = opeBanc.NomPret;
 
-                        XmlNode truc = doc.CreateElement("DataTemplate");
+                        XmlNode element = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montant);
-                        truc.AppendChild(date);
-                        truc.AppendChild(credite);
-                        truc.AppendChild(cat);
-                        truc.AppendChild(lieu);
-                        truc.AppendChild(comment);
-                        truc.AppendChild(banc);
-                        truc.AppendChild(solde);
-                        truc.AppendChild(modele);
-                        truc.AppendChild(lts);
-                        truc.AppendChild(km);
+                        element.AppendChild(montant);
+                        element.AppendChild(date);
+                        element.AppendChild(credite);
+                        element.AppendChild(cat);
+                        element.AppendChild(lieu);
+                        element.AppendChild(comment);
+                        element.AppendChild(banc);
+                        element.AppendChild(solde);
+                        element.AppendChild(modele);
+                        element.AppendChild(lts);
+                        element.AppendChild(km);
                         // NomTemplate sits at index 11, after the vehicle fields, followed by the
                         // two optional names.
-                        truc.AppendChild(nom);
-                        truc.AppendChild(dp);
-                        truc.AppendChild(pr);
+                        element.AppendChild(nom);
+                        element.AppendChild(dp);
+                        element.AppendChild(pr);
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2106,23 +2106,23 @@ namespace ITallaVo.Services
                         XmlNode dp = doc.CreateElement("NomDepensePrevue");
                         dp.InnerText = opeBanc.NomDepensePrevue;
 
-                        XmlNode truc = doc.CreateElement("DataTemplate");
+                        XmlNode element = doc.CreateElement("DataTemplate");
 
-                        truc.AppendChild(montant);
-                        truc.AppendChild(date);
-                        truc.AppendChild(credite);
-                        truc.AppendChild(cat);
-                        truc.AppendChild(lieu);
-                        truc.AppendChild(comment);
-                        truc.AppendChild(banc);
-                        truc.AppendChild(solde);
+                        element.AppendChild(montant);
+                        element.AppendChild(date);
+                        element.AppendChild(credite);
+                        element.AppendChild(cat);
+                        element.AppendChild(lieu);
+                        element.AppendChild(comment);
+                        element.AppendChild(banc);
+                        element.AppendChild(solde);
                         // The destination account goes at index 8, before NomTemplate at index 9,
                         // matching ReadTemplatesOperationsBancairesInternes.
-                        truc.AppendChild(bancCredit);
-                        truc.AppendChild(nom);
-                        truc.AppendChild(dp);
+                        element.AppendChild(bancCredit);
+                        element.AppendChild(nom);
+                        element.AppendChild(dp);
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2184,21 +2184,21 @@ namespace ITallaVo.Services
                 XmlNode adrMail = doc.CreateElement("Mail");
                 adrMail.InnerText = newUser.AdrMail;
 
-                XmlNode truc = doc.CreateElement("User");
+                XmlNode element = doc.CreateElement("User");
 
                 // Same nine-child order as WriteInFileAllUsers, so ReadUsers finds the mail
                 // fields.
-                truc.AppendChild(nom);
-                truc.AppendChild(folderName);
-                truc.AppendChild(pathImage);
-                truc.AppendChild(police);
-                truc.AppendChild(back);
-                truc.AppendChild(isBandeauUsed);
-                truc.AppendChild(folderOutput);
-                truc.AppendChild(isRegisteredToNews);
-                truc.AppendChild(adrMail);
+                element.AppendChild(nom);
+                element.AppendChild(folderName);
+                element.AppendChild(pathImage);
+                element.AppendChild(police);
+                element.AppendChild(back);
+                element.AppendChild(isBandeauUsed);
+                element.AppendChild(folderOutput);
+                element.AppendChild(isRegisteredToNews);
+                element.AppendChild(adrMail);
 
-                root.AppendChild(truc);
+                root.AppendChild(element);
 
                 // sauvegarde le tout
                 doc.Save(path);
@@ -2255,28 +2255,28 @@ namespace ITallaVo.Services
                         XmlNode name = doc.CreateElement("NameUser");
                         name.InnerText = opeBanc.NameUser;
 
-                        XmlNode truc = doc.CreateElement("OpeBancaireVac");
+                        XmlNode element = doc.CreateElement("OpeBancaireVac");
 
-                        truc.AppendChild(montant);
-                        truc.AppendChild(date);
-                        truc.AppendChild(credite);
-                        truc.AppendChild(cat);
-                        truc.AppendChild(lieu);
-                        truc.AppendChild(comment);
-                        truc.AppendChild(banc);
-                        truc.AppendChild(solde);
+                        element.AppendChild(montant);
+                        element.AppendChild(date);
+                        element.AppendChild(credite);
+                        element.AppendChild(cat);
+                        element.AppendChild(lieu);
+                        element.AppendChild(comment);
+                        element.AppendChild(banc);
+                        element.AppendChild(solde);
                         // NameUser at index 8 is what ReadOperationsBancairesVacances filters on,
                         // and Pdf, if any, follows it.
-                        truc.AppendChild(name);
+                        element.AppendChild(name);
 
                         if (opeBanc.PdfLinked != null)
                         {
                             XmlNode pdf = doc.CreateElement("Pdf");
                             pdf.InnerText = opeBanc.PdfLinked;
-                            truc.AppendChild(pdf);
+                            element.AppendChild(pdf);
                         }
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2335,31 +2335,31 @@ namespace ITallaVo.Services
                         XmlNode nameUser = doc.CreateElement("NameUser");
                         nameUser.InnerText = opeBanc.NameUser;
 
-                        XmlNode truc = doc.CreateElement("OpeBancaireAutoVac");
+                        XmlNode element = doc.CreateElement("OpeBancaireAutoVac");
 
-                        truc.AppendChild(montant);
-                        truc.AppendChild(date);
-                        truc.AppendChild(credite);
-                        truc.AppendChild(cat);
-                        truc.AppendChild(lieu);
-                        truc.AppendChild(comment);
-                        truc.AppendChild(banc);
-                        truc.AppendChild(solde);
-                        truc.AppendChild(modele);
-                        truc.AppendChild(lts);
-                        truc.AppendChild(km);
+                        element.AppendChild(montant);
+                        element.AppendChild(date);
+                        element.AppendChild(credite);
+                        element.AppendChild(cat);
+                        element.AppendChild(lieu);
+                        element.AppendChild(comment);
+                        element.AppendChild(banc);
+                        element.AppendChild(solde);
+                        element.AppendChild(modele);
+                        element.AppendChild(lts);
+                        element.AppendChild(km);
                         // NameUser goes at index 11, after the vehicle fields, where
                         // ReadOperationsBancairesAutoVacances filters.
-                        truc.AppendChild(nameUser);
+                        element.AppendChild(nameUser);
 
                         if (opeBanc.PdfLinked != null)
                         {
                             XmlNode pdf = doc.CreateElement("Pdf");
                             pdf.InnerText = opeBanc.PdfLinked;
-                            truc.AppendChild(pdf);
+                            element.AppendChild(pdf);
                         }
 
-                        root.AppendChild(truc);
+                        root.AppendChild(element);
 
                         // sauvegarde le tout
                         doc.Save(path);
@@ -2407,20 +2407,20 @@ namespace ITallaVo.Services
                     XmlNode nomCompte = doc.CreateElement("NomCompte");
                     nomCompte.InnerText = depense.AccountName;
 
-                    XmlNode truc = doc.CreateElement("DepensePrevue");
+                    XmlNode element = doc.CreateElement("DepensePrevue");
 
                     // The order follows ReadDepensesPrevues: name, first date, expected amount,
                     // current amount, count, last spending, account. Only the element name and
                     // append order count.
-                    truc.AppendChild(nomDepense);
-                    truc.AppendChild(dateFirstTime);
-                    truc.AppendChild(expectedAmount);
-                    truc.AppendChild(currentAmount);
-                    truc.AppendChild(countByYears);
-                    truc.AppendChild(lastSpending);
-                    truc.AppendChild(nomCompte);
+                    element.AppendChild(nomDepense);
+                    element.AppendChild(dateFirstTime);
+                    element.AppendChild(expectedAmount);
+                    element.AppendChild(currentAmount);
+                    element.AppendChild(countByYears);
+                    element.AppendChild(lastSpending);
+                    element.AppendChild(nomCompte);
 
-                    root.AppendChild(truc);
+                    root.AppendChild(element);
 
                     // sauvegarde le tout
                     doc.Save(path);
@@ -2564,20 +2564,20 @@ namespace ITallaVo.Services
                     XmlNode datePret = doc.CreateElement("DatePret");
                     datePret.InnerText = pret.DatePret + "";
 
-                    XmlNode truc = doc.CreateElement("Pret");
+                    XmlNode element = doc.CreateElement("Pret");
 
                     // Append order matches the read indexes in ReadAllPrets, with DatePret last at
                     // index 7.
-                    truc.AppendChild(nomPret);
-                    truc.AppendChild(montantEmprunte);
-                    truc.AppendChild(mensualite);
-                    truc.AppendChild(dureeNbMois);
-                    truc.AppendChild(enCours);
-                    truc.AppendChild(montantVerse);
-                    truc.AppendChild(nbMensualitesPayees);
-                    truc.AppendChild(datePret);
+                    element.AppendChild(nomPret);
+                    element.AppendChild(montantEmprunte);
+                    element.AppendChild(mensualite);
+                    element.AppendChild(dureeNbMois);
+                    element.AppendChild(enCours);
+                    element.AppendChild(montantVerse);
+                    element.AppendChild(nbMensualitesPayees);
+                    element.AppendChild(datePret);
 
-                    root.AppendChild(truc);
+                    root.AppendChild(element);
 
                     // sauvegarde le tout
                     doc.Save(path);
