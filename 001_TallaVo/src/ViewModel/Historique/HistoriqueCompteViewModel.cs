@@ -119,7 +119,7 @@ namespace TallaVo.ViewModel.Historique
         /// <summary>
         /// Stringe représentant l'Uri de l'image associée aux comptes bancaires
         /// </summary>
-        private string bb;
+        private string uriCpteBancaire;
         #endregion
 
         #region Constructor
@@ -261,8 +261,8 @@ namespace TallaVo.ViewModel.Historique
         /// </summary>
         public string UriCpteBancaire
         {
-            get { return bb; }
-            set { bb = value; }
+            get { return uriCpteBancaire; }
+            set { uriCpteBancaire = value; }
         }
 
         /// <summary>
