@@ -549,26 +549,26 @@ namespace TallaVo.ViewModel.Historique
                     // live only in myOpesAuto and myOpesAutoVac. The selected row's position among
                     // the vehicle rows is found by subtracting the number of non-vehicle rows up
                     // to and including the selection.
-                    int numNull = 0;
-                    int j2 = 0;
+                    int nbLignesNonAuto = 0;
+                    int ligne = 0;
                     // Counts the non-vehicle rows from the top of the list up to the selected
                     // index, inclusive. For example, with rows [other, car, car] and index 2
-                    // selected, numNull is 1, so the selection is the second vehicle row (rank 1,
+                    // selected, nbLignesNonAuto is 1, so the selection is the second vehicle row (rank 1,
                     // counting from 0).
-                    while (j2 <= SelectedOpeIndex)
+                    while (ligne <= SelectedOpeIndex)
                     {
-                        if (!IsSelectedCarCategory(ListeComptesAffiches.ElementAt(j2).Categorie))
+                        if (!IsSelectedCarCategory(ListeComptesAffiches.ElementAt(ligne).Categorie))
                         {
-                            numNull++;
+                            nbLignesNonAuto++;
                         }
-                        j2++;
+                        ligne++;
                     }
                     // Walks the two vehicle lists as a merge on DateOperation, advancing in
                     // whichever list has the earlier next date. This mirrors the date order of the
                     // displayed list, so after rank + 1 steps i or k points at the selected
                     // operation, and isVacances tells which list holds it. i and k start at -1
                     // because each step looks at element i + 1 or k + 1 before moving to it.
-                    while (j <= SelectedOpeIndex - numNull && i < myOpesAuto.Count && k < myOpesAutoVac.Count)
+                    while (j <= SelectedOpeIndex - nbLignesNonAuto && i < myOpesAuto.Count && k < myOpesAutoVac.Count)
                     {
                         if (i + 1 < myOpesAuto.Count && k + 1 < myOpesAutoVac.Count)
                         {
@@ -602,7 +602,7 @@ namespace TallaVo.ViewModel.Historique
                     }
                     // Details are shown only when the walk took exactly rank + 1 steps. Otherwise
                     // nothing is displayed.
-                    if (j == SelectedOpeIndex + 1 - numNull)
+                    if (j == SelectedOpeIndex + 1 - nbLignesNonAuto)
                     {
                         if (isVacances)
                         {
