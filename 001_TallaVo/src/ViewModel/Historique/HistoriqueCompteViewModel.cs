@@ -710,17 +710,16 @@ namespace TallaVo.ViewModel.Historique
                             //Ajout des informations lues dans l'ObservableCollection pour un affichage dans la liste déroulante
                             foreach (OperationBancaire ope in myOps)
                             {
-                                OperationBancaire opeRecup = ope;
                                 // The reader is given the same dates, but the range and the
                                 // account name are checked again here. Only operations of the
                                 // selected account that fall within [DateDeb, DateFin] are kept.
-                                if (opeRecup.DateOperation >= DateDeb && opeRecup.DateOperation <= DateFin)
+                                if (ope.DateOperation >= DateDeb && ope.DateOperation <= DateFin)
                                 {
-                                    if (opeRecup.NomCompteBancaire == SelectedAccountKey)
+                                    if (ope.NomCompteBancaire == SelectedAccountKey)
                                     {
                                         //Ajout au début si pas de compte déjà créé
                                         int j = 0;
-                                        while (j < ListeComptesAffiches.Count && ListeComptesAffiches.ElementAt(j).DateOperation < opeRecup.DateOperation)
+                                        while (j < ListeComptesAffiches.Count && ListeComptesAffiches.ElementAt(j).DateOperation < ope.DateOperation)
                                         {
                                             j++;
                                         }
@@ -728,19 +727,19 @@ namespace TallaVo.ViewModel.Historique
                                         // before it is stored. The total, the displayed rows and
                                         // the PDF tables all show signed amounts: a debit of 12.5
                                         // appears as -12.5.
-                                        if (!opeRecup.IsCredite)
+                                        if (!ope.IsCredite)
                                         {
-                                            opeRecup.Montant = -opeRecup.Montant;
+                                            ope.Montant = -ope.Montant;
                                         }
                                         if (j == ListeComptesAffiches.Count)
                                         {
-                                            ListeComptesAffiches.Add(new OperationBancaireAffichee(opeRecup));
+                                            ListeComptesAffiches.Add(new OperationBancaireAffichee(ope));
                                         }
                                         else
                                         {
-                                            ListeComptesAffiches.Insert(j, new OperationBancaireAffichee(opeRecup));
+                                            ListeComptesAffiches.Insert(j, new OperationBancaireAffichee(ope));
                                         }
-                                        myOpes.Add(opeRecup);
+                                        myOpes.Add(ope);
                                     }
                                 }
                             }
@@ -854,9 +853,7 @@ namespace TallaVo.ViewModel.Historique
                             double total = 0;
                             foreach (OperationBancaireAffichee ope in ListeComptesAffiches)
                             {
-                                OperationBancaireAffichee opeReel = ope;
-
-                                total += opeReel.Montant;
+                                total += ope.Montant;
                             }
                             MontantGlobal = lang.Total + ": " + Math.Round(total,2) + " €";
                         }
