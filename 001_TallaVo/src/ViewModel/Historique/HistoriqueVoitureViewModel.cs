@@ -655,8 +655,8 @@ namespace TallaVo.ViewModel.Historique
                         // Building the TallaVoException is the only handling of a failed open;
                         // it is given the error code, the message, the path tried and the user
                         // folder.
-                        string bankPath = FilesManager.GetPathUser();
-                        TallaVoException ce = new TallaVoException("CGN-008", e.Message, lang.ErrorCantOpenPdf + "\n" + lang.CheckPdfLocation + "\n" + pdfPath, bankPath);
+                        string pathUser = FilesManager.GetPathUser();
+                        TallaVoException ce = new TallaVoException("CGN-008", e.Message, lang.ErrorCantOpenPdf + "\n" + lang.CheckPdfLocation + "\n" + pdfPath, pathUser);
                     }
                 }
             }
@@ -750,8 +750,8 @@ namespace TallaVo.ViewModel.Historique
                             // Si un utilisateur est sélectionné, on ajoute ses opérations.
                             if (this.UserSelectedKey != this.UserList.Keys.ElementAt(0))
                             {
-                                List<OpeBancaireAutoVacances> myOpeListEcarts = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(this.DateDeb, this.DateFin, this.UserSelectedKey);
-                                myOpeList.AddRange(myOpeListEcarts);
+                                List<OpeBancaireAutoVacances> myOpeListUser = ViewModelLocator.ServiceFileXMLHandler.ReadOperationsBancairesAutoVacances(this.DateDeb, this.DateFin, this.UserSelectedKey);
+                                myOpeList.AddRange(myOpeListUser);
                             }
 
                             foreach (OpeBancaireAutoVacances ope in myOpeList)
