@@ -1058,32 +1058,32 @@ namespace TallaVo.ViewModel.Encodages
                 // template, picked by the name shown at that position in TemplatesOperations.
                 if (value > 0)
                 {
-                    TemplateOperationBancaireAuto tmp = this.ListeTemplatesOperations[this.TemplatesOperations.ElementAt(value)];
+                    TemplateOperationBancaireAuto template = this.ListeTemplatesOperations[this.TemplatesOperations.ElementAt(value)];
 
-                    this.SelectedAccountKey = tmp.NomCompteBancaire;
+                    this.SelectedAccountKey = template.NomCompteBancaire;
 
                     // A stored zero amount, km or litres count means "not set" in a template, so
                     // the field is either left empty or left untouched.
-                    if (tmp.Montant != 0)
+                    if (template.Montant != 0)
                     {
-                        this.Montant = tmp.Montant + string.Empty;
+                        this.Montant = template.Montant + string.Empty;
                     }
                     else
                     {
                         this.Montant = string.Empty;
                     }
 
-                    DicoCategories tmpDC = new DicoCategories();
+                    DicoCategories dico = new DicoCategories();
 
                     // The category decides which radio is set. Setting it fills ListeOpeEntretien,
                     // and only then can SelectedEntretien be matched.
-                    if (DicoCategories.CARBURANT_AUTO == tmp.Categorie)
+                    if (DicoCategories.CARBURANT_AUTO == template.Categorie)
                     {
                         this.IsCarburant = true;
                     }
                     else
                     {
-                        if (tmpDC.EntretienCategoriesAuto.Contains(tmp.Categorie))
+                        if (dico.EntretienCategoriesAuto.Contains(template.Categorie))
                         {
                             this.IsEntretien = true;
                         }
@@ -1093,33 +1093,33 @@ namespace TallaVo.ViewModel.Encodages
                         }
                     }
 
-                    this.SelectedEntretien = tmp.Categorie;
+                    this.SelectedEntretien = template.Categorie;
 
-                    this.Commentaire = tmp.Commentaire;
-                    this.Lieu = tmp.Lieu;
-                    this.SelectedCarKey = tmp.ModeleVoiture;
+                    this.Commentaire = template.Commentaire;
+                    this.Lieu = template.Lieu;
+                    this.SelectedCarKey = template.ModeleVoiture;
 
-                    if (tmp.KmCompteur != 0)
+                    if (template.KmCompteur != 0)
                     {
-                        this.KMParcourus = tmp.KmCompteur + string.Empty;
+                        this.KMParcourus = template.KmCompteur + string.Empty;
                     }
-                    if (tmp.LitresAchetes != 0)
+                    if (template.LitresAchetes != 0)
                     {
-                        this.LitresAchetes = tmp.LitresAchetes + string.Empty;
+                        this.LitresAchetes = template.LitresAchetes + string.Empty;
                     }
 
                     // A template is always either a credit or a debit, never neither.
-                    this.IsCredite = tmp.IsCredite;
-                    this.IsDebite = !tmp.IsCredite;
+                    this.IsCredite = template.IsCredite;
+                    this.IsDebite = !template.IsCredite;
 
-                    if (tmp.NomDepensePrevue != null && tmp.NomDepensePrevue != string.Empty)
+                    if (template.NomDepensePrevue != null && template.NomDepensePrevue != string.Empty)
                     {
-                        this.SelectedDepenseKey = tmp.NomDepensePrevue;
+                        this.SelectedDepenseKey = template.NomDepensePrevue;
                     }
 
-                    if (tmp.NomPret != null && tmp.NomPret != string.Empty)
+                    if (template.NomPret != null && template.NomPret != string.Empty)
                     {
-                        this.SelectedPretKey = tmp.NomPret;
+                        this.SelectedPretKey = template.NomPret;
                     }
                 }
 
