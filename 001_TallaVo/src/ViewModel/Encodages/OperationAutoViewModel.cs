@@ -1790,12 +1790,12 @@ namespace TallaVo.ViewModel.Encodages
                 {
                     if (ope.IsCredite)
                     {
-                        double oldMontant = double.Parse(this.selectedDepense.SpendingMonthly.Remove(this.selectedDepense.SpendingMonthly.Length - 2));
+                        double totalMensuel = double.Parse(this.selectedDepense.SpendingMonthly.Remove(this.selectedDepense.SpendingMonthly.Length - 2));
                         // When the credited amount is larger than the total monthly spending, the
                         // surplus is shared equally among the real spendings. The count leaves out
                         // the "choose" entry and the "pay all" entry. Example: 300 credited
                         // against 240 due over 3 spendings gives (300 - 240) / 3 = 20 extra each.
-                        double montantAdd = (montant - oldMontant) / (ListeDepensesAffichees.Count - 2);
+                        double montantAdd = (montant - totalMensuel) / (ListeDepensesAffichees.Count - 2);
 
                         if (montantAdd >= 0)
                         {
@@ -1830,14 +1830,14 @@ namespace TallaVo.ViewModel.Encodages
                                 if (name != SpendingManager.CHOOSE_SPENDING &&
                                         name != SpendingManager.PAYMENT_ALL_SPENDINGS && tmpAff != null)
                                 {
-                                    double expectedAmount = double.Parse(tmpAff.SpendingMonthly.Remove(tmpAff.SpendingMonthly.Length - 2));
-                                    if (montant - expectedAmount >= 0)
+                                    double montantMensuel = double.Parse(tmpAff.SpendingMonthly.Remove(tmpAff.SpendingMonthly.Length - 2));
+                                    if (montant - montantMensuel >= 0)
                                     {
-                                        tmpAff.CurrentAmount += expectedAmount;
-                                        montant -= expectedAmount;
+                                        tmpAff.CurrentAmount += montantMensuel;
+                                        montant -= montantMensuel;
                                         SpendingManager.UpdateSpending(tmpAff);
                                     }
-                                    else if (montant - expectedAmount < 0 && montant > 0)
+                                    else if (montant - montantMensuel < 0 && montant > 0)
                                     {
                                         tmpAff.CurrentAmount += montant;
                                         montant = 0;
