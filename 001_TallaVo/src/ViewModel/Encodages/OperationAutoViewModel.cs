@@ -1940,13 +1940,13 @@ namespace TallaVo.ViewModel.Encodages
 
         private void HandleNewTemplate(OperationBancaireAuto opeBanc)
         {
-            string retour = ViewModelLocator.ServiceMessageBox.AskInfosToUser(lang.TemplateName, lang.NewTemplate, string.Empty);
+            string nomTemplate = ViewModelLocator.ServiceMessageBox.AskInfosToUser(lang.TemplateName, lang.NewTemplate, string.Empty);
 
-            if (retour != string.Empty)
+            if (nomTemplate != string.Empty)
             {
                 // A template name must be unique. After a duplicate or an empty name, the user may
                 // try again, and this repeats until they decline.
-                if (this.TemplatesOperations.Contains(retour))
+                if (this.TemplatesOperations.Contains(nomTemplate))
                 {
                     CustomDialogResults mr = ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.TemplateAlreadyExistsTryAgain, lang.ErrorTemplateName, CustomDialogIcons.Question);
                     if (mr == CustomDialogResults.Yes)
@@ -1958,11 +1958,11 @@ namespace TallaVo.ViewModel.Encodages
                 {
                     // The selected loan key is stored with the template, so reloading the template
                     // selects that loan again.
-                    TemplateOperationBancaireAuto template = new TemplateOperationBancaireAuto(opeBanc, retour, SelectedPretKey);
+                    TemplateOperationBancaireAuto template = new TemplateOperationBancaireAuto(opeBanc, nomTemplate, SelectedPretKey);
                     ViewModelLocator.ServiceFileXMLHandler.WriteInFileTemplateOpeBancaireAuto(template);
-                    this.ListeTemplatesOperations.Add(retour, template);
+                    this.ListeTemplatesOperations.Add(nomTemplate, template);
 
-                    this.TemplatesOperations.Add(retour);
+                    this.TemplatesOperations.Add(nomTemplate);
                     this.MsgConfirm = lang.MsgConfirmTemplateAdded + "\n";
                     this.IsNewTemplateOperation = false;
 
@@ -1973,8 +1973,8 @@ namespace TallaVo.ViewModel.Encodages
             }
             else
             {
-                CustomDialogResults retour2 = ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.NoValidTemplateNameTryAgain, lang.ErrorTemplateName, CustomDialogIcons.Question);
-                if (retour2 == CustomDialogResults.Yes)
+                CustomDialogResults reponse = ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.NoValidTemplateNameTryAgain, lang.ErrorTemplateName, CustomDialogIcons.Question);
+                if (reponse == CustomDialogResults.Yes)
                 {
                     this.HandleNewTemplate(opeBanc);
                 }
