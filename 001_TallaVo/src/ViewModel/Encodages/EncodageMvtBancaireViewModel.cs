@@ -918,10 +918,10 @@ namespace TallaVo.ViewModel.Encodages
         {
             if (oldTemplate != null)
             {
-                bool isRemoved = this.ListeTemplatesOperations.Remove(oldTemplate);
+                this.ListeTemplatesOperations.Remove(oldTemplate);
                 // The template is removed from both the dictionary and the displayed list, so the
                 // index-based lookup in IndexTemplateOperation still lines up.
-                isRemoved = this.TemplatesOperations.Remove(oldTemplate);
+                this.TemplatesOperations.Remove(oldTemplate);
             }
         }
 

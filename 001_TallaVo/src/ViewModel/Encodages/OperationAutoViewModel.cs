@@ -1300,8 +1300,8 @@ namespace TallaVo.ViewModel.Encodages
 
         private void DeleteTemplate(string oldTemplate)
         {
-            bool retour = this.ListeTemplatesOperations.Remove(oldTemplate);
-            retour = this.TemplatesOperations.Remove(oldTemplate);
+            this.ListeTemplatesOperations.Remove(oldTemplate);
+            this.TemplatesOperations.Remove(oldTemplate);
         }
 
         private void HandleNewUser()
