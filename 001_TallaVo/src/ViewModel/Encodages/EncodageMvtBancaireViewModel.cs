@@ -1041,8 +1041,8 @@ namespace TallaVo.ViewModel.Encodages
             {
                 // L'ancienne entrée du total est retirée d'abord : elle n'est ni listée une
                 // seconde fois ni comptée dans le nouveau total.
-                int key = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
-                if (key > -1)
+                int index = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
+                if (index > -1)
                 {
                     this.ListeDepenses.Remove(SpendingManager.PAYMENT_ALL_SPENDINGS);
                 }
