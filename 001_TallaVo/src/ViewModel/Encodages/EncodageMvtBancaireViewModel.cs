@@ -1403,11 +1403,10 @@ namespace TallaVo.ViewModel.Encodages
             {
                 tempMontant = double.Parse(this.Montant);
             }
-            bool tempIsCredite = this.IsCredite;
             OperationBancaire tempOpeBanc = new OperationBancaire()
             {
                 NomCompteBancaire = AccountsManager.CHOOSE_ACCOUNT,
-                IsCredite = tempIsCredite,
+                IsCredite = this.IsCredite,
                 DateOperation = new DateTime(this.DateOperation.Year, this.DateOperation.Month, this.DateOperation.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second, DateTime.Now.Millisecond),
                 Montant = tempMontant,
                 Categorie = this.SelectedCategory,
