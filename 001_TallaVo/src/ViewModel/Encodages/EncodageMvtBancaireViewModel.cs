@@ -934,15 +934,15 @@ namespace TallaVo.ViewModel.Encodages
 
         private void HandleNewUser()
         {
-            Dictionary<string, TemplateOperationBancaire> tempsOperation = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancaires();
+            Dictionary<string, TemplateOperationBancaire> templatesLus = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancaires();
             this.TemplatesOperations = new ObservableCollection<string>();
             this.TemplatesOperations.Add(CHOIX_TEMPLATE);
             this.ListeTemplatesOperations = new Dictionary<string, TemplateOperationBancaire>();
             this.ListeTemplatesOperations.Add(CHOIX_TEMPLATE, null);
-            for (int i = 0; i < tempsOperation.Count; i++)
+            for (int i = 0; i < templatesLus.Count; i++)
             {
-                this.ListeTemplatesOperations.Add(tempsOperation.ElementAt(i).Key, tempsOperation.ElementAt(i).Value);
-                this.TemplatesOperations.Add(tempsOperation.ElementAt(i).Key);
+                this.ListeTemplatesOperations.Add(templatesLus.ElementAt(i).Key, templatesLus.ElementAt(i).Value);
+                this.TemplatesOperations.Add(templatesLus.ElementAt(i).Key);
             }
             // Resetting to 0 shows the placeholder without filling the form.
             this.IndexTemplateOperation = 0;

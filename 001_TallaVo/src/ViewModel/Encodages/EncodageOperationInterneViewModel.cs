@@ -472,12 +472,12 @@ namespace TallaVo.ViewModel.Encodages
 
         private void HandleNewUser()
         {
-            Dictionary<string, OperationBancaireInterne> tempsOperation = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancairesInternes();
+            Dictionary<string, OperationBancaireInterne> templatesLus = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancairesInternes();
             this.TemplatesOperations = new ObservableCollection<string>();
             this.TemplatesOperations.Add(CHOIX_TEMPLATE);
             this.ListeTemplatesOperations = new Dictionary<string, OperationBancaireInterne>();
             this.ListeTemplatesOperations.Add(CHOIX_TEMPLATE, null);
-            foreach (KeyValuePair<string, OperationBancaireInterne> template in tempsOperation)
+            foreach (KeyValuePair<string, OperationBancaireInterne> template in templatesLus)
             {
                 this.ListeTemplatesOperations.Add(template.Key, template.Value);
                 this.TemplatesOperations.Add(template.Key);
