@@ -350,38 +350,38 @@ namespace TallaVo.ViewModel.Encodages
         private List<LeveePoubelle> TriPeseesParDate(List<LeveePoubelle> listePeseesRecup)
         {
             //on fait une liste qui copie listePesees sans insert la pesees suivante. De cette manière, mémorisation de l'accumulation
-            List<LeveePoubelle> listePesess = new List<LeveePoubelle>();
+            List<LeveePoubelle> peseesTriees = new List<LeveePoubelle>();
 
             int iter;
             foreach (LeveePoubelle item in listePeseesRecup)
             {
                 iter = 0;
                 //verif si on depasse
-                while (iter < listePesess.Count && item.DateLevee >= listePesess.ElementAt(iter).DateLevee)
+                while (iter < peseesTriees.Count && item.DateLevee >= peseesTriees.ElementAt(iter).DateLevee)
                 {
                     iter++;
                 }
                 //cas liste vide
-                if (0 == listePesess.Count)
+                if (0 == peseesTriees.Count)
                 {
-                    listePesess.Add(item);
+                    peseesTriees.Add(item);
                 }     
                 //si c'est dernier on ajoute, sinon on insert pour garder l'ordre chrono
                 else
                 {
                     // After the scan, when iter equals Count the item's date is at least the last
                     // date, so Insert at Count also appends; both branches give the same result.
-                    if (iter == listePesess.Count && item.DateLevee > listePesess.ElementAt(iter-1).DateLevee)
+                    if (iter == peseesTriees.Count && item.DateLevee > peseesTriees.ElementAt(iter-1).DateLevee)
                     {
-                        listePesess.Add(item);
+                        peseesTriees.Add(item);
                     }
                     else
                     {
-                        listePesess.Insert(iter, item);
+                        peseesTriees.Insert(iter, item);
                     }     
                 }                
             }
-            return listePesess;
+            return peseesTriees;
         }
 
         /// <summary>
