@@ -918,10 +918,10 @@ namespace TallaVo.ViewModel.Encodages
         {
             if (oldTemplate != null)
             {
-                bool isRemoved = this.ListeTemplatesOperations.Remove(oldTemplate);
+                this.ListeTemplatesOperations.Remove(oldTemplate);
                 // The template is removed from both the dictionary and the displayed list, so the
                 // index-based lookup in IndexTemplateOperation still lines up.
-                isRemoved = this.TemplatesOperations.Remove(oldTemplate);
+                this.TemplatesOperations.Remove(oldTemplate);
             }
         }
 
@@ -934,15 +934,15 @@ namespace TallaVo.ViewModel.Encodages
 
         private void HandleNewUser()
         {
-            Dictionary<string, TemplateOperationBancaire> tempsOperation = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancaires();
+            Dictionary<string, TemplateOperationBancaire> templatesLus = ViewModelLocator.ServiceFileXMLHandler.ReadTemplatesOperationsBancaires();
             this.TemplatesOperations = new ObservableCollection<string>();
             this.TemplatesOperations.Add(CHOIX_TEMPLATE);
             this.ListeTemplatesOperations = new Dictionary<string, TemplateOperationBancaire>();
             this.ListeTemplatesOperations.Add(CHOIX_TEMPLATE, null);
-            for (int i = 0; i < tempsOperation.Count; i++)
+            for (int i = 0; i < templatesLus.Count; i++)
             {
-                this.ListeTemplatesOperations.Add(tempsOperation.ElementAt(i).Key, tempsOperation.ElementAt(i).Value);
-                this.TemplatesOperations.Add(tempsOperation.ElementAt(i).Key);
+                this.ListeTemplatesOperations.Add(templatesLus.ElementAt(i).Key, templatesLus.ElementAt(i).Value);
+                this.TemplatesOperations.Add(templatesLus.ElementAt(i).Key);
             }
             // Resetting to 0 shows the placeholder without filling the form.
             this.IndexTemplateOperation = 0;
@@ -1041,8 +1041,8 @@ namespace TallaVo.ViewModel.Encodages
             {
                 // L'ancienne entrée du total est retirée d'abord : elle n'est ni listée une
                 // seconde fois ni comptée dans le nouveau total.
-                int key = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
-                if (key > -1)
+                int index = this.ListeDepenses.Keys.ToList().IndexOf(SpendingManager.PAYMENT_ALL_SPENDINGS);
+                if (index > -1)
                 {
                     this.ListeDepenses.Remove(SpendingManager.PAYMENT_ALL_SPENDINGS);
                 }
@@ -1403,11 +1403,10 @@ namespace TallaVo.ViewModel.Encodages
             {
                 tempMontant = double.Parse(this.Montant);
             }
-            bool tempIsCredite = this.IsCredite;
             OperationBancaire tempOpeBanc = new OperationBancaire()
             {
                 NomCompteBancaire = AccountsManager.CHOOSE_ACCOUNT,
-                IsCredite = tempIsCredite,
+                IsCredite = this.IsCredite,
                 DateOperation = new DateTime(this.DateOperation.Year, this.DateOperation.Month, this.DateOperation.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second, DateTime.Now.Millisecond),
                 Montant = tempMontant,
                 Categorie = this.SelectedCategory,

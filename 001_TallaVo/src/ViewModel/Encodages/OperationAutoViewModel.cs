@@ -1058,32 +1058,32 @@ namespace TallaVo.ViewModel.Encodages
                 // template, picked by the name shown at that position in TemplatesOperations.
                 if (value > 0)
                 {
-                    TemplateOperationBancaireAuto tmp = this.ListeTemplatesOperations[this.TemplatesOperations.ElementAt(value)];
+                    TemplateOperationBancaireAuto template = this.ListeTemplatesOperations[this.TemplatesOperations.ElementAt(value)];
 
-                    this.SelectedAccountKey = tmp.NomCompteBancaire;
+                    this.SelectedAccountKey = template.NomCompteBancaire;
 
                     // A stored zero amount, km or litres count means "not set" in a template, so
                     // the field is either left empty or left untouched.
-                    if (tmp.Montant != 0)
+                    if (template.Montant != 0)
                     {
-                        this.Montant = tmp.Montant + string.Empty;
+                        this.Montant = template.Montant + string.Empty;
                     }
                     else
                     {
                         this.Montant = string.Empty;
                     }
 
-                    DicoCategories tmpDC = new DicoCategories();
+                    DicoCategories dico = new DicoCategories();
 
                     // The category decides which radio is set. Setting it fills ListeOpeEntretien,
                     // and only then can SelectedEntretien be matched.
-                    if (DicoCategories.CARBURANT_AUTO == tmp.Categorie)
+                    if (DicoCategories.CARBURANT_AUTO == template.Categorie)
                     {
                         this.IsCarburant = true;
                     }
                     else
                     {
-                        if (tmpDC.EntretienCategoriesAuto.Contains(tmp.Categorie))
+                        if (dico.EntretienCategoriesAuto.Contains(template.Categorie))
                         {
                             this.IsEntretien = true;
                         }
@@ -1093,33 +1093,33 @@ namespace TallaVo.ViewModel.Encodages
                         }
                     }
 
-                    this.SelectedEntretien = tmp.Categorie;
+                    this.SelectedEntretien = template.Categorie;
 
-                    this.Commentaire = tmp.Commentaire;
-                    this.Lieu = tmp.Lieu;
-                    this.SelectedCarKey = tmp.ModeleVoiture;
+                    this.Commentaire = template.Commentaire;
+                    this.Lieu = template.Lieu;
+                    this.SelectedCarKey = template.ModeleVoiture;
 
-                    if (tmp.KmCompteur != 0)
+                    if (template.KmCompteur != 0)
                     {
-                        this.KMParcourus = tmp.KmCompteur + string.Empty;
+                        this.KMParcourus = template.KmCompteur + string.Empty;
                     }
-                    if (tmp.LitresAchetes != 0)
+                    if (template.LitresAchetes != 0)
                     {
-                        this.LitresAchetes = tmp.LitresAchetes + string.Empty;
+                        this.LitresAchetes = template.LitresAchetes + string.Empty;
                     }
 
                     // A template is always either a credit or a debit, never neither.
-                    this.IsCredite = tmp.IsCredite;
-                    this.IsDebite = !tmp.IsCredite;
+                    this.IsCredite = template.IsCredite;
+                    this.IsDebite = !template.IsCredite;
 
-                    if (tmp.NomDepensePrevue != null && tmp.NomDepensePrevue != string.Empty)
+                    if (template.NomDepensePrevue != null && template.NomDepensePrevue != string.Empty)
                     {
-                        this.SelectedDepenseKey = tmp.NomDepensePrevue;
+                        this.SelectedDepenseKey = template.NomDepensePrevue;
                     }
 
-                    if (tmp.NomPret != null && tmp.NomPret != string.Empty)
+                    if (template.NomPret != null && template.NomPret != string.Empty)
                     {
-                        this.SelectedPretKey = tmp.NomPret;
+                        this.SelectedPretKey = template.NomPret;
                     }
                 }
 
@@ -1300,8 +1300,8 @@ namespace TallaVo.ViewModel.Encodages
 
         private void DeleteTemplate(string oldTemplate)
         {
-            bool retour = this.ListeTemplatesOperations.Remove(oldTemplate);
-            retour = this.TemplatesOperations.Remove(oldTemplate);
+            this.ListeTemplatesOperations.Remove(oldTemplate);
+            this.TemplatesOperations.Remove(oldTemplate);
         }
 
         private void HandleNewUser()
@@ -1790,12 +1790,12 @@ namespace TallaVo.ViewModel.Encodages
                 {
                     if (ope.IsCredite)
                     {
-                        double oldMontant = double.Parse(this.selectedDepense.SpendingMonthly.Remove(this.selectedDepense.SpendingMonthly.Length - 2));
+                        double totalMensuel = double.Parse(this.selectedDepense.SpendingMonthly.Remove(this.selectedDepense.SpendingMonthly.Length - 2));
                         // When the credited amount is larger than the total monthly spending, the
                         // surplus is shared equally among the real spendings. The count leaves out
                         // the "choose" entry and the "pay all" entry. Example: 300 credited
                         // against 240 due over 3 spendings gives (300 - 240) / 3 = 20 extra each.
-                        double montantAdd = (montant - oldMontant) / (ListeDepensesAffichees.Count - 2);
+                        double montantAdd = (montant - totalMensuel) / (ListeDepensesAffichees.Count - 2);
 
                         if (montantAdd >= 0)
                         {
@@ -1830,14 +1830,14 @@ namespace TallaVo.ViewModel.Encodages
                                 if (name != SpendingManager.CHOOSE_SPENDING &&
                                         name != SpendingManager.PAYMENT_ALL_SPENDINGS && tmpAff != null)
                                 {
-                                    double expectedAmount = double.Parse(tmpAff.SpendingMonthly.Remove(tmpAff.SpendingMonthly.Length - 2));
-                                    if (montant - expectedAmount >= 0)
+                                    double montantMensuel = double.Parse(tmpAff.SpendingMonthly.Remove(tmpAff.SpendingMonthly.Length - 2));
+                                    if (montant - montantMensuel >= 0)
                                     {
-                                        tmpAff.CurrentAmount += expectedAmount;
-                                        montant -= expectedAmount;
+                                        tmpAff.CurrentAmount += montantMensuel;
+                                        montant -= montantMensuel;
                                         SpendingManager.UpdateSpending(tmpAff);
                                     }
-                                    else if (montant - expectedAmount < 0 && montant > 0)
+                                    else if (montant - montantMensuel < 0 && montant > 0)
                                     {
                                         tmpAff.CurrentAmount += montant;
                                         montant = 0;
@@ -1940,13 +1940,13 @@ namespace TallaVo.ViewModel.Encodages
 
         private void HandleNewTemplate(OperationBancaireAuto opeBanc)
         {
-            string retour = ViewModelLocator.ServiceMessageBox.AskInfosToUser(lang.TemplateName, lang.NewTemplate, string.Empty);
+            string nomTemplate = ViewModelLocator.ServiceMessageBox.AskInfosToUser(lang.TemplateName, lang.NewTemplate, string.Empty);
 
-            if (retour != string.Empty)
+            if (nomTemplate != string.Empty)
             {
                 // A template name must be unique. After a duplicate or an empty name, the user may
                 // try again, and this repeats until they decline.
-                if (this.TemplatesOperations.Contains(retour))
+                if (this.TemplatesOperations.Contains(nomTemplate))
                 {
                     CustomDialogResults mr = ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.TemplateAlreadyExistsTryAgain, lang.ErrorTemplateName, CustomDialogIcons.Question);
                     if (mr == CustomDialogResults.Yes)
@@ -1958,11 +1958,11 @@ namespace TallaVo.ViewModel.Encodages
                 {
                     // The selected loan key is stored with the template, so reloading the template
                     // selects that loan again.
-                    TemplateOperationBancaireAuto template = new TemplateOperationBancaireAuto(opeBanc, retour, SelectedPretKey);
+                    TemplateOperationBancaireAuto template = new TemplateOperationBancaireAuto(opeBanc, nomTemplate, SelectedPretKey);
                     ViewModelLocator.ServiceFileXMLHandler.WriteInFileTemplateOpeBancaireAuto(template);
-                    this.ListeTemplatesOperations.Add(retour, template);
+                    this.ListeTemplatesOperations.Add(nomTemplate, template);
 
-                    this.TemplatesOperations.Add(retour);
+                    this.TemplatesOperations.Add(nomTemplate);
                     this.MsgConfirm = lang.MsgConfirmTemplateAdded + "\n";
                     this.IsNewTemplateOperation = false;
 
@@ -1973,8 +1973,8 @@ namespace TallaVo.ViewModel.Encodages
             }
             else
             {
-                CustomDialogResults retour2 = ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.NoValidTemplateNameTryAgain, lang.ErrorTemplateName, CustomDialogIcons.Question);
-                if (retour2 == CustomDialogResults.Yes)
+                CustomDialogResults reponse = ViewModelLocator.ServiceMessageBox.ShowYesNo(lang.NoValidTemplateNameTryAgain, lang.ErrorTemplateName, CustomDialogIcons.Question);
+                if (reponse == CustomDialogResults.Yes)
                 {
                     this.HandleNewTemplate(opeBanc);
                 }

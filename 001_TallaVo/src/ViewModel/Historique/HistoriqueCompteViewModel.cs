@@ -119,7 +119,7 @@ namespace TallaVo.ViewModel.Historique
         /// <summary>
         /// Stringe représentant l'Uri de l'image associée aux comptes bancaires
         /// </summary>
-        private string bb;
+        private string uriCpteBancaire;
         #endregion
 
         #region Constructor
@@ -261,8 +261,8 @@ namespace TallaVo.ViewModel.Historique
         /// </summary>
         public string UriCpteBancaire
         {
-            get { return bb; }
-            set { bb = value; }
+            get { return uriCpteBancaire; }
+            set { uriCpteBancaire = value; }
         }
 
         /// <summary>
@@ -549,26 +549,26 @@ namespace TallaVo.ViewModel.Historique
                     // live only in myOpesAuto and myOpesAutoVac. The selected row's position among
                     // the vehicle rows is found by subtracting the number of non-vehicle rows up
                     // to and including the selection.
-                    int numNull = 0;
-                    int j2 = 0;
+                    int nbLignesNonAuto = 0;
+                    int ligne = 0;
                     // Counts the non-vehicle rows from the top of the list up to the selected
                     // index, inclusive. For example, with rows [other, car, car] and index 2
-                    // selected, numNull is 1, so the selection is the second vehicle row (rank 1,
+                    // selected, nbLignesNonAuto is 1, so the selection is the second vehicle row (rank 1,
                     // counting from 0).
-                    while (j2 <= SelectedOpeIndex)
+                    while (ligne <= SelectedOpeIndex)
                     {
-                        if (!IsSelectedCarCategory(ListeComptesAffiches.ElementAt(j2).Categorie))
+                        if (!IsSelectedCarCategory(ListeComptesAffiches.ElementAt(ligne).Categorie))
                         {
-                            numNull++;
+                            nbLignesNonAuto++;
                         }
-                        j2++;
+                        ligne++;
                     }
                     // Walks the two vehicle lists as a merge on DateOperation, advancing in
                     // whichever list has the earlier next date. This mirrors the date order of the
                     // displayed list, so after rank + 1 steps i or k points at the selected
                     // operation, and isVacances tells which list holds it. i and k start at -1
                     // because each step looks at element i + 1 or k + 1 before moving to it.
-                    while (j <= SelectedOpeIndex - numNull && i < myOpesAuto.Count && k < myOpesAutoVac.Count)
+                    while (j <= SelectedOpeIndex - nbLignesNonAuto && i < myOpesAuto.Count && k < myOpesAutoVac.Count)
                     {
                         if (i + 1 < myOpesAuto.Count && k + 1 < myOpesAutoVac.Count)
                         {
@@ -602,7 +602,7 @@ namespace TallaVo.ViewModel.Historique
                     }
                     // Details are shown only when the walk took exactly rank + 1 steps. Otherwise
                     // nothing is displayed.
-                    if (j == SelectedOpeIndex + 1 - numNull)
+                    if (j == SelectedOpeIndex + 1 - nbLignesNonAuto)
                     {
                         if (isVacances)
                         {
@@ -710,17 +710,16 @@ namespace TallaVo.ViewModel.Historique
                             //Ajout des informations lues dans l'ObservableCollection pour un affichage dans la liste déroulante
                             foreach (OperationBancaire ope in myOps)
                             {
-                                OperationBancaire opeRecup = ope;
                                 // The reader is given the same dates, but the range and the
                                 // account name are checked again here. Only operations of the
                                 // selected account that fall within [DateDeb, DateFin] are kept.
-                                if (opeRecup.DateOperation >= DateDeb && opeRecup.DateOperation <= DateFin)
+                                if (ope.DateOperation >= DateDeb && ope.DateOperation <= DateFin)
                                 {
-                                    if (opeRecup.NomCompteBancaire == SelectedAccountKey)
+                                    if (ope.NomCompteBancaire == SelectedAccountKey)
                                     {
                                         //Ajout au début si pas de compte déjà créé
                                         int j = 0;
-                                        while (j < ListeComptesAffiches.Count && ListeComptesAffiches.ElementAt(j).DateOperation < opeRecup.DateOperation)
+                                        while (j < ListeComptesAffiches.Count && ListeComptesAffiches.ElementAt(j).DateOperation < ope.DateOperation)
                                         {
                                             j++;
                                         }
@@ -728,19 +727,19 @@ namespace TallaVo.ViewModel.Historique
                                         // before it is stored. The total, the displayed rows and
                                         // the PDF tables all show signed amounts: a debit of 12.5
                                         // appears as -12.5.
-                                        if (!opeRecup.IsCredite)
+                                        if (!ope.IsCredite)
                                         {
-                                            opeRecup.Montant = -opeRecup.Montant;
+                                            ope.Montant = -ope.Montant;
                                         }
                                         if (j == ListeComptesAffiches.Count)
                                         {
-                                            ListeComptesAffiches.Add(new OperationBancaireAffichee(opeRecup));
+                                            ListeComptesAffiches.Add(new OperationBancaireAffichee(ope));
                                         }
                                         else
                                         {
-                                            ListeComptesAffiches.Insert(j, new OperationBancaireAffichee(opeRecup));
+                                            ListeComptesAffiches.Insert(j, new OperationBancaireAffichee(ope));
                                         }
-                                        myOpes.Add(opeRecup);
+                                        myOpes.Add(ope);
                                     }
                                 }
                             }
@@ -854,9 +853,7 @@ namespace TallaVo.ViewModel.Historique
                             double total = 0;
                             foreach (OperationBancaireAffichee ope in ListeComptesAffiches)
                             {
-                                OperationBancaireAffichee opeReel = ope;
-
-                                total += opeReel.Montant;
+                                total += ope.Montant;
                             }
                             MontantGlobal = lang.Total + ": " + Math.Round(total,2) + " €";
                         }
